@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Holds every string in every language, but only one language is loaded into the shared map.
+/// </summary>
+public class GameString : MonoBehaviour
+{
+    [System.Serializable]
+    public class String
+    {
+        public string ID;
+        public string[] Strings;
+    }
+
+    public float[] characterSpacings;
+    public float[] lineSpacings;
+	private static int sIndex;
+	
+	public String[] Strings;
+	private static Hashtable sStringMap = null;
+	
+	public static void SetIndex(int iIndex)
+	{
+		sIndex = iIndex;
+	}
+	
+	public static int GetIndex()
+	{
+		return sIndex;
+	}
+	
+	public static string GetString(string iID)
+	{
+		try
+		{
+			// Calling this before Start throws on the null map; the catch logs it and returns null
+			// like a missing ID.
+			if (!sStringMap.ContainsKey(iID))
+			{
+				Debug.LogError("String ID is Missing: "+iID);
+				return null;
+			}
+			return (string)sStringMap[iID];
+		}
+		catch (System.Exception)
+		{
+			Debug.LogError("String ID is Missing: "+iID);
+			return null;
+		}
+	}
+	
+	
+    public static bool HasKey(string aKey)
+    {
+        return sStringMap.ContainsKey(aKey);
+    }
+	
+	public static string GetString(string iID, params string[] args)
+	{
+		// A missing ID passes a null format, and string.Format then throws ArgumentNullException.
+		return string.Format(GetString(iID), args);
+	}
+	
+	void OnDrawGizmos()
+	{
+	}
+	
+	// Use this for initialization
+	void Start () {
+		sStringMap = new Hashtable();
+		sIndex = 0;
+		
+		foreach(String string1 in Strings)
+		{
+			// Only the language at sIndex, reset to 0 just above, goes into the map. Calling
+			// SetIndex after Start does not rebuild it.
+			sStringMap[string1.ID] = string1.Strings[sIndex];
+		}
+	}
+}

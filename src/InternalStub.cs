@@ -1,0 +1,6 @@
+/// <summary>
+/// It declares no members, so an instance offers nothing to call.
+/// </summary>
+internal class InternalStub
+{
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// A grid occupier whose only behaviour is reporting the type "TestBlock".
+/// </summary>
+public class TestBlock : IGriddable{
+	
+	Transform _transform;
+	
+	public TestBlock(Transform trasnform) //called before the Init, basic constructor
+	{
+		_transform = trasnform;
+	}
+	
+	#region IGriddable
+	string IGriddable.GriddableType{
+		get{
+			return "TestBlock";
+		}
+	}
+	
+	Transform Transform{
+		get{
+			return _transform;
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+public class TutorialStep13 : MonoBehaviour
+{
+	public GameObject Finger1;
+	public GameObject Finger2;
+	public GameObject ButtonOK;
+	public GameObject FingerOK;
+	public GameObject MessageBox;
+	public string Message1;
+	public string Message2;
+	public exSpriteFont Message;
+	// Use this for initialization
+	void Start ()
+	{
+		Message1 = GameString.GetString("Select_first_point");
+		Message2 = GameString.GetString("Select_last_point");
+		GUITutorialPanel.sInstance.cameraControl.SetCameraHeight(610);
+		GUITutorialPanel.sInstance.cameraControl.transform.position = new Vector3(180,560,-720);
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		bool hasOne = false;
+		int selectedNorth = 0;
+		// Only gizmos whose node has a route are shown. The first gets Finger1 and every later one
+		// moves Finger2, so the last such gizmo wins.
+		foreach(GameObject obj in RouteManager.sInstance._stationGizmos)
+		{
+			GizmoControl gizmo = obj.GetComponent<GizmoControl>();
+			StationRailNode node = (StationRailNode)gizmo.GetTarget();
+			if(node.Route != null)
+			{
+				if(!hasOne)
+				{
+					hasOne = true;
+					Finger1.transform.position = obj.transform.position;
+					Finger1.SetActiveRecursively(!gizmo._selected);	
+				}
+				else
+				{
+					Finger2.transform.position = obj.transform.position;
+					Finger2.SetActiveRecursively(!gizmo._selected);	
+				}
+				if(gizmo._selected)
+				{
+					selectedNorth++;
+				}
+			}
+			else{
+				obj.SetActiveRecursively(false);	
+			}
+		}
+		// The prompt asks for the first point, then the last; it hides once two points are
+		// selected.
+		if(selectedNorth == 0)
+		{
+			MessageBox.SetActiveRecursively(true);
+			Message.text = Message1;
+		}
+		else if(selectedNorth == 1)
+		{
+			MessageBox.SetActiveRecursively(true);
+			Message.text = Message2;
+		}
+		else{
+			MessageBox.SetActiveRecursively(false);
+		}
+		// OK and its pointer finger show in opposite cases, so exactly one of them is visible.
+		ButtonOK.SetActiveRecursively(selectedNorth != 2);
+		FingerOK.SetActiveRecursively(selectedNorth == 2);
+	}
+}
