@@ -1,18 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum DesiredSelections
-{
-	Build,
-	track,
-	station,
-	leisure,
-	residental,
-	commercial,
-	industrial,
-	playerBuilding
-}
-
 /// <summary>
 /// Finds grid occupiers near a tap, walking outward in square rings so nearer cells are checked
 /// first.

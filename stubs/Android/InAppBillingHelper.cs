@@ -1,0 +1,20 @@
+// Stand-in for the app's Java helper InAppBillingHelper (called by src/Native.RequestPurchase): the store, which answers unpaid.
+using System.Collections.Generic;
+
+namespace AndroidStandIns
+{
+    public static class InAppBillingHelper
+    {
+        /// <summary>The item indices asked for, in order (ShopReceiver.RequestID values).</summary>
+        public static readonly List<int> Requests = new List<int>();
+
+        /// <summary>
+        /// Records the request and answers unpaid: no purchase is ever made, so nothing is sent back
+        /// to the game and nothing is granted. (src holds no receiver of store results.)
+        /// </summary>
+        public static void requestMarket(int index)
+        {
+            Requests.Add(index);
+        }
+    }
+}

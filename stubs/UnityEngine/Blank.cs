@@ -1,0 +1,76 @@
+// Stand-in for the engine's rendering, audio, light, particle and animation objects: blank objects
+// that keep what the game sets on them and draw or play nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+    public class Texture : Object { public int width, height; }
+    public class Texture2D : Texture { }
+    public class RenderTexture : Texture { }
+    public class Material : Object
+    {
+        public Shader shader;
+        public Color color = Color.white;
+        public Texture mainTexture;
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
+        public void SetFloat(string name, float value) { }
+        public void SetVector(string name, Vector4 value) { }
+        public void SetColor(string name, Color value) { }
+        public void SetTexture(string name, Texture value) { }
+    }
+    public class Renderer : Component
+    {
+        Material[] mats = { new Material((Shader)null) };
+        public bool enabled = true;
+        public Material material { get { return mats[0]; } set { mats[0] = value; } }
+        public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
+        public Material[] materials { get { return mats; } set { mats = value; } }
+        public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
+    }
+    public class MeshRenderer : Renderer { }
+    public class AudioClip : Object { }
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1, pitch = 1;
+        public bool loop, mute, playOnAwake;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = clip != null; }
+        public void Play(ulong delay) { Play(); }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volume) { }
+    }
+    public class Light : Behaviour { public Color color; public float intensity = 1; }
+    public class ParticleEmitter : Component { public bool emit; public void Emit() { } public void ClearParticles() { } }
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip;
+        public bool isPlaying { get { return false; } }
+        public bool Play() { return true; }
+        public bool Play(string name) { return true; }
+        public void Stop() { }
+    }
+    public class AnimationClip : Object { }
+    public static class Gizmos
+    {
+        public static Color color;
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawLine(Vector3 a, Vector3 b) { }
+    }
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
+    }
+}
+namespace UnityEngine.Rendering { }

@@ -1,0 +1,63 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class GridAndSaveRulesTests
+{
+    static Player Start(string name)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", name);
+        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        var p = new Player(dir, output: s => { });
+        p.Run("wait 0.1");
+        return p;
+    }
+
+    [Fact]
+    public void GridCellsAndTheirCentresOnTheMap()
+    {
+        Start("grid");
+        Assert.Equal(new Vector3(2, 0, -1), GridArithmetic.GetGridFromLocation(new Vector3(25, -7, -3)));
+        Vector3 centre = GridArithmetic.GetLocationFromGrid(new Vector3(3, 1, 4));
+        Assert.Equal(35f, centre.x);
+        Assert.Equal(45f, centre.z);
+        Assert.Equal(0.1f, centre.y, 3);
+        Assert.Equal(new Vector3(-1, -1, -1), GridArithmetic.GetMapHeightAtLocation(new Vector3(-500, 0, -500)));
+        var squares = GridArithmetic.ProcessSquares(new Vector3(2, 1, 3), new Vector3(5, 0, 7));
+        Assert.Equal(6, squares.Count);
+        Assert.Equal(new Vector3(5, 0, 8), squares[1]);
+        Assert.Equal(new Vector3(6, 0, 7), squares[3]);
+    }
+
+    [Fact]
+    public void ScreenCentreFindsTheMapUnderTheCamera()
+    {
+        Start("centre");
+        Vector3 hit = GridArithmetic.CentreScreenMapCoords();
+        Assert.NotEqual(new Vector3(-1, -1, -1), hit);
+        Assert.InRange(hit.y, -0.05f, 0.05f);
+        Assert.Equal(1000f, hit.x, 1);
+    }
+
+    [Fact]
+    public void SavedVectorsParseBack()
+    {
+        var v = new Vector3(12.5f, -3f, 400f);
+        Assert.Equal(v, StringParser.ParseVector3(v.ToString()));
+        Assert.Equal(new Vector3(-1, -1, -1), StringParser.ParseVector3("(a, 1, 2)"));
+    }
+
+    [Fact]
+    public void AccountStampSurvivesTheWipeAndARestart()
+    {
+        Start("account");
+        AccountManagerCS.setKeyInt("Money", 5);
+        AccountManagerCS.setUpAccountManagerCS(true);
+        Assert.Equal(7, AccountManagerCS.getKeyInt("Money", 7));
+        Assert.Equal(AccountManagerCS.CURRENT_VERSION, PlayerPrefs.GetInt("AccountHasBeenSetup"));
+        PlayerPrefs.Save();
+        PlayerPrefs.Reload();
+        Assert.True(PlayerPrefs.HasKey("AccountHasBeenSetup"));
+    }
+}
