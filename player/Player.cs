@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Collections;
+using System.Reflection;
 using UnityEngine;
 
 public class Player
@@ -16,11 +18,37 @@ public class Player
     public Player(string dataDir, bool debug = false, Action<string> output = null)
     {
         Engine.Reset();
+        ResetStatics();
         if (output != null) Engine.Output = output;
         Application.persistentDataPath = Path.GetFullPath(dataDir);
         Scene = new Scene(Path.Combine(AppContext.BaseDirectory, "scene.json"), debug);
         Engine.LoadLevel = name => { Engine.UnloadScene(); Scene.Build(); };
         Scene.Build();
+    }
+
+    static Dictionary<FieldInfo, Func<object>> statics;
+    /// <summary>
+    /// Puts the game's static fields back to their first values, so a second start in the same
+    /// process (a test) begins as a new program would.
+    /// </summary>
+    static void ResetStatics()
+    {
+        if (statics == null)
+        {
+            statics = new Dictionary<FieldInfo, Func<object>>();
+            foreach (var asm in new[] { typeof(GridArithmetic).Assembly, typeof(Engine).Assembly })
+                foreach (var t in asm.GetTypes().Where(t => !t.ContainsGenericParameters))
+                    foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsLiteral || f.IsInitOnly) continue;
+                        object v = f.GetValue(null);
+                        Type vt = v?.GetType();
+                        if (v is ICollection c && c.Count == 0 && vt.GetConstructor(Type.EmptyTypes) != null) statics[f] = () => Activator.CreateInstance(vt);
+                        else if (v == null || v is string || vt.IsValueType) statics[f] = () => v;
+                    }
+            statics.Remove(typeof(Engine).GetField("Output"));
+        }
+        foreach (var s in statics) s.Key.SetValue(null, s.Value());
     }
 
     public static int Main(string[] args)

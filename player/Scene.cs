@@ -137,7 +137,7 @@ public class Scene
             if (t == typeof(Rect)) return new Rect(n[0], n[1], n[2], n[3]);
             return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1);
         }
-        if (typeof(Object).IsAssignableFrom(t)) return Reference(v.GetString(), t);
+        if (typeof(Object).IsAssignableFrom(t) && v.ValueKind == JsonValueKind.String) return Reference(v.GetString(), t);
         if (t.IsArray)
         {
             var items = v.EnumerateArray().ToList();

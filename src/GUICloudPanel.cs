@@ -169,7 +169,7 @@ public class GUICloudPanel : GUIPanel {
                     // dialog and without the money check below.
                     if (GUITutorialPanel.sInstance != null)
                     {
-                        GUITutorialPanel.sInstance.NextStep();
+                        GUITutorialPanel.sInstance.NextStep(0);
 						
                         EL_Singleton<GlobalObjects>.GetInstance().PlayerFinances.SendMessage("ConfirmCancelReply", true);
                         gameObject.SetActiveRecursively(false);
@@ -234,7 +234,7 @@ public class GUICloudPanel : GUIPanel {
                         // This runs whether or not the station was allowed.
                         if (GUITutorialPanel.sInstance != null)
                         {
-                            GUITutorialPanel.sInstance.NextStep();
+                            GUITutorialPanel.sInstance.NextStep(0);
                         }
                         break;
                     case "playerBuilding":
@@ -284,7 +284,7 @@ public class GUICloudPanel : GUIPanel {
                             string text = EL_Singleton<GlobalObjects>.GetInstance().PlayerFinances.PurchaseTrain2();
                             if (GUITutorialPanel.sInstance != null)
                             {
-                                GUITutorialPanel.sInstance.NextStep();
+                                GUITutorialPanel.sInstance.NextStep(0);
                                 EL_Singleton<GlobalObjects>.GetInstance().PlayerFinances.SendMessage("ConfirmCancelReply", true);
                                 gameObject.SetActiveRecursively(false);
                                 GUIGameFace.sInstance.gameObject.SetActiveRecursively(true);

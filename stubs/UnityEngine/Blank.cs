@@ -19,6 +19,7 @@ namespace UnityEngine
         public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
+        public void CopyPropertiesFromMaterial(Material m) { color = m.color; mainTexture = m.mainTexture; }
         public void SetFloat(string name, float value) { }
         public void SetVector(string name, Vector4 value) { }
         public void SetColor(string name, Color value) { }
@@ -59,6 +60,18 @@ namespace UnityEngine
         public void Stop() { }
     }
     public class AnimationClip : Object { }
+    public class LODGroup : Component { }
+    public static class AudioListener
+    {
+        public static bool pause;
+        public static float volume = 1;
+    }
+    /// <summary>The immediate-mode GUI: nothing is drawn and no button is pressed.</summary>
+    public static class GUI
+    {
+        public static string TextArea(Rect r, string text) { return text; }
+        public static bool Button(Rect r, string text) { return false; }
+    }
     public static class Gizmos
     {
         public static Color color;
@@ -73,4 +86,8 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
     }
 }
-namespace UnityEngine.Rendering { }
+namespace UnityEngine.Rendering
+{
+    // IGrid.cs imports this namespace; a namespace needs a type to exist for another assembly.
+    public enum ShadowCastingMode { Off, On }
+}

@@ -65,10 +65,36 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return null; } }
+        public Vector2 textureCoord;
+        public Rigidbody rigidbody { get { return collider == null ? null : collider.GetComponent<Rigidbody>(); } }
     }
 
-    public class Rigidbody : Component { }
+    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+    public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+
+    /// <summary>A body moved by its velocity, forces and drag each frame; no collisions.</summary>
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity;
+        public float mass = 1, drag, angularDrag = 0.05f;
+        public bool useGravity = true, isKinematic;
+        public RigidbodyConstraints constraints;
+        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (mode == ForceMode.Force) velocity += force / mass * Time.deltaTime;
+            else if (mode == ForceMode.Acceleration) velocity += force * Time.deltaTime;
+            else if (mode == ForceMode.Impulse) velocity += force / mass;
+            else velocity += force;
+        }
+        internal void Step(float dt)
+        {
+            if (isKinematic || constraints == RigidbodyConstraints.FreezeAll) { velocity = Vector3.zero; return; }
+            if (useGravity) velocity += new Vector3(0, -9.81f, 0) * dt;
+            velocity *= Mathf.Clamp01(1 - drag * dt);
+            transform.position += velocity * dt;
+        }
+    }
 
     public class Collider : Component
     {

@@ -198,6 +198,7 @@ namespace UnityEngine
             foreach (var mb in behaviours) if (Running(mb)) RunCoroutines(mb);
             foreach (var mb in behaviours) if (mb.started && Running(mb)) Call(mb, "LateUpdate");
             foreach (var mb in behaviours) if (Running(mb)) RunInvokes(mb);
+            foreach (var body in Live().Where(g => g.activeSelf).SelectMany(g => g.components).OfType<Rigidbody>().ToArray()) body.Step(Time.deltaTime);
             for (int i = destroyLater.Count - 1; i >= 0; i--)
                 if (destroyLater[i].Key <= Time.time) { MarkDestroy(destroyLater[i].Value); destroyLater.RemoveAt(i); }
             EndOfFrame();

@@ -100,6 +100,7 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
         public Component AddComponent(Type type) { return Engine.Add(this, type); }
         public T AddComponent<T>() where T : Component { return (T)Engine.Add(this, typeof(T)); }
@@ -145,6 +146,7 @@ namespace UnityEngine
         public Renderer renderer { get { return gameObject.renderer; } }
         public AudioSource audio { get { return gameObject.audio; } }
         public Animation animation { get { return gameObject.animation; } }
+        public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

@@ -47,6 +47,7 @@ namespace UnityEngine
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
+        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d, bool depthTest) { }
         public static void DrawRay(Vector3 a, Vector3 b) { }
         public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
         static string Str(object o) { return o == null ? "Null" : o.ToString(); }
