@@ -34,22 +34,23 @@ public class Scene
                 if (!Resources.Prefabs.ContainsKey(p.Name))
                 {
                     var go = Make(p.Value, p.Name.Substring(p.Name.LastIndexOf('/') + 1), null, made);
-                    Object.DontDestroyOnLoad(go);
+                    Engine.MarkPrefab(go);
                     Resources.Prefabs[p.Name] = go;
                 }
-        var prefabRoots = made.Count;
         foreach (var o in root.GetProperty("scene").EnumerateArray()) Make(o, null, null, made);
         foreach (var r in references) r();
         references.Clear();
-        // Prefabs stay inactive; scene objects wake in the order the file lists them.
-        for (int i = prefabRoots; i < made.Count; i++) made[i].Key.SetActive(made[i].Value);
+        // All active flags are set first, then the scene objects wake in the order the file lists them.
+        foreach (var m in made) Engine.SetActiveQuiet(m.Key, m.Value);
+        foreach (var m in made) Engine.WakeAll(m.Key);
     }
 
     GameObject Make(JsonElement o, string name, Transform parent, List<KeyValuePair<GameObject, bool>> made)
     {
         var go = new GameObject(name ?? Str(o, "name"));
         go.SetActive(false);
-        bool active = !o.TryGetProperty("active", out var a) || a.GetBoolean();
+        // An inactive object's whole tree starts inactive, as SetActiveRecursively left it.
+        bool active = (!o.TryGetProperty("active", out var a) || a.GetBoolean()) && (parent == null || made.Last(m => m.Key == parent.gameObject).Value);
         if (o.TryGetProperty("debug", out var d) && d.GetBoolean()) active = debug;
         made.Add(new KeyValuePair<GameObject, bool>(go, active));
         if (o.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
@@ -75,6 +76,11 @@ public class Scene
         var set = new HashSet<string>();
         foreach (var p in values.EnumerateObject())
         {
+            if (p.Name == "_blank")
+            {
+                foreach (var b in p.Value.EnumerateArray()) { Blank((Component)target, FieldOf(target.GetType(), b.GetString())); set.Add(b.GetString()); }
+                continue;
+            }
             FieldInfo f = FieldOf(target.GetType(), p.Name);
             if (f != null)
             {
@@ -100,7 +106,10 @@ public class Scene
         return null;
     }
 
-    /// <summary>Public engine- and plug-in-typed fields left empty get a blank child named after the field.</summary>
+    /// <summary>
+    /// Public label, sprite and other plug-in-typed fields left empty get a blank child named after
+    /// the field; GameObject and Transform fields get one when the file lists them in "_blank".
+    /// </summary>
     static void FillBlanks(Component c, HashSet<string> set)
     {
         for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -109,14 +118,17 @@ public class Scene
                 bool inspector = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
                 Type ft = f.FieldType;
                 if (!inspector || f.IsStatic || set.Contains(f.Name) || f.GetValue(c) != null) continue;
-                if (ft != typeof(GameObject) && !(typeof(Component).IsAssignableFrom(ft) && ft.Assembly == typeof(Engine).Assembly && !ft.IsAbstract)) continue;
-                if (ft == typeof(Camera)) continue;
-                var child = new GameObject(f.Name);
-                child.layer = c.gameObject.layer;
-                child.transform.parent = c.transform;
-                child.transform.localPosition = Vector3.zero;
-                f.SetValue(c, ft == typeof(GameObject) ? (object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
+                if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == typeof(Engine).Assembly && !ft.IsAbstract) Blank(c, f);
             }
+    }
+    static void Blank(Component c, FieldInfo f)
+    {
+        Type ft = f.FieldType;
+        var child = new GameObject(f.Name);
+        child.layer = c.gameObject.layer;
+        child.transform.parent = c.transform;
+        child.transform.localPosition = Vector3.zero;
+        f.SetValue(c, ft == typeof(GameObject) ? (object)child : ft == typeof(Transform) ? child.transform : child.AddComponent(ft));
     }
 
     object Value(JsonElement v, Type t)
@@ -163,14 +175,22 @@ public class Scene
     /// <summary>"/Path/To/Object" is a scene object; "prefab:Path" a registered prefab.</summary>
     static Object Reference(string r, Type t)
     {
-        GameObject go = r.StartsWith("prefab:") ? (GameObject)Resources.Prefabs[r.Substring(7)] : FindAny(r);
+        GameObject go = r.StartsWith("prefab:") ? InPrefab(r.Substring(7)) : FindAny(r);
         if (go == null) throw new Exception("scene.json: no object " + r);
         return t == typeof(GameObject) ? go : go.GetComponent(t) ?? throw new Exception("scene.json: no " + t.Name + " on " + r);
+    }
+    /// <summary>"Prefab/Dialog" or a path below it, "Prefab/Dialog/ButtonOk".</summary>
+    static GameObject InPrefab(string path)
+    {
+        string key = Resources.Prefabs.Keys.Where(k => path == k || path.StartsWith(k + "/")).OrderBy(k => k.Length).LastOrDefault();
+        if (key == null) return null;
+        Transform t = ((GameObject)Resources.Prefabs[key]).transform;
+        return path == key ? t.gameObject : t.Find(path.Substring(key.Length + 1))?.gameObject;
     }
     static GameObject FindAny(string path)
     {
         string[] parts = path.TrimStart('/').Split('/');
-        var top = Engine.Live().FirstOrDefault(g => g.transform.parent == null && g.name == parts[0] && !Resources.Prefabs.ContainsValue(g));
+        var top = Engine.Live().FirstOrDefault(g => g.transform.parent == null && g.name == parts[0]);
         Transform cur = top == null ? null : top.transform;
         foreach (var part in parts.Skip(1)) cur = cur == null ? null : cur.Find(part);
         return cur == null ? null : cur.gameObject;

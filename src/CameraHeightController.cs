@@ -55,7 +55,7 @@ public class CameraHeightController : MonoBehaviour {
 	{
 		// Pinches are ignored unless input belongs to one of these four receivers.
 		if( !( 
-			GameInputManager2.sInstance.inputReciever == InputRecievers.gameManager ||
+			GameInputManager2.sInstance.inputReciever == InputRecievers.defaultState ||
                GameInputManager2.sInstance.inputReciever == InputRecievers.camera	||
                GameInputManager2.sInstance.inputReciever == InputRecievers.routeManager||
                 GameInputManager2.sInstance.inputReciever == InputRecievers.deleteHandler))

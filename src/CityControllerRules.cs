@@ -157,8 +157,8 @@ public class CityControllerRules : MonoBehaviour {
         BuildingSetup _tempBuildingSetup = buildingSetupsTarget.buildingsToSetup[playerBuildingControl.BuildingSetupIndex];
         
         //if the building is completed then revert the counts.
-        if(_tempBuildingSetup.buildingType == PossibleBuildingTypes.building && playerBuildingArr[i].IsEstablished){
-         if(_tempBuildingSetup.Category == BuildingCategory.Residential){
+        if(_tempBuildingSetup.buildingType == BuildingTypes.cityGeneratedBuilding && playerBuildingArr[i].IsEstablished){
+         if(_tempBuildingSetup.Category == BuildingCategory.House){
           cityPopulation-=_tempBuildingSetup.Effect;
          }
          if(_tempBuildingSetup.Category == BuildingCategory.Shop){
@@ -183,8 +183,8 @@ public class CityControllerRules : MonoBehaviour {
     BuildingSetup _tempBuildingSetup = buildingSetupsTarget.buildingsToSetup[playerBuildingControl.BuildingSetupIndex];
     // Shops add business plus EffectExtra population; DisconnectBuilding undoes exactly these
     // amounts.
-    if(_tempBuildingSetup.buildingType == PossibleBuildingTypes.building){
-     if(_tempBuildingSetup.Category == BuildingCategory.Residential){
+    if(_tempBuildingSetup.buildingType == BuildingTypes.cityGeneratedBuilding){
+     if(_tempBuildingSetup.Category == BuildingCategory.House){
       cityPopulation+=_tempBuildingSetup.Effect;
      }
      if(_tempBuildingSetup.Category == BuildingCategory.Shop){

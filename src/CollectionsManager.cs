@@ -17,7 +17,7 @@ public class CollectionsManager : MonoBehaviour
 	
 	public void AddToInUseDic(PossibleStockAlt stock)
 	{
-		if (stock == PossibleStockAlt.unassigned)
+		if (stock == PossibleStockAlt.Nothing)
 		{
 			return;
 		}

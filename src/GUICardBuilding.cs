@@ -39,7 +39,7 @@ public class GUICardBuilding : GUICard{
         HouseOffice.SetActiveRecursively(false);
         Effect.gameObject.SetActiveRecursively(true);
 
-        if (this.BuildingSetup.Category == BuildingCategory.Residential)
+        if (this.BuildingSetup.Category == BuildingCategory.House)
         {
             House.SetActiveRecursively(true);
         }

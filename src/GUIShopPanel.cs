@@ -303,11 +303,11 @@ public class GUIShopPanel : GUIPanel
 				// The create length is 6 only for this purchase and goes back to 3 at the end of
 				// this block.
 				RouteManager.sInstance.SetTrainCreateLength( 6 );
-	            if(RouteManager.sInstance._currentCreateTrainType == TrainTypes.Train05_A)
+	            if(RouteManager.sInstance._currentCreateTrainType == (int)TrainTypes.resourceTrain1)
 				{
 					EL_Singleton<ItemController>.GetInstance().RemoveItem("Train05_A", 1);			
 				}
-				else if(RouteManager.sInstance._currentCreateTrainType == TrainTypes.Train05_B)
+				else if(RouteManager.sInstance._currentCreateTrainType == (int)TrainTypes.resourceTrain2)
 				{
 					EL_Singleton<ItemController>.GetInstance().RemoveItem("Train05_B", 1);	
 				}				
@@ -425,7 +425,7 @@ public class GUIShopPanel : GUIPanel
     private void OnPressedUseTrain(int buttonID)
     {
         EL_Singleton<GlobalObjects>.GetInstance().RouteManagerTarget.SendMessage("SetTrainCreateType", 
-			(buttonID == 1)?TrainTypes.Train05_A:TrainTypes.Train05_B);
+			(buttonID == 1)?TrainTypes.resourceTrain1:TrainTypes.resourceTrain2);
         // The input manager's fields are written directly so it starts train creation aimed at a
         // station.
         GlobalObjects.SetObjectFieldValue(EL_Singleton<GlobalObjects>.GetInstance().GameInputManagerTarget, "inputReciever", InputRecievers.routeManager);

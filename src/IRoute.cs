@@ -43,4 +43,4 @@ public interface IRoute {
 /// Values run from 0 (ConnectToOrigin) to 6 (CrossConnectFollowing). Any stored numbers shift if
 /// members are reordered.
 /// </summary>
-public enum JunctionType { ConnectToOrigin, SplitFromOrigin, ConnectToFollowing, DuplicateFromOrigin, EndToEnd, CrossConnectOrigin, CrossConnectFollowing };
+public enum JunctionType { ConnectToOrigin, SplitFromOrigin, ConnectToFollowing, DuplicateFromOrigin, EndToEnd, CrossConnectOrigin, CrossConnectFollowing, Nothing };

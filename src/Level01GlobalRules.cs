@@ -436,7 +436,7 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		switch ( intendedTrainStation )
 		{
-			case StationTypes.Default:
+			case StationTypes.nothing:
 			stationToCreate = buildingSetupsTarget.buildingsToSetup[ stationReference ];
 			break;
 		}

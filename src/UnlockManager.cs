@@ -56,7 +56,7 @@ public class UnlockManager : EL_Singleton<UnlockManager>
 				stationCount++;
 				stationTimeList.Add(setup.UnlockTime);
 			}
-			else if(setup.buildingType == BuildingTypes.building)
+			else if(setup.buildingType == BuildingTypes.cityGeneratedBuilding)
 			{
 				buildingCount++;
 				buildingTimeList.Add(setup.UnlockTime);

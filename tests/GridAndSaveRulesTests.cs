@@ -23,7 +23,7 @@ public class GridAndSaveRulesTests
         Assert.Equal(35f, centre.x);
         Assert.Equal(45f, centre.z);
         Assert.Equal(0.1f, centre.y, 3);
-        Assert.Equal(new Vector3(-1, -1, -1), GridArithmetic.GetMapHeightAtLocation(new Vector3(-500, 0, -500)));
+        Assert.Equal(new Vector3(-1, -1, -1), GridArithmetic.GetMapHeightAtLocation(new Vector3(-2500, 0, -2500)));
         var squares = GridArithmetic.ProcessSquares(new Vector3(2, 1, 3), new Vector3(5, 0, 7));
         Assert.Equal(6, squares.Count);
         Assert.Equal(new Vector3(5, 0, 8), squares[1]);
@@ -37,7 +37,7 @@ public class GridAndSaveRulesTests
         Vector3 hit = GridArithmetic.CentreScreenMapCoords();
         Assert.NotEqual(new Vector3(-1, -1, -1), hit);
         Assert.InRange(hit.y, -0.05f, 0.05f);
-        Assert.Equal(1000f, hit.x, 1);
+        Assert.Equal(0f, hit.x, 1);
     }
 
     [Fact]

@@ -55,7 +55,9 @@ namespace UnityEngine
             }
             return Live().FirstOrDefault(g => g.activeSelf && g.name == name);
         }
-        public static IEnumerable<GameObject> Live() { return Objects.Where(g => !g.destroyed); }
+        public static IEnumerable<GameObject> Live() { return Objects.Where(g => !g.destroyed && !g.prefab); }
+        /// <summary>Makes a tree a prefab: kept out of the scene (no life cycle, not found), only copied.</summary>
+        public static void MarkPrefab(GameObject go) { foreach (var t in go.transform.Tree(true)) { t.gameObject.prefab = true; t.gameObject.keep = true; } }
 
         internal static Component Add(GameObject go, Type type)
         {
@@ -67,6 +69,16 @@ namespace UnityEngine
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1 }) if (t != null && go.GetComponent(t) == null) Add(go, t);
             if (go.activeSelf) Wake(c);
             return c;
+        }
+
+        /// <summary>
+        /// Loads a scene object as Unity does: its active flag is set with the others first, then
+        /// WakeAll wakes the components, so Awake already finds every active object.
+        /// </summary>
+        public static void SetActiveQuiet(GameObject go, bool value) { go.activeSelf = value; }
+        public static void WakeAll(GameObject go)
+        {
+            if (go.activeSelf && !go.prefab) foreach (var c in go.components.ToArray()) Wake(c);
         }
 
         static void Wake(Component c)
@@ -82,7 +94,7 @@ namespace UnityEngine
         internal static void ActivationChanged(GameObject go, bool was)
         {
             bool now = go.activeSelf;
-            if (was == now) return;
+            if (was == now || go.prefab) return;
             foreach (var c in go.components.ToArray())
             {
                 if (now) Wake(c);
@@ -224,7 +236,8 @@ namespace UnityEngine
             if (o is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-                foreach (var c in go.components.ToArray()) DestroyNow(c);
+                foreach (var c in go.components.ToArray()) if (!(c is Transform)) DestroyNow(c);
+                go.transform.destroyed = true;
                 go.transform.SetParentLocal(null);
                 go.destroyed = true;
                 Objects.Remove(go);

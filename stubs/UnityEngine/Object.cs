@@ -47,7 +47,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
-            foreach (GameObject go in Engine.Objects.ToArray())
+            foreach (GameObject go in Engine.Live().ToArray())
             {
                 if (go.destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
@@ -60,7 +60,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelf = true, keep;
+        internal bool activeSelf = true, keep, prefab;
         public string tag = "Untagged";
         public int layer;
         public Transform transform;
@@ -129,9 +129,9 @@ namespace UnityEngine
         public bool CompareTag(string t) { return tag == t; }
 
         public static GameObject Find(string name) { return Engine.Find(name); }
-        public static GameObject FindWithTag(string tag) { return Engine.Objects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag); }
+        public static GameObject FindWithTag(string tag) { return Engine.Live().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
     public class Component : Object
@@ -165,6 +165,7 @@ namespace UnityEngine
         public void SendMessage(string method, object value, SendMessageOptions options) { gameObject.SendMessage(method, value, options); }
         public void BroadcastMessage(string method) { gameObject.BroadcastMessage(method); }
         public void BroadcastMessage(string method, object value) { gameObject.BroadcastMessage(method, value); }
+        public void BroadcastMessage(string method, SendMessageOptions options) { gameObject.BroadcastMessage(method, options); }
         public void BroadcastMessage(string method, object value, SendMessageOptions options) { gameObject.BroadcastMessage(method, value, options); }
         public bool CompareTag(string t) { return gameObject.tag == t; }
     }

@@ -120,10 +120,14 @@ namespace UnityEngine
             if (Prefabs.TryGetValue(path, out var o) && o != null) return o;
             var blank = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
             blank.SetActive(false);
-            blank.keep = true;
+            Engine.MarkPrefab(blank);
             return Prefabs[path] = blank;
         }
-        public static Object Load(string path, Type type) { return Load(path); }
+        public static Object Load(string path, Type type)
+        {
+            Object o = Load(path);
+            return typeof(Component).IsAssignableFrom(type) ? ((GameObject)o).GetComponent(type) : o;
+        }
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
         public static void UnloadUnusedAssets() { }
     }

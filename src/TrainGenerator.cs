@@ -1,0 +1,91 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds the train types (inspector data; Trains is indexed by the TrainTypes value, which is also
+/// the train's ArtVariety) and the list of trains built so far. The pieces themselves are built by
+/// the CreateTrainGlobal on the same object.
+/// </summary>
+public class TrainGenerator : EL_Singleton<TrainGenerator>
+{
+	[System.Serializable]
+	public class Train
+	{
+		// Item name and string key, e.g. "Train01_A"; a built train's TrainName.
+		public string Prefix;
+		public int CostToPlace;
+		public int UnlockCost;
+		public float UnlockTime;
+		// Cost of each carriage above the base three.
+		public int UpgradeCost;
+		// Station income per carriage on each arrival.
+		public int Effect;
+		public float Bonus;
+		// Stars, 0 to 5.
+		public int SpeedLabel;
+		public int CapLabel;
+		public Vector3 PreviewOffset;
+
+		/// <summary>
+		/// The front car prefab this train is built with.
+		/// </summary>
+		public Transform GetStart()
+		{
+			TrainGenerator generator = TrainGenerator.GetInstance();
+			int index = System.Array.IndexOf(generator.Trains, this);
+			return generator.creator.TrainStartVariations[index].transform;
+		}
+	}
+
+	public Train[] Trains;
+	public List<TrainController> GeneratedTrainList = new List<TrainController>();
+
+	private CreateTrainGlobal creator;
+
+	protected override void Initialize()
+	{
+		creator = GetComponent<CreateTrainGlobal>();
+	}
+
+	public GameObject GetNewTrain(int type, int length)
+	{
+		GameObject theTrain = creator.GetNewTrain(type, length);
+
+		TrainController trainController = theTrain.GetComponent<TrainController>();
+		trainController.TrainName = Trains[type].Prefix;
+		trainController.bonusRate = Trains[type].Bonus;
+		trainController.selectableObject = theTrain.GetComponentInChildren<SelectableObject>();
+		GeneratedTrainList.Add(trainController);
+
+		return theTrain;
+	}
+
+	public void ModifyTrainLength(GameObject theTrain, int length)
+	{
+		creator.ModifyTrainLength(theTrain, length);
+
+		// The old SelectableObject went with the old pieces, and CreateTrainGlobal re-points it
+		// only when the camera was riding the train.
+		theTrain.GetComponent<TrainController>().selectableObject = theTrain.GetComponentInChildren<SelectableObject>();
+	}
+
+	public int GetActiveTrainCount()
+	{
+		return GeneratedTrainList.Count;
+	}
+
+	/// <summary>
+	/// The train delta places after current, wrapping round the list; null when there are none.
+	/// </summary>
+	public TrainController GetNextTrain(TrainController current, int delta)
+	{
+		int count = GeneratedTrainList.Count;
+		if (count == 0)
+		{
+			return null;
+		}
+		int index = GeneratedTrainList.IndexOf(current) + delta;
+		index = ((index % count) + count) % count;
+		return GeneratedTrainList[index];
+	}
+}

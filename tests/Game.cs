@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+/// <summary>Starts the game through the start program, with a data folder of its own.</summary>
+public static class Game
+{
+    public static readonly List<string> Screen = new List<string>();
+
+    public static string Folder(string name, bool fresh = true)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", name);
+        if (fresh && Directory.Exists(dir)) Directory.Delete(dir, true);
+        return dir;
+    }
+
+    /// <summary>A start with the given saved values already in the data folder (e.g. a returning player's).</summary>
+    public static Player Start(string name, bool fresh = true, params (string key, int value)[] saved)
+    {
+        string dir = Folder(name, fresh);
+        if (saved.Length > 0)
+        {
+            Application.persistentDataPath = dir;
+            PlayerPrefs.Reload();
+            foreach (var s in saved) PlayerPrefs.SetInt(s.key, s.value);
+            PlayerPrefs.Save();
+        }
+        Screen.Clear();
+        var p = new Player(dir, output: s => Screen.Add(s));
+        p.Run("wait 0.5");
+        return p;
+    }
+}
