@@ -109,6 +109,7 @@ public class Scene
     /// <summary>
     /// Public label, sprite and other plug-in-typed fields left empty get a blank child named after
     /// the field; GameObject and Transform fields get one when the file lists them in "_blank".
+    /// Other empty inspector fields get what Unity's serializer would give them.
     /// </summary>
     static void FillBlanks(Component c, HashSet<string> set)
     {
@@ -117,8 +118,14 @@ public class Scene
             {
                 bool inspector = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
                 Type ft = f.FieldType;
-                if (!inspector || f.IsStatic || set.Contains(f.Name) || f.GetValue(c) != null) continue;
+                if (!inspector || f.IsStatic || f.IsNotSerialized || set.Contains(f.Name) || f.GetValue(c) != null) continue;
                 if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly == typeof(Engine).Assembly && !ft.IsAbstract) Blank(c, f);
+                // Unity's serializer gives empty lists, arrays and strings, and an instance of each
+                // serializable class, where the scene holds nothing.
+                else if (ft == typeof(string)) f.SetValue(c, "");
+                else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                else if (ft.IsClass && ft.IsSerializable && !typeof(IDictionary).IsAssignableFrom(ft) && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
             }
     }
     static void Blank(Component c, FieldInfo f)

@@ -42,6 +42,15 @@ public class GUIPanel : GUIController {
         }
     }
 
+    // LevelInitiator switches the intro, start menu and main GUI with these messages.
+    public void PanelActivate() {
+        Show();
+    }
+
+    public void PanelDeactivate() {
+        Hide();
+    }
+
     public void ShowMenuComplete() {
         InputActive = true;
         OnPostShow();

@@ -55,6 +55,10 @@ public class GameInputManager2 : MonoBehaviour {
         state = GameInputManager2State.nothing;
     }
 
+    // NGUI's fall-through messages, handed to the handlers with the touch's screen point.
+    void OnPress(bool pressed) { if (pressed) OnPressStart(Input.mousePosition); else OnPressFinish(Input.mousePosition); }
+    void OnDrag(Vector2 delta) { OnDragV3(Input.mousePosition); }
+
     void OnPressStart(Vector3 mousePos)
     {
         if (mousePos.y < IgnoreYRate * Screen.height)

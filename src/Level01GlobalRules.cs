@@ -346,6 +346,13 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	public void LoadStart( int slot )
 	{
+		LoadHandlerJS.sInstance.LoadFromSlot( slot );
+	}
+
+	// The game keeps one save slot, 1.
+	public void LoadFromIntroSlot()
+	{
+		LoadStart( 1 );
 	}
 
 	public void SaveSlot( int slot )

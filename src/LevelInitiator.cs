@@ -16,6 +16,9 @@ public class LevelInitiator : MonoBehaviour {
 
 		// Level01 receives the LoadStart and LoadFromIntroSlot messages.
 		_rulesTarget = GameObject.Find("Level01");
+		_introGUI = GameObject.Find("IntroGUI");
+		_startMenuGUI = GameObject.Find("StartMenuGUI");
+		_mainGui = GameObject.Find("MainGUI");
 		
 		//check why we have been loaded (intro start or not)
 		//default of IntroStart (in case this is the main starting level and no-one set it accordingly.. it's a failsafe only)

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the map value labels; Refresh does not update them.
+/// Holds the map value labels; Refresh shows the totals Level01GlobalRules keeps in GlobalObjects.
 /// </summary>
 public class MapGroup : MonoBehaviour
 {
@@ -12,5 +12,10 @@ public class MapGroup : MonoBehaviour
 
     public void Refresh()
     {
+        GlobalObjects totals = GlobalObjects.GetInstance();
+        ValuePopulation.text = totals.TotalPopulationCount.ToString();
+        ValueProdution.text = totals.TotalProduction.ToString();
+        ValueDevelopment.text = totals.TotalCityCount.ToString();
+        ValueBusiness.text = totals.TotalBusiness.ToString();
     }
 }

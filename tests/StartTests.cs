@@ -1,0 +1,55 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class StartTests
+{
+    [Fact]
+    public void ANewGameStartsOnTheTutorialPathAndAReturningPlayerOnTheFirstQuest()
+    {
+        Game.Start("new-game");
+        Assert.Contains("[label GUI/GameFace/Top/MoneyLabel] 50,000", Game.Screen);
+        Assert.Equal(-1, QuestManager.GetInstance().CurrentQuestID);
+        // The level start shows the intro and switches the start menu and main GUI off.
+        Assert.True(GameObject.Find("IntroGUI") != null);
+        Assert.Null(GameObject.Find("MainGUI"));
+        Assert.Null(GameObject.Find("StartMenuGUI"));
+
+        Game.Start("returning", saved: new[] { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0) });
+        Assert.Equal(0, QuestManager.GetInstance().CurrentQuestID);
+    }
+
+    [Fact]
+    public void HudButtonsOpenAndCloseTheirPanels()
+    {
+        var p = Game.Start("hud");
+        p.Run("tap GUI/GameFace/Build");
+        var build = GUIPanelManager.GetPanel("Build");
+        Assert.True(build.gameObject.active);
+        Assert.True(GameObject.Find("GUI/Build/ScrollView/ScrollViewContents").transform.childCount > 0);
+        p.Run("tap GUI/Build/Close");
+        Assert.False(build.gameObject.active);
+        Assert.True(GUIPanelManager.IsDefaultPanelState());
+
+        p.Run("tap GUI/GameFace/MapButton");
+        Assert.Contains("[label GUI/GameFace/MapGroup(Clone)/ValuePopulation] 0", Game.Screen);
+        p.Run("tap GUI/GameFace/Train");
+        Assert.Single(GUIDialog.MessageBoxes);
+    }
+
+    [Fact]
+    public void SystemPanelTogglesSoundSettings()
+    {
+        var p = Game.Start("system");
+        p.Run("tap GUI/GameFace/System");
+        p.Run("tap GUI/System/SE");
+        Assert.False(SoundController.sIsSEEnabled);
+        p.Run("tap GUI/System/BGM");
+        Assert.False(SoundController.sIsBGMEnabled);
+        p.Run("tap GUI/System/SE");
+        Assert.True(SoundController.sIsSEEnabled);
+        p.Run("tap GUI/System/Close");
+        Assert.False(GUIPanelManager.GetPanel("System").gameObject.active);
+    }
+}
