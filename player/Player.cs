@@ -140,7 +140,8 @@ public class Player
         const int steps = 10;
         for (int i = 0; i <= steps + 1; i++)
         {
-            float spread = 50 + amount * Mathf.Min(i, steps) / steps;
+            // Moving together starts the touches AMOUNT further apart, so they never cross.
+            float spread = 50 + Mathf.Max(0, -amount) + amount * Mathf.Min(i, steps) / steps;
             TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
             Input.Touches.Clear();
             Input.Touches.Add(new Touch { fingerId = 0, position = center - new Vector2(spread, 0), phase = phase });

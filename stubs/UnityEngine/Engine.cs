@@ -314,6 +314,7 @@ namespace UnityEngine
                 if (c is Transform || c.destroyed) continue;
                 var nc = (Component)Activator.CreateInstance(c.GetType());
                 nc.gameObject = go;
+                if (c is Behaviour b) ((Behaviour)nc).isEnabled = b.isEnabled;
                 go.components.Add(nc);
                 map[c] = nc;
             }
