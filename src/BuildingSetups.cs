@@ -4,8 +4,7 @@ using System.Collections.Generic;
 public class BuildingSetups : EL_Singleton<BuildingSetups>
 {
     /// <summary>
-    /// Shared copy of the inspector list, set in Start; read before any Start has run, it is still
-    /// null.
+    /// Shared copy of the inspector list, set on Awake and again in Start.
     /// </summary>
     public static List<BuildingSetup> sBuildingsToSetup; 
     public List<BuildingSetup> buildingsToSetup = new List<BuildingSetup>();
@@ -14,6 +13,7 @@ public class BuildingSetups : EL_Singleton<BuildingSetups>
 
     protected override void Initialize()
     {
+        sBuildingsToSetup = buildingsToSetup;
     }
 
     private void Start()

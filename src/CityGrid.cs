@@ -104,7 +104,7 @@ public class CityGrid : IGrid
 
 	/// <summary>
 	/// rootPos and gridSize are in cells, and gridSize.z is the depth. For a size of 4 the offsets
-	/// run -2..1 around rootPos.
+	/// run -2..1 around rootPos, for a size of 3 -1..1.
 	/// </summary>
 	public bool IsGridCellRangeOccupied(Vector3 rootPos, Vector3 gridSize)
 	{
@@ -116,12 +116,12 @@ public class CityGrid : IGrid
 			posList.Add(rootPos);
 		else
 		{
-			for (int _x = Mathf.FloorToInt(-1 * xSize / 2); _x < Mathf.FloorToInt(xSize / 2); _x++)
+			for (int _x = Mathf.FloorToInt(-1 * xSize / 2); _x < xSize - xSize / 2; _x++)
 			{
                 Vector3 tempVec3 = rootPos; 
                 tempVec3.x += _x;
 
-                for (int _z = Mathf.FloorToInt(-1 * ySize / 2); _z < Mathf.FloorToInt(ySize / 2); _z++)
+                for (int _z = Mathf.FloorToInt(-1 * ySize / 2); _z < ySize - ySize / 2; _z++)
                 {
                     Vector3 tempVec32 = tempVec3;
                     tempVec32.z += _z;
@@ -544,7 +544,7 @@ public class CityGrid : IGrid
         foreach (Vector3 _cKey in _buildingkeyList)
         {
             _gridDict.Remove(_cKey);
-            _gridKeyDictXZ.Remove(_cKey);
+            RemoveKeyDictXZ(_cKey);
         }
     }
 

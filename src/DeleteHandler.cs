@@ -23,8 +23,7 @@ public class DeleteHandler : MonoBehaviour {
     private List<Vector3> botLeftSquareList = new List<Vector3>();
 
     /// <summary>
-    /// Never assigned here, so ConfirmDelete deducts whatever value this field holds rather than
-    /// the sum shown by CalculateDeletionCosts.
+    /// The sum of costToDeleteList, set by ConfirmDelete before it deducts it.
     /// </summary>
     private int deletionCost;
     private PlayerFinances playerFinances;
@@ -77,7 +76,7 @@ public class DeleteHandler : MonoBehaviour {
                             Vector3 location = parentGameobject.transform.position;
                             List<IGriddable> selection = selectionHandler.GetSelection(location, DesiredSelections.station);
                             Station station;
-                            if (selection != null)
+                            if (selection != null && selection.Count > 0)
                             {
                                 station = selection[0] as Station;
                             }
@@ -315,6 +314,11 @@ public class DeleteHandler : MonoBehaviour {
 
     public void ConfirmDelete()
     {
+        deletionCost = 0;
+        foreach (int i in costToDeleteList)
+        {
+            deletionCost += i;
+        }
         switch (_mode)
         {
             case DeleteMode.Buildings:

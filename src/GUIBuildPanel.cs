@@ -229,13 +229,13 @@ public class GUIBuildPanel : GUIPanel {
 		CloudDialog.ShowBack();
 		
 		     
-		// Station colliders are widened 4x in x and 2x in z, which makes stations easier to hit
-		// while deleting. The size is multiplied on every call.
+		// Station colliders are widened 4x in x and 2x in z from the 50 by 20 that CloudClose
+		// restores, which makes stations easier to hit while deleting.
 		foreach (GameObject item in StationManager.sInstance.StationList) {
 			SelectableObject Selectable = item.GetComponentInChildren<SelectableObject>();
 			Vector3 size = ((BoxCollider)Selectable.collider).size;
-			size.x *= 4;
-			size.z *= 2;
+			size.x = 50f * 4;
+			size.z = 20f * 2;
 			((BoxCollider)Selectable.collider).size = size;
 		}
 		IsDeleteMode = true;

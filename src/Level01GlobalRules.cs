@@ -377,7 +377,7 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	public void PlaceStationMode()
 	{
-		Vector3 mousePosition = new Vector3( 0, 5, 0 );
+		Vector3 mousePosition = GridArithmetic.CentreScreenMapCoords();
 		
 		GridLocRealLoc gridLocRealLoc;
 		if( mousePosition != new Vector3( -1, -1, -1 ) )		
@@ -578,7 +578,7 @@ public class Level01GlobalRules : MonoBehaviour
 		}
 		if( tempFeedbackTrainStation != null )
 		{
-			Vector3 buildingGridSpaceStation = stationToCreate.buildingGridSize;
+			Vector3 buildingGridSpaceStation = RotatedGridSize( stationToCreate.buildingGridSize );
 			if( _grid.IsGridCellRangeOccupied( botLeftSquareStation, buildingGridSpaceStation ) )
 			{
 				return false;
@@ -587,7 +587,7 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		// Reads playerBuildingToCreate on every call, so it must be set even when checking a
 		// station.
-		if( _grid.IsGridCellRangeOccupied( botLeftSquareStation, playerBuildingToCreate.buildingGridSize ) )
+		if( _grid.IsGridCellRangeOccupied( botLeftSquareStation, RotatedGridSize( playerBuildingToCreate.buildingGridSize ) ) )
 		{
 			return false;
 		}
@@ -664,6 +664,24 @@ public class Level01GlobalRules : MonoBehaviour
         else
         {
             CalculateBuildingCosts2( args );
+        }
+    }
+
+    /// <summary>
+    /// The factory form of CheckIfAllowedBuilding2, sent by the cloud panel without an argument: a
+    /// refused placement shows its dialog here, an allowed one is confirmed.
+    /// </summary>
+    public void CheckIfAllowedFactory()
+    {
+        MessageOutParam args = new MessageOutParam();
+        CheckIfAllowedBuilding2(args);
+        if (args.ReturnValue != null)
+        {
+            GUIDialog.Show(GameString.GetString(System.Convert.ToString(args.ReturnValue)), GUIDialog.GUIDialogButton.OK);
+        }
+        else
+        {
+            ConfirmCancelReply(true);
         }
     }
 
@@ -929,7 +947,8 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	public void ConfirmPlayerBuilding()
 	{
-		Vector3 buildingGridSize = playerBuildingToCreate.buildingGridSize;
+		// CreateBuilding occupies the rotated footprint from this corner.
+		Vector3 buildingGridSize = RotatedGridSize( playerBuildingToCreate.buildingGridSize );
 		GridLocRealLoc gridLocRealLoc = new GridLocRealLoc( GridArithmetic.CentreScreenMapCoords(), GridLocRealLocType.RealLoc );
 
 		GridLocRealLoc botLeftSquareStation = DetermineBotLeftSquare( gridLocRealLoc, buildingGridSize );
@@ -1081,6 +1100,12 @@ public class Level01GlobalRules : MonoBehaviour
 		}
 	}
 	
+	// The footprint as placed: x and z swap for 90 and 270 degrees.
+	private Vector3 RotatedGridSize( Vector3 size )
+	{
+		return intendedBuildingRotation == 90 || intendedBuildingRotation == 270 ? new Vector3( size.z, size.y, size.x ) : size;
+	}
+	
 	public GridLocRealLoc DetermineBotLeftSquare( GridLocRealLoc gridLocRealLoc, Vector3 buildingGridSize )
 	{
 		//actual bottom left corner invisible square
@@ -1224,9 +1249,7 @@ public class Level01GlobalRules : MonoBehaviour
 		}
 		
 		newBuildingTransform.transform.parent = gameObject.transform;
-		// The griddable receives the unrotated building.buildingGridSize, while the cells occupied
-		// below use the swapped size.
-		BuildingGriddable newBuilding = new BuildingGriddable( newBuildingTransform, building.buildingType, building.buildingPriority, building.buildingGridSize, building.belowCitySizeNumBuildings, gridLocation, building.costToDelete, building.costToPlace );
+		BuildingGriddable newBuilding = new BuildingGriddable( newBuildingTransform, building.buildingType, building.buildingPriority, buildingGridSize, building.belowCitySizeNumBuildings, gridLocation, building.costToDelete, building.costToPlace );
         newBuilding.BuildingsToSetupReference = buildingsToSetupReference;
 		newBuilding.playerBuildingControl = newBuildingTransform.GetComponent<PlayerBuildingControl>();
 		newBuilding.playerBuildingControl.buildingGriddable = newBuilding;
@@ -1465,6 +1488,7 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		if( nearbyController != null )
 		{
+			nearbyController.stationReferenceIndex = stationReference;
 			nearbyController.ConnectToStation( newStation );
 			if( updateStationLocationBool )
 			{
@@ -1490,8 +1514,8 @@ public class Level01GlobalRules : MonoBehaviour
 			
 			CityControllerRules newController = MakeNewCity( cityContLocation, cityContLocationB );
 			newController.UpdateStationLocation( stationLocation );
-			newController.ConnectToStation( newStation );
 			newController.stationReferenceIndex = stationReference;
+			newController.ConnectToStation( newStation );
 			
 			stationScript.connectedCity = newController;
 			stationScript.connectedStation = newController.station;
@@ -1504,7 +1528,6 @@ public class Level01GlobalRules : MonoBehaviour
 		{
 			stationScript.connectedCity = nearbyController;
 			stationScript.connectedStation = nearbyController.station;
-			nearbyController.stationReferenceIndex = stationReference;
 		}
 	}
 	

@@ -1,0 +1,131 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class StationBuildingTests
+{
+    const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
+    const string Confirm = "GUI/Cloud/Cloud/CloudConfirm";
+
+    // Each command as typed, with a second after each tap for the panels' slides.
+    static void Play(Player p, params string[] commands)
+    {
+        foreach (string c in commands)
+        {
+            p.Run(c);
+            if (c.StartsWith("tap ")) p.Run("wait 1");
+        }
+    }
+
+    // From the HUD: Build, the Station tab, the first card; the preview follows the screen centre.
+    static void ChooseStation(Player p)
+    {
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
+    }
+
+    static void ChooseBuilding(Player p)
+    {
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding");
+    }
+
+    static int Funds { get { return PlayerFinances.sInstance.PlayerFunds; } }
+    static int Cities { get { return Level01GlobalRules.sInstance.cityControllerArr.Count; } }
+
+    [Fact]
+    public void TwoStationsAndABuildingNearTheFirstGrowTheCityAndTheHud()
+    {
+        var p = Game.Start("stations");
+        ChooseStation(p);
+        Transform preview = Level01GlobalRules.sInstance.tempFeedbackTrainStation;
+        Assert.Equal(GridArithmetic.CentreScreenMapCoords().z, preview.position.z, 5f);
+        Play(p, "tap " + Confirm);
+        Assert.Equal(1, Cities);
+        Assert.Equal(40000, Funds);
+        Assert.Equal(1, GlobalObjects.GetInstance().TotalCityCount);
+
+        // In build view each city shows its range beacon and its "buildings/capacity" label.
+        ChooseBuilding(p);
+        GameObject city = Level01GlobalRules.sInstance.cityControllerArr[0];
+        Assert.True(city.GetComponent<CityControllerRules>().rangeBeacon.active);
+        Assert.Contains("[label GUI/GameFace/IconPool/BuildingLimit(Clone)] 0/5", Game.Screen);
+        Play(p, "drag 480 200 480 290", "wait 2", "tap " + Confirm);
+        Assert.Equal(16000, Funds);
+        var building = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
+        Assert.False(building.IsEstablished);
+        Assert.NotNull(Object.FindObjectOfType(typeof(GeneralGauge)));
+
+        p.Run("wait 35");
+        Assert.True(building.IsEstablished);
+        Assert.Null(Object.FindObjectOfType(typeof(GeneralGauge)));
+        Assert.Equal(54, city.GetComponent<CityControllerRules>().cityPopulation);
+        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 54", Game.Screen);
+
+        ChooseStation(p);
+        Play(p, "drag 480 400 480 220", "wait 2", "tap " + Confirm);
+        Assert.Equal(2, Cities);
+        Assert.Equal(2, StationManager.sInstance.StationList.Count);
+        Assert.Equal("[label GUI/GameFace/Top/MoneyLabel] 6,000", Game.Screen.Last(s => s.Contains("Top/MoneyLabel")));
+        Assert.Empty(UnityEngine.Debug.Errors);
+    }
+
+    [Fact]
+    public void AStationTooNearTheFirstIsRefusedWithItsDialog()
+    {
+        var p = Game.Start("too-near");
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Close Station", Game.Screen);
+        Assert.Equal(1, Cities);
+        Assert.Equal(40000, Funds);
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk", "tap GUI/Cloud/Cloud/CloudClose");
+        Assert.True(Level01GlobalRules.sInstance.tempFeedbackTrainStation == null);
+        Assert.Single(StationManager.sInstance.StationList);
+    }
+
+    [Fact]
+    public void ABuildingPreviewRotatesAndCancelsWithoutBuilding()
+    {
+        var p = Game.Start("rotate");
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        ChooseBuilding(p);
+        Play(p, "tap GUI/Cloud/Cloud/CloudRotation");
+        Assert.Equal(90, Level01GlobalRules.sInstance.intendedBuildingRotation);
+        Play(p, "tap GUI/Cloud/Cloud/CloudClose");
+        Assert.True(Level01GlobalRules.sInstance.tempFeedbackPlayerBuilding == null);
+        Assert.Empty(BuildingsManager.sInstance.Buildings);
+        Assert.Equal(40000, Funds);
+    }
+
+    [Fact]
+    public void DeleteModeRemovesTheBuildingThenTheSecondStationWithItsCity()
+    {
+        var p = Game.Start("delete");
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        ChooseBuilding(p);
+        Play(p, "drag 480 200 480 290", "wait 2", "tap " + Confirm, "wait 35");
+        ChooseStation(p);
+        Play(p, "drag 480 400 480 220", "wait 2", "tap " + Confirm);
+        string second = StationManager.sInstance.StationList[1].name;
+
+        // The first map tap after a HUD button is swallowed (GUIGameFace sets IgnoreInput).
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+        Play(p, "tap Level01/Building(Clone)", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");
+        Assert.Empty(BuildingsManager.sInstance.Buildings);
+        Assert.Equal(6000 - 200, Funds);
+        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 0", Game.Screen);
+
+        Play(p, "tap " + second + "/SelectableObject", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");
+        Assert.Equal(1, Cities);
+        Assert.Single(StationManager.sInstance.StationList);
+        Assert.Null(GameObject.Find(second));
+        Play(p, "tap GUI/Cloud/Back/CloudClose");
+        var size = ((BoxCollider)StationManager.sInstance.StationList[0].GetComponentInChildren<SelectableObject>().collider).size;
+        Assert.Equal(new Vector3(50, 10, 20), size);
+        Assert.Empty(UnityEngine.Debug.Errors);
+    }
+}
