@@ -108,15 +108,14 @@ public class GUIDailyBonusPanel : GUIPanel {
         for( int i = 0; i < data.Length; i++) {
             total += data[i];
         }
-        // Random.Range with floats may return 1, making the index equal to the total.
-        int index = (int)( ( UnityEngine.Random.Range( 0f, 1f ) ) * total );
+        int index = UnityEngine.Random.Range( 0, total );
         total = 0;
         int target = -1;
         for( int i = 0; i < data.Length; i++ ) {
             total += data[i];
-            // Uses >=, so index 0 always picks entry 0 and each boundary value goes to the lower
-            // entry; e.g. 5 picks index 1.
-            if( total >= index ) {
+            // index runs from 0 to total-1, so entry i takes exactly data[i] of the values; e.g. 5
+            // picks entry 2.
+            if( index < total ) {
                 target = i;
                 break;
             }

@@ -139,6 +139,10 @@ public class GUIGoldTicketDialog : GUIController {
                 gameObject.SetActiveRecursively(false);
                 break;
             case GUIDialog.GUIDialogButton.GET:
+                // The callback also runs here, so the card that opened the dialog unlocks its strip.
+                if(Callback != null) {
+                    Callback(action);
+                }
                 gameObject.SetActiveRecursively(false);
 
                 GUIBuildPanel PD = ((GUIBuildPanel)GUIPanelManager.GetPanel("Build"));

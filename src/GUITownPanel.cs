@@ -60,8 +60,7 @@ public class GUITownPanel : GUIPanel {
 		
 		// default city
 		if (TargetCity == null) {
-			// With no stations TargetCity stays null and Update shows nothing, but Refresh will
-			// still read TargetCity.
+			// With no stations TargetCity stays null, and Update and Refresh show nothing.
 			if (StationManager.sInstance.StationList.Count > 0) {
 				TargetCity = StationManager.sInstance.StationList [0].GetComponent<StationRules> ().connectedCity.gameObject;
 				Camera.mainCamera.gameObject.SendMessage("followObject", StationManager.sInstance.StationList[0].transform.Find("SelectableObject").gameObject);
@@ -115,7 +114,8 @@ public class GUITownPanel : GUIPanel {
 	}
 	
 	public void Refresh() {
-		LabelTownName.text = GetCityName ();
+		if (TargetCity != null)
+			LabelTownName.text = GetCityName ();
 	}
 
 	public string GetCityName() {

@@ -87,7 +87,8 @@ public class QuestManager : EL_Singleton<QuestManager>
 	}
 	
 	/// <summary>
-	/// The figure the condition is measured by. Money counts what was earned since the quest began.
+	/// The figure the condition is measured by. Money counts all money gained (PlayerFinances keeps
+	/// it: the tutorial's SetFunds starts it, AddFunds adds to it, spending leaves it).
 	/// </summary>
 	private int GetConditionValue(AchieveConditions condition)
 	{
@@ -126,8 +127,6 @@ public class QuestManager : EL_Singleton<QuestManager>
 		
 		mCurrentQuestID++;
 		mSpecialQuestAchieved = false;
-		if (PlayerFinances.sInstance != null)
-			PlayerFinances.sInstance.QuestStoredMoney = 0;
 		
 		if (GUIGameFace.sInstance != null)
 			GUIGameFace.sInstance.RefreshHonor();

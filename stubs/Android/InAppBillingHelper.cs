@@ -9,12 +9,14 @@ namespace AndroidStandIns
         public static readonly List<int> Requests = new List<int>();
 
         /// <summary>
-        /// Records the request and answers unpaid: no purchase is ever made, so nothing is sent back
-        /// to the game and nothing is granted. (src holds no receiver of store results.)
+        /// Records the request and answers unpaid: the store's own screen tells the player, no
+        /// purchase is made, so nothing is sent back to the game and nothing is granted. (src holds
+        /// no receiver of store results.)
         /// </summary>
         public static void requestMarket(int index)
         {
             Requests.Add(index);
+            UnityEngine.Debug.Log("Store: item " + index + " was not paid for; nothing was bought.");
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the engine's rendering, audio, light, particle and animation objects: blank objects
-// that keep what the game sets on them and draw or play nothing.
+// that keep what the game sets on them and draw or play nothing; an animation only times its clip
+// and sends the clip's events.
 using System;
 using System.Collections.Generic;
 
@@ -51,15 +52,32 @@ namespace UnityEngine
     }
     public class Light : Behaviour { public Color color; public float intensity = 1; }
     public class ParticleEmitter : Component { public bool emit; public void Emit() { } public void ClearParticles() { } }
+    /// <summary>
+    /// Plays its one clip for the clip's length and sends the clip's events to the object's scripts
+    /// as their times pass, as Unity does; the clip starts on activation when playAutomatically.
+    /// </summary>
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        public bool isPlaying { get { return false; } }
-        public bool Play() { return true; }
-        public bool Play(string name) { return true; }
-        public void Stop() { }
+        public bool playAutomatically = true;
+        float time = -1;
+        public bool isPlaying { get { return time >= 0; } }
+        public bool Play() { time = clip == null ? -1 : 0; return isPlaying; }
+        public bool Play(string name) { return Play(); }
+        public void Stop() { time = -1; }
+        void OnEnable() { if (playAutomatically) Play(); }
+        internal void Step(float dt)
+        {
+            if (time < 0) return;
+            float from = time;
+            time += dt;
+            foreach (var e in clip.events)
+                if (isPlaying && e.time >= from && e.time < time) gameObject.SendMessage(e.functionName);
+            if (time >= clip.length) time = -1;
+        }
     }
-    public class AnimationClip : Object { }
+    public class AnimationClip : Object { public float length; public AnimationEvent[] events = new AnimationEvent[0]; }
+    public class AnimationEvent { public float time; public string functionName; }
     public class LODGroup : Component { }
     public static class AudioListener
     {

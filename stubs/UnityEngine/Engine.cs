@@ -46,14 +46,20 @@ namespace UnityEngine
             if (name.Contains("/"))
             {
                 string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                // Where names repeat (cards in a strip), the first path that ends on an active object.
                 foreach (var g in Live().Where(g => g.transform.parent == null && g.name == parts[0]))
                 {
-                    Transform t = g.transform.Find(parts[1]);
-                    if (t != null && t.gameObject.activeSelf) return t.gameObject;
+                    Transform t = FindActive(g.transform, parts[1].Split('/'), 0);
+                    if (t != null) return t.gameObject;
                 }
                 return null;
             }
             return Live().FirstOrDefault(g => g.activeSelf && g.name == name);
+        }
+        static Transform FindActive(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t.gameObject.activeSelf ? t : null;
+            return t.children.Where(c => !c.destroyed && c.gameObject.name == parts[i]).Select(c => FindActive(c, parts, i + 1)).FirstOrDefault(c => c != null);
         }
         public static IEnumerable<GameObject> Live() { return Objects.Where(g => !g.destroyed && !g.prefab); }
         /// <summary>Makes a tree a prefab: kept out of the scene (no life cycle, not found), only copied.</summary>
@@ -211,6 +217,7 @@ namespace UnityEngine
             foreach (var mb in behaviours) if (mb.started && Running(mb)) Call(mb, "LateUpdate");
             foreach (var mb in behaviours) if (Running(mb)) RunInvokes(mb);
             foreach (var body in Live().Where(g => g.activeSelf).SelectMany(g => g.components).OfType<Rigidbody>().ToArray()) body.Step(Time.deltaTime);
+            foreach (var anim in Live().Where(g => g.activeSelf).SelectMany(g => g.components).OfType<Animation>().ToArray()) if (anim.isEnabled) anim.Step(Time.deltaTime);
             for (int i = destroyLater.Count - 1; i >= 0; i--)
                 if (destroyLater[i].Key <= Time.time) { MarkDestroy(destroyLater[i].Value); destroyLater.RemoveAt(i); }
             EndOfFrame();
