@@ -41,7 +41,8 @@ public class GUITutorialPanel : GUIPanel
         cameraControl = Camera.mainCamera.GetComponent<CameraControl>();
         cameraControl.transform.position = new Vector3(-230, 300, -500);
                 
-        GlobalObjects.GetInstance().RulesTarget.SendMessage("SetStationReference", 0);
+        // (object): a bare 0 would choose the SendMessageOptions overload and send no value.
+        GlobalObjects.GetInstance().RulesTarget.SendMessage("SetStationReference", (object)0);
         GlobalObjects.GetInstance().RulesTarget.SendMessage("PlaceStationMode");
         Camera.main.SendMessage("SetActionToTake", "dragCamera");
 		GlobalObjects.SetObjectFieldValue(GlobalObjects.GetInstance ().GameInputManagerTarget, "inputReciever", InputRecievers.camera);
@@ -222,6 +223,8 @@ public class GUITutorialPanel : GUIPanel
 		GUIGameFace.sInstance.gameObject.SetActiveRecursively (true);
 		GlobalObjects.CameraInputSetDefault ();
 		QuestManager.GetInstance ().NextQuest ();
+		GUIPanelManager.sInstance.TutorialSequence = -1;
+		GUIPanelManager.sInstance.TutorialStep = -1;
 		sInstance = null;
 		Destroy (gameObject);
 	}

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 public class QuestManager : EL_Singleton<QuestManager>
 {
 	public List<QuestInfo> QuestInfos = new List<QuestInfo>();
+	// The quest tutorial (GUIQuestTutorialStepN prefab) of each quest, by quest ID; empty where none.
+	public GameObject[] QuestTutorials;
 	
 	// -1 while the opening tutorial runs; its end (NextQuest) or the load makes it 0.
 	private int mCurrentQuestID = -1;
@@ -118,8 +120,9 @@ public class QuestManager : EL_Singleton<QuestManager>
 	}
 	
 	/// <summary>
-	/// Moves to the next quest. A higher player level shows the rank-up popup, which puts the new
-	/// quest's text in the ticker when it closes; after the last quest the ending starts.
+	/// Moves to the next quest and starts its tutorials. A higher player level shows the rank-up
+	/// popup, which puts the new quest's text in the ticker when it closes; after the last quest
+	/// the ending starts.
 	/// </summary>
 	public void NextQuest()
 	{
@@ -137,6 +140,8 @@ public class QuestManager : EL_Singleton<QuestManager>
 			StartEnding();
 			return;
 		}
+		
+		StartTutorials(QuestInfos[mCurrentQuestID]);
 		
 		if (GetCurrentPlayerLevel() > prevLevel && GUIPanelManager.sInstance != null)
 		{
@@ -167,6 +172,18 @@ public class QuestManager : EL_Singleton<QuestManager>
 		{
 			MessageArea.AddAlwaysMesssage(GameString.GetString("MSG_ALL_COMPLETE"));
 		}
+	}
+	
+	/// <summary>
+	/// As a quest begins: its quest tutorial, and on the first quest of a player level that
+	/// level's tutorial dialog.
+	/// </summary>
+	private void StartTutorials(QuestInfo info)
+	{
+		if (mCurrentQuestID < QuestTutorials.Length && QuestTutorials[mCurrentQuestID] != null)
+			Instantiate(QuestTutorials[mCurrentQuestID]);
+		if (GUITutorialDialogPanel.sInstance != null && (mCurrentQuestID == 0 || QuestInfos[mCurrentQuestID - 1].QuestLevel != info.QuestLevel))
+			GUITutorialDialogPanel.sInstance.StartTutorial(info);
 	}
 	
 	public void StartEnding()

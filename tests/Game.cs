@@ -7,6 +7,9 @@ public static class Game
 {
     public static readonly List<string> Screen = new List<string>();
 
+    /// <summary>A player past the first-run tutorial; a start without a save plays the opening.</summary>
+    public static readonly (string key, int value)[] Returning = { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0) };
+
     public static string Folder(string name, bool fresh = true)
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", name);

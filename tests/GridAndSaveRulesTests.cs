@@ -33,7 +33,7 @@ public class GridAndSaveRulesTests
     [Fact]
     public void ScreenCentreFindsTheMapUnderTheCamera()
     {
-        Start("centre");
+        Game.Start("centre", saved: Game.Returning);
         Vector3 hit = GridArithmetic.CentreScreenMapCoords();
         Assert.NotEqual(new Vector3(-1, -1, -1), hit);
         Assert.InRange(hit.y, -0.05f, 0.05f);

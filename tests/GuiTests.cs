@@ -8,7 +8,7 @@ public class GuiTests
     [Fact]
     public void APanelOpensByNameAndClosesWithItsHooks()
     {
-        var p = Game.Start("panel");
+        var p = Game.Start("panel", saved: Game.Returning);
         GUIPanelManager.Show("System");
         Assert.True(GUIPanelManager.GetPanel("System").gameObject.active);
         Assert.Equal(InputRecievers.nothing, GameInputManager2.sInstance.inputReciever);

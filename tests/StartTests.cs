@@ -23,7 +23,7 @@ public class StartTests
     [Fact]
     public void HudButtonsOpenAndCloseTheirPanels()
     {
-        var p = Game.Start("hud");
+        var p = Game.Start("hud", saved: Game.Returning);
         p.Run("tap GUI/GameFace/Build");
         var build = GUIPanelManager.GetPanel("Build");
         Assert.True(build.gameObject.active);
@@ -41,7 +41,7 @@ public class StartTests
     [Fact]
     public void SystemPanelTogglesSoundSettings()
     {
-        var p = Game.Start("system");
+        var p = Game.Start("system", saved: Game.Returning);
         p.Run("tap GUI/GameFace/System");
         p.Run("tap GUI/System/SE");
         Assert.False(SoundController.sIsSEEnabled);

@@ -35,7 +35,7 @@ public class StationBuildingTests
     [Fact]
     public void TwoStationsAndABuildingNearTheFirstGrowTheCityAndTheHud()
     {
-        var p = Game.Start("stations");
+        var p = Game.Start("stations", saved: Game.Returning);
         ChooseStation(p);
         Transform preview = Level01GlobalRules.sInstance.tempFeedbackTrainStation;
         Assert.Equal(GridArithmetic.CentreScreenMapCoords().z, preview.position.z, 5f);
@@ -72,7 +72,7 @@ public class StationBuildingTests
     [Fact]
     public void AStationTooNearTheFirstIsRefusedWithItsDialog()
     {
-        var p = Game.Start("too-near");
+        var p = Game.Start("too-near", saved: Game.Returning);
         ChooseStation(p);
         Play(p, "tap " + Confirm);
         ChooseStation(p);
@@ -88,7 +88,7 @@ public class StationBuildingTests
     [Fact]
     public void ABuildingPreviewRotatesAndCancelsWithoutBuilding()
     {
-        var p = Game.Start("rotate");
+        var p = Game.Start("rotate", saved: Game.Returning);
         ChooseStation(p);
         Play(p, "tap " + Confirm);
         ChooseBuilding(p);
@@ -103,7 +103,7 @@ public class StationBuildingTests
     [Fact]
     public void DeleteModeRemovesTheBuildingThenTheSecondStationWithItsCity()
     {
-        var p = Game.Start("delete");
+        var p = Game.Start("delete", saved: Game.Returning);
         ChooseStation(p);
         Play(p, "tap " + Confirm);
         ChooseBuilding(p);

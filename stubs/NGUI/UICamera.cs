@@ -1,5 +1,6 @@
 // Stand-in for NGUI's UICamera: on the GUI camera, it hands a touch that hits no GUI collider to
-// UICamera.fallThrough as OnPress(bool) and OnDrag(Vector2), as NGUI does.
+// UICamera.fallThrough as OnPress(bool) and OnDrag(Vector2), as NGUI does, and sends OnClick to a
+// tapped object.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -11,6 +12,7 @@ public class UICamera : MonoBehaviour
 
     void Update()
     {
+        if (Input.GetMouseButtonUp(0) && Engine.TapTarget != null) Engine.TapTarget.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         if (fallThrough == null) return;
         Vector3 pos = Input.mousePosition;
         if (Input.GetMouseButtonDown(0))
