@@ -49,7 +49,7 @@ namespace UnityEngine
                 // Where names repeat (cards in a strip), the first path that ends on an active object.
                 foreach (var g in Live().Where(g => g.transform.parent == null && g.name == parts[0]))
                 {
-                    Transform t = FindActive(g.transform, parts[1].Split('/'), 0);
+                    Transform t = FindActive(g.transform, parts.Length == 1 ? new string[0] : parts[1].Split('/'), 0);
                     if (t != null) return t.gameObject;
                 }
                 return null;
