@@ -89,7 +89,7 @@ public class Player
             case "tap": Tap(line.Trim().Substring(4).Trim()); break;
             case "drag": Drag(new Vector3(F(a[1]), F(a[2])), new Vector3(F(a[3]), F(a[4]))); break;
             case "pinch": Pinch(new Vector2(F(a[1]), F(a[2])), F(a[3])); break;
-            case "pause": Engine.SendToAll("OnApplicationPause", true); Frames(1); break;
+            case "pause": Engine.SendToAll("OnApplicationPause", true); break;
             case "resume": Engine.SendToAll("OnApplicationPause", false); Frames(1); break;
             case "quit":
                 Engine.SendToAll("OnApplicationQuit");

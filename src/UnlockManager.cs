@@ -365,24 +365,7 @@ public class UnlockManager : EL_Singleton<UnlockManager>
 		BuildingUnlockTime = ToFloatArray(loadData["BuildingUnlockTime"]);
 		TrainUnlockTime = ToFloatArray(loadData["TrainUnlockTime"]);
 		RouteUnlockTime = ToFloatArray(loadData["RouteUnlockTime"]);
-		// Offline time is taken only from items still counting with time left. The stamp is parsed
-		// back with the current culture's date rules.
-		int deltaTime = (int)(System.DateTime.Now - System.Convert.ToDateTime(System.Convert.ToString(loadData["OffLineTime"]))).TotalSeconds;
-		for(int i = 0; i < StationUnlockTime.Length; i++)
-		{
-			if(StationUnlock[i] == (int)eUnlockLevel.New && (StationUnlockTime[i] > 0))
-				StationUnlockTime[i] -= deltaTime;
-		}
-		for(int i = 0; i < RouteUnlockTime.Length; i++)
-		{
-			if(RouteUnlock[i] == (int)eUnlockLevel.New && (RouteUnlockTime[i] > 0))
-				RouteUnlockTime[i] -= deltaTime;
-		}
-		for(int i = 0; i < TrainUnlock.Length; i++)
-		{
-			if(TrainUnlock[i] == (int)eUnlockLevel.New && (TrainUnlockTime[i] > 0))
-				TrainUnlockTime[i] -= deltaTime;
-		}
+		// The time away is taken off once, by AppendDeltaTime on the first frame.
 	}
 	int[] ToIntArray( object data)
 	{
