@@ -69,7 +69,7 @@ public class SaveTests
     [Fact]
     public void AQuitWorldComesBackOnTheNextStart()
     {
-        var p = Game.Start("save-world");
+        var p = Game.Start("save-world", saved: Game.Returning);
         PlaceStation(p);
         PlaceBuilding(p, "House");
         p.Run("wait 35");
@@ -91,7 +91,7 @@ public class SaveTests
     [Fact]
     public void TheGameSavesEveryMinute()
     {
-        var p = Game.Start("autosave");
+        var p = Game.Start("autosave", saved: Game.Returning);
         PlaceStation(p);
         Assert.Null(SavedFunds());
         p.Run("wait 60");
@@ -101,7 +101,7 @@ public class SaveTests
     [Fact]
     public void PauseSavesAndResumeCreditsTheTimeAwayToConstruction()
     {
-        var p = Game.Start("pause");
+        var p = Game.Start("pause", saved: Game.Returning);
         PlaceStation(p);
         PlaceBuilding(p, "Shop");
         var shop = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
@@ -123,7 +123,7 @@ public class SaveTests
     [Fact]
     public void AStartFifteenMinutesAfterTheSavePaysOnceAndCountsResearchOnce()
     {
-        var p = Game.Start("away");
+        var p = Game.Start("away", saved: Game.Returning);
         PlaceStation(p);
         PlaceBuilding(p, "Shop");
         p.Run("wait 35");
