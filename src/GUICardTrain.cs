@@ -20,6 +20,7 @@ public class GUICardTrain : GUICard {
     public exSpriteFont  CountText;
     public exSpriteFont  TransCap;
     public exSpriteFont SpeedText;
+    private bool speedShifted;
 
     public override void Start () {
         Title.text = "No." + (this.Page + 1) + " " + GameString.GetString(TrainSetup.Prefix);
@@ -39,9 +40,11 @@ public class GUICardTrain : GUICard {
         }
         else
         {
-			// This shift is added on every Start, so repeated calls with no count keep moving the
-			// speed row down 8 units.
-			Speed.transform.localPosition += Vector3.down*8 ;
+			// Shifted once: Start runs again when an unlock finishes (GUICard.UpdateProgress).
+			if (!speedShifted) {
+				Speed.transform.localPosition += Vector3.down*8 ;
+				speedShifted = true;
+			}
             Count.SetActiveRecursively(false);
         }
 

@@ -300,6 +300,11 @@ public class GUICloudPanel : GUIPanel {
                                 SoundController.PlaySE(SEClips.BUILD_TRAIN);
                                 GUIBuildPanel.sInstance.BuildStateGroup.SetActiveRecursively(false);
                             }
+                            else if (text == GameString.GetString("DIALOG_LACK_MONEY"))
+                            {
+                                // Refused: the stored cost is a former purchase's, so nothing may reply Yes.
+                                GUIDialog.Show(text, GUIDialog.GUIDialogButton.OK);
+                            }
                             else
                             {
                                 GUIDialog trainDialog = GUIDialog.Show(System.Convert.ToString(text), GUIDialog.GUIDialogButton.YesNo);

@@ -501,11 +501,11 @@ public class GUITrainPanel : GUIPanel
 	}
 	
 	public void ShiftTargetTrain(int aDelta) {
-		// GetNextTrain's result is dereferenced before the null test.
-		this.TargetTrain = TrainGenerator.GetInstance ().GetNextTrain (TargetTrain.GetComponent<TrainController> (), aDelta).gameObject;
-		if (this.TargetTrain == null) {
+		TrainController nextTrain = TrainGenerator.GetInstance ().GetNextTrain (TargetTrain.GetComponent<TrainController> (), aDelta);
+		if (nextTrain == null) {
 			return;
 		}
+		this.TargetTrain = nextTrain.gameObject;
 		
 		// update follow camera
 		Camera.mainCamera.gameObject.SendMessage ("unfollowObject");

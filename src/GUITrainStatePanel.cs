@@ -176,6 +176,8 @@ public class GUITrainStatePanel : GUIPanel
         {
             Destroy(PanelList[index].gameObject);
         }
+        // Takes back what OnPreShow added for plates beyond three, so the range does not grow.
+        scrollMaxY -= 200.0f * Mathf.Max(0, PanelList.Count - 3);
         PanelList.Clear();
         Hide();
         GlobalObjects.GetInstance().GameInputManagerTarget.SendMessage("SetInputReceiver", InputRecievers.defaultState);

@@ -144,7 +144,7 @@ public class IconStationMoney : MonoBehaviour
 			// = 0.9.
 			ScreenPosition.x = Mathf.Clamp(ScreenPosition.x , 0.1f , 0.9f);
 			ScreenPosition.y = Mathf.Clamp(ScreenPosition.y , 0.1f , 0.9f);
-			float angle = Mathf.Atan2(ScreenPosition.y , ScreenPosition.x) * 360 + 90;
+			float angle = Mathf.Atan2(ScreenPosition.y , ScreenPosition.x) * Mathf.Rad2Deg + 90;
 			transform.rotation = Quaternion.Euler(new Vector3(0 , 0 , angle));
 		}
 	}

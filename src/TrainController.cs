@@ -147,11 +147,8 @@ public class TrainController : MonoBehaviour
 		public int GetDisplayTrainCarriage()
 		{
 			
-			// While a carriage change is pending, the total is shown instead of the intended
-			// count.
-			if( _numberOfCarriagesCurrent != _changeCarriagesTo ){
-				return _numberOfCarriagesTotal;
-			}
+			// While a carriage change is pending, the intended count is shown, also after a
+			// change down to fewer carriages than the total bought.
 			return _changeCarriagesTo;
 		}
 		public void setNumberCarriagesTotal(int num)

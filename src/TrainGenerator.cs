@@ -38,6 +38,8 @@ public class TrainGenerator : EL_Singleton<TrainGenerator>
 	}
 
 	public Train[] Trains;
+	// The icon over each running train (IconStationMoney, named "TrainIcon..." for the panels).
+	public GameObject TrainIconPrefab;
 	public List<TrainController> GeneratedTrainList = new List<TrainController>();
 
 	private CreateTrainGlobal creator;
@@ -54,7 +56,9 @@ public class TrainGenerator : EL_Singleton<TrainGenerator>
 		TrainController trainController = theTrain.GetComponent<TrainController>();
 		trainController.TrainName = Trains[type].Prefix;
 		trainController.bonusRate = Trains[type].Bonus;
-		trainController.selectableObject = theTrain.GetComponentInChildren<SelectableObject>();
+		trainController.TrainIcon = (GameObject)Instantiate(TrainIconPrefab);
+		SetUpFront(trainController);
+		trainController.TrainIcon.GetComponent<IconStationMoney>().SetTraceObject(trainController.selectableObject.transform.parent);
 		GeneratedTrainList.Add(trainController);
 
 		return theTrain;
@@ -64,9 +68,24 @@ public class TrainGenerator : EL_Singleton<TrainGenerator>
 	{
 		creator.ModifyTrainLength(theTrain, length);
 
-		// The old SelectableObject went with the old pieces, and CreateTrainGlobal re-points it
-		// only when the camera was riding the train.
-		theTrain.GetComponent<TrainController>().selectableObject = theTrain.GetComponentInChildren<SelectableObject>();
+		// The old front piece went with the old pieces, and CreateTrainGlobal re-points the
+		// SelectableObject only when the camera was riding the train.
+		TrainController trainController = theTrain.GetComponent<TrainController>();
+		SetUpFront(trainController);
+		trainController.TrainIcon.GetComponent<IconStationMoney>().traceObject = trainController.selectableObject.transform.parent;
+	}
+
+	/// <summary>
+	/// The front piece (BoneStartObject, a child of Bone01) carries the SelectableObject and the
+	/// sounds; the train's icon traces it, so the icon finds the train two parents up.
+	/// </summary>
+	private void SetUpFront(TrainController trainController)
+	{
+		trainController.selectableObject = trainController.GetComponentInChildren<SelectableObject>();
+		Transform front = trainController.selectableObject.transform.parent;
+		trainController.SetSoundObject(front.Find("RunSound").gameObject);
+		trainController.SetBrakeSoundObject(front.Find("BrakeSound").gameObject);
+		trainController.SetDepartSoundObject(front.Find("DepartSound").gameObject);
 	}
 
 	public int GetActiveTrainCount()

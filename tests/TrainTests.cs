@@ -1,0 +1,255 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class TrainTests
+{
+    const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
+    const string Yes = "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes";
+    const string Confirm = "tap GUI/Cloud/Box/CloudConfirm";
+
+    // Each command as typed, with a second after each tap for the panels' slides.
+    static void Play(Player p, params string[] commands)
+    {
+        foreach (string c in commands)
+        {
+            p.Run(c);
+            if (c.StartsWith("tap ")) p.Run("wait 1");
+        }
+    }
+
+    static int Funds { get { return PlayerFinances.sInstance.PlayerFunds; } }
+    static Station StationAt(int i) { return StationManager.sInstance.StationList[i].GetComponent<StationRules>().connectedStation; }
+    static Vector3 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
+
+    /// <summary>A press and release on the map where the platform's gizmo shows.</summary>
+    static string TapGizmo(int station, int platform)
+    {
+        Vector3 s = OnScreen(StationAt(station).GetPlatform(platform).GizmoObject.transform.position);
+        return string.Format("drag {0:0} {1:0} {0:0} {1:0}", s.x, s.y);
+    }
+
+    /// <summary>
+    /// A returning player places two stations 320 apart (the first turned a quarter, the second
+    /// keeps the turn, so their platforms face each other) and lays rail between them: from
+    /// platform 3 of the first to platform 1 of the second (and 4 to 2 for a second track).
+    /// </summary>
+    static Player Joined(string name, int funds = 200000, int tracks = 1)
+    {
+        var p = Game.Start(name, saved: Game.Returning.Append(("1_playerFunds", funds)).ToArray());
+        string station = "tap " + Cards + "CardStation/StatusButton/ButtonBuilding";
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", station, "tap GUI/Cloud/Cloud/CloudRotation", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", station, "drag 480 600 480 100", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
+        for (int k = 3; k < 3 + tracks; k++)
+        {
+            // The map is dragged until both stations show; a rail is drawn 70 px above the finger.
+            Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Rail", "tap " + Cards + "CardRail/StatusButton/ButtonBuilding");
+            float move = 200 - OnScreen(StationAt(0).Transform.position).y, from = move > 0 ? 250 : 550;
+            Play(p, string.Format("drag 300 {0:0} 300 {1:0}", from, from + move), "wait 1");
+            Vector3 a = OnScreen(StationAt(0).GetPlatform(k).Position), b = OnScreen(StationAt(1).GetPlatform(k - 2).Position);
+            Play(p, string.Format("drag {0:0} {1:0} {2:0} {3:0}", a.x, a.y, b.x, b.y - 70), Confirm, Yes);
+        }
+        return p;
+    }
+
+    /// <summary>The first train card, then the two stations' platforms on one track, then confirm.</summary>
+    static void PickTrain(Player p, int platform = 3)
+    {
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        Play(p, TapGizmo(0, platform), TapGizmo(1, platform - 2), Confirm);
+    }
+
+    static int Carriages(TrainController train) { return train.GetComponentsInChildren<Transform>().Count(t => t.name.StartsWith("Bone")) - 1; }
+
+    [Fact]
+    public void ABoughtTrainLeavesArrivesAndPaysTheStationWhoseIconIsCollected()
+    {
+        var p = Joined("train-run");
+        int funds = Funds;
+        PickTrain(p);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Build Train", Game.Screen);
+        Play(p, Yes);
+        Assert.Equal(funds - 20000, Funds);
+        TrainController train = RouteManager.sInstance.Trains.Single();
+        Assert.Same(train, TrainGenerator.GetInstance().GeneratedTrainList.Single());
+        Assert.Equal("Train01_A", train.TrainName);
+
+        p.Run("wait 5");
+        Assert.True(train._started);
+        Assert.InRange(train.transform.Find("Bone01").position.z, 60f, 300f);
+        p.Run("wait 120");
+        // Each arrival pays at least the carriages' profit and effect: 3 * (100 + 10).
+        Assert.True(StationAt(0).Profits >= 330 && StationAt(1).Profits >= 330);
+        var icon = GameObject.Find("GUI/GameFace/IconPool/IconStation(Clone)").GetComponent<IconStationMoney>();
+        Station paid = icon.traceObject.GetComponent<StationRules>().connectedStation;
+        int profit = paid.Profits;
+
+        funds = Funds;
+        Play(p, "tap GUI/GameFace/IconPool/IconStation(Clone)", "wait 1");
+        Assert.Equal(funds + profit, Funds);
+        Assert.Equal(0, paid.Profits);
+        Assert.Contains("[label IconStationMoneyLabel(Clone)] +" + profit, Game.Screen);
+        Assert.Equal("[label GUI/GameFace/Top/MoneyLabel] " + Funds.ToString("#,0"), Game.Screen.Last(s => s.Contains("Top/MoneyLabel")));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheTrainPanelShowsTheTrainAndItsUpgradeToFourCarriagesComesAtTheNextLeg()
+    {
+        var p = Joined("train-panel");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train");
+        TrainController train = RouteManager.sInstance.Trains.Single();
+        Assert.Contains("[label GUI/Train/TranNameLabel] No1.Train01 A", Game.Screen);
+        Assert.Contains("[label GUI/Train/BonusValue] x1", Game.Screen);
+        Assert.Contains("[label GUI/Train/TrainUpgrade_4/Price] 5000", Game.Screen);
+        Assert.Null(GameObject.Find("ArrowDialog"));
+
+        int funds = Funds;
+        Play(p, "tap GUI/Train/TrainUpgrade_4", Yes);
+        Assert.Equal(funds - 5000, Funds);
+        Assert.Equal(3, Carriages(train));
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk", "tap GUI/Train/Close", "wait 60");
+        Assert.Equal(4, Carriages(train));
+        Assert.Equal(4, train.getNumberCarriagesCurrent());
+        // The icon traces the rebuilt front piece.
+        Assert.Same(train.selectableObject.transform.parent, train.TrainIcon.GetComponent<IconStationMoney>().traceObject);
+
+        // Back to three costs nothing, and the panel shows three at once.
+        Play(p, "tap GUI/GameFace/Train", "tap GUI/Train/TrainUpgrade_3", Yes);
+        Assert.Equal(funds - 5000, Funds);
+        Assert.False(GameObject.Find("GUI/Train/TrainUpgrade_3").collider.enabled);
+        Assert.True(GameObject.Find("GUI/Train/TrainUpgrade_4").collider.enabled);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheArrowsPageBetweenTwoTrainsAndTheCameraFollowsEach()
+    {
+        var p = Joined("train-pages", tracks: 2);
+        PickTrain(p, 3);
+        Play(p, Yes);
+        PickTrain(p, 4);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train");
+        var trains = TrainGenerator.GetInstance().GeneratedTrainList;
+        Assert.Equal(2, trains.Count);
+        GUITrainPanel panel = GUITrainPanel.sInstance;
+        Assert.Same(trains[0].gameObject, panel.TargetTrain);
+
+        Play(p, "tap GUI/Train/ArrowDialog/Arrow01");
+        Assert.Same(trains[1].gameObject, panel.TargetTrain);
+        Assert.Contains("[label GUI/Train/TranNameLabel] No2.Train01 A", Game.Screen);
+        Assert.True(Camera.main.transform.IsChildOf(trains[1].transform));
+        Play(p, "tap GUI/Train/ArrowDialog/Arrow02");
+        Assert.Same(trains[0].gameObject, panel.TargetTrain);
+        Assert.True(Camera.main.transform.IsChildOf(trains[0].transform));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheTrainStatePanelListsEachTrainWithItsRunState()
+    {
+        var p = Joined("train-state");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/TrainState");
+        var plate = (GUITrainStatePlate)Object.FindObjectOfType(typeof(GUITrainStatePlate));
+        Assert.Contains("[label TrainStatePlate(Clone)/TrainName] Train01 A", Game.Screen);
+        Assert.True(plate.SpriteRun.gameObject.active);
+        Assert.False(plate.SpriteWait.gameObject.active);
+        Play(p, "tap GUI/TrainState/Close");
+        Assert.True(plate == null);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void RemovingATrainRefundsItsCarriagesAndItIsPlacedAgainFreeWithTheItem()
+    {
+        var p = Joined("train-remove");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train", "tap GUI/Train/TrainUpgrade_4", Yes, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk");
+        int funds = Funds;
+        Play(p, "tap GUI/Train/RouteChange");
+        Assert.Contains("[label Dialog(Clone)/Message] Stop Train", Game.Screen);
+        Play(p, Yes);
+        Assert.Equal(funds + 5000, Funds);
+        Assert.Equal(1, ItemController.GetInstance().GetItemCount("Train01_A"));
+        Assert.Empty(RouteManager.sInstance.Trains);
+        Assert.Empty(TrainGenerator.GetInstance().GeneratedTrainList);
+        Assert.Empty(RouteManager.sInstance._UsingStationRails);
+        Assert.Null(GameObject.Find("TrainIcon(Clone)"));
+
+        // The freed platforms take the train again, for the item instead of money.
+        PickTrain(p);
+        Assert.Equal(funds + 5000, Funds);
+        Assert.Equal(0, ItemController.GetInstance().GetItemCount("Train01_A"));
+        Assert.Single(RouteManager.sInstance.Trains);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void ATrainCostingMoreThanTheFundsIsRefused()
+    {
+        // 50,000 to start: the stations and the rail leave 2,000 for a 20,000 train.
+        var p = Joined("train-poor", funds: 50000);
+        Assert.Equal(2000, Funds);
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        Assert.Contains("[label Dialog(Clone)/Message] Not Enough Money", Game.Screen);
+        Assert.NotEqual(GameInputManager2State.creatingTrains, GameInputManager2.sInstance.state);
+        Assert.Empty(RouteManager.sInstance.Trains);
+        Assert.Equal(2000, Funds);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void AConfirmAfterTheMoneyRanOutIsRefusedAndBuysNothing()
+    {
+        var p = Joined("train-stale", tracks: 2);
+        PickTrain(p);
+        Play(p, Yes);
+        // A second order, with the money spent between the card and the confirm: the first
+        // order's cost is still stored.
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        PlayerFinances.sInstance.DeductFunds(Funds - 1000);
+        Play(p, TapGizmo(0, 4), TapGizmo(1, 2), Confirm);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Lack Money", Game.Screen);
+        Assert.Null(GameObject.Find("GUI/GUI Camera/Dialog(Clone)/ButtonYes"));
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk", "tap GUI/Cloud/Box/CloudClose");
+        Assert.Equal(1000, Funds);
+        Assert.Single(RouteManager.sInstance.Trains);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TappingATrainsIconOpensItsPanelAndTheCameraRidesAlong()
+    {
+        var p = Joined("train-follow");
+        PickTrain(p);
+        Play(p, Yes, "wait 3", "tap GUI/GameFace/IconPool/TrainIcon(Clone)");
+        TrainController train = RouteManager.sInstance.Trains.Single();
+        Assert.Same(train.gameObject, GUITrainPanel.sInstance.TargetTrain);
+        Transform cam = Camera.main.transform;
+        Assert.Equal("FollowCameraPos", cam.parent.name);
+        Assert.True(cam.IsChildOf(train.transform));
+        Vector3 before = cam.position;
+        p.Run("wait 1");
+        Assert.True(Vector3.Distance(cam.parent.position, cam.position) < 0.01f);
+        Assert.True(Vector3.Distance(before, cam.position) > 5);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void AFinishedTrainResearchLeavesTheCardsSpeedRowInPlace()
+    {
+        var p = Game.Start("train-research", saved: Game.Returning);
+        // Past quest 4 the card strip scrolls to the card open to research.
+        QuestManager.GetInstance().CurrentQuestID = 4;
+        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap GUI/Build/ArrowRight", "tap " + Cards + "CardTrain/StatusButton/ButtonUnlock", Yes);
+        Assert.Equal(GUICard.StatusProcessing, UnlockManager.GetInstance().TrainUnlock[1]);
+        var cards = Object.FindObjectsOfType(typeof(GUICardTrain)).Cast<GUICardTrain>().Where(c => c.Index <= 2).ToList();
+        p.Run("wait 125");
+        Assert.Equal(GUICard.StatusUnlocked, UnlockManager.GetInstance().TrainUnlock[1]);
+        Assert.All(cards, c => Assert.Equal(-8f, c.Speed.transform.localPosition.y));
+        Assert.Empty(Debug.Errors);
+    }
+}
