@@ -351,6 +351,20 @@ public class RouteManager : MonoBehaviour
 		_raisedCrossJunctionLeftTrackCache = new Stack<GameObject>();
 		_trackStacks[trackSection.name] = _trackCache;
 		_trackStacks[bridgeTrackSection.name] = _bridgeTrackCache;
+		_trackStacks[doubleTrackSection.name] = _doubleTrackCache;
+		_trackStacks[raisedTrackSection.name] = _raisedTrackCache;
+		_trackStacks[raisedDoubleTrackSection.name] = _doubleRaisedTrackCache;
+		_trackStacks[junctionLeftTrackSection.name] = _junctionLeftTrackCache;
+		_trackStacks[junctionRightTrackSection.name] = _junctionRightTrackCache;
+		_trackStacks[doubleJunctionLeftTrackSection.name] = _doubleJunctionLeftTrackCache;
+		_trackStacks[doubleJunctionRightTrackSection.name] = _doubleJunctionRightTrackCache;
+		_trackStacks[crossJunctionTrackSection.name] = _crossJunctionTrackCache;
+		_trackStacks[raisedJunctionLeftTrackSection.name] = _raisedJunctionLeftTrackCache;
+		_trackStacks[raisedJunctionRightTrackSection.name] = _raisedJunctionRightTrackCache;
+		_trackStacks[raisedDoubleJunctionLeftTrackSection.name] = _raisedDoubleJunctionLeftTrackCache;
+		_trackStacks[raisedDoubleJunctionRightTrackSection.name] = _raisedDoubleJunctionRightTrackCache;
+		_trackStacks[raisedCrossJunctionTrackSection.name] = _raisedCrossJunctionLeftTrackCache;
+		_trackStacks[doubleBridgeTrackSection.name] = _doubleBridgeTrackCache;
 		_currentStationQueue = new List<StationRailNode>();
 		_stations = new Dictionary<string, Station>();
 		GameObject playerFinances = GameObject.Find("PlayerFinances");
@@ -649,6 +663,13 @@ public class RouteManager : MonoBehaviour
 			// A duplicate previews the curved parallel route, not the selected route.
 			this.UpdateTrack(_splitRoute);
 		}
+		else if (this._nowSplitting)
+		{
+			if (this.OnSplittingNode())
+			{
+				this.UpdateTrack(_splitRoute);
+			}
+		}
 		return true;
 	}
 	
@@ -699,9 +720,14 @@ public class RouteManager : MonoBehaviour
 		{
 			Finalize(_selectedRoute);
 		}
-		else if (_nowSplitting && _junctionCreated)
+		else if (_nowSplitting)
 		{
-			Finalize(_splitRoute);
+			// A press that never bent off the track made no junction and leaves nothing to commit.
+			if (_junctionCreated)
+			{
+				Finalize(_splitRoute);
+			}
+			_nowSplitting = false;
 		}
 		return true;
 	}
@@ -756,16 +782,16 @@ public class RouteManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Only a building in a cell blocks the node; other occupiers pass. Points are regenerated
-	/// first so the test uses the current shape.
+	/// Only a building in a cell blocks the node; other occupiers pass. Points are generated for
+	/// the current shape, leaving the node's own Points (the cells it occupies) as they are.
 	/// </summary>
 	private bool CheckBuilding (IRailNode second)
 	{
-		second.UpdatePoints(true, true);
+		List<Vector3> points = second.GeneratePoints(true, true);
 		
-		if (second.Points != null)
+		if (points != null)
 		{
-			foreach (Vector3 item in second.Points)
+			foreach (Vector3 item in points)
 			{
 				Vector3 gridPosition = GridArithmetic.GetGridFromLocation(GridArithmetic.GetMapHeightAtLocation(item));
 				IGriddable occupier = null;
@@ -1001,7 +1027,6 @@ public class RouteManager : MonoBehaviour
 				float lengthBack = linear.LengthHistory[linear.LengthHistory.Count - 2];
 				this.ExtendRoute(linear.Route, lengthBack - linear.Length);
 				linear.LengthHistory.RemoveAt(linear.LengthHistory.Count - 2);
-				this.UpdateTrack(linear.Route);
 				this.CommitToUndergroundGrid((IRailNode)linear);
 				if (node.Twin != null)
 				{
@@ -1010,6 +1035,8 @@ public class RouteManager : MonoBehaviour
 					twinLinear.LengthHistory.RemoveAt(twinLinear.LengthHistory.Count - 2);
 					this.CommitToUndergroundGrid((IRailNode)twinLinear);
 				}
+				// Both rails are rewound before the redraw, as the left rail draws the double piece.
+				this.UpdateTrack(linear.Route);
 			}
 			else
 			{
@@ -1230,6 +1257,12 @@ public class RouteManager : MonoBehaviour
 			}
 			else 
 			{
+				RemovePurchaseNode(_updateNode);
+				RemovePurchaseNode(twin);
+				if (this._buildStack.Count > 0 && this._buildStack.Peek() == _updateNode)
+				{
+					this._buildStack.Pop();
+				}
 				DestroyNode(_updateNode);
 				DestroyNode(twin);
 			}
@@ -1246,6 +1279,13 @@ public class RouteManager : MonoBehaviour
 		}
 		else
 		{
+			// A re-dragged segment may be pending from an earlier step; it leaves the purchase list
+			// and the build stack before it is destroyed.
+			RemovePurchaseNode(_updateNode);
+			if (this._buildStack.Count > 0 && this._buildStack.Peek() == _updateNode)
+			{
+				this._buildStack.Pop();
+			}
 			DestroyNode(_updateNode);
 		}
 		
@@ -1657,6 +1697,37 @@ public class RouteManager : MonoBehaviour
 			}
 		}
 		return false;
+	}
+	
+	/// <summary>
+	/// A drag ahead of the clicked point and off to one side splits the clicked node there: the
+	/// first fitting arc makes a SplitFromOrigin junction whose turning route takes the turn, and
+	/// later drags bend that turn.
+	/// </summary>
+	private bool OnSplittingNode()
+	{
+		float radius, angle;
+		bool left;
+		Vector3 direction = _selectedNode.Direction;
+		if (Vector3.Dot(_worldMousePosition - _extendingFrom, direction) <= 0f
+		    || !GetArc(_extendingFrom, direction, _worldMousePosition, out radius, out angle, out left) || radius <= 10f)
+		{
+			return false;
+		}
+		if (!_junctionCreated)
+		{
+			Junction junction = SplitRoute(_selectedNode, _extendingFrom, radius, angle, left);
+			_splitRoute = junction.TurningNode.Route;
+			_junctionCreated = true;
+			// CreateJunction took the clicked node's pieces away; both halves are drawn again.
+			PlaceTrack(junction.OriginNode.GetLink().Previous.Value);
+			PlaceTrack(junction.FollowingNode);
+		}
+		else
+		{
+			TurnRoute(_splitRoute, radius, angle, left);
+		}
+		return true;
 	}
 	
 	/// <summary>
@@ -3233,14 +3304,15 @@ public class RouteManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// An existing turn is updated in place so its twin links hold; otherwise a trailing linear
-	/// preview is replaced by a new turn starting at the same position.
+	/// An existing turn to the same side is updated in place so its twin links hold; otherwise a
+	/// trailing linear preview, or a turn to the other side, is replaced by a new turn starting at
+	/// the same position.
 	/// </summary>
 	private IRailNode TurnRoute(IRoute route, float radius, float angle, bool left)
 	{
 		Vector3 extendingFrom = route.LastNode.Value.Position;
 		TurnRailNode newTurn;
-		if (route.LastNode.Value.Type == "Turn")
+		if (route.LastNode.Value.Type == "Turn" && ((TurnRailNode)route.LastNode.Value).Left == left)
 		{
 			newTurn = (TurnRailNode)route.LastNode.Value;
 			newTurn.RaisedHeight = _currentHeight;
@@ -3252,6 +3324,11 @@ public class RouteManager : MonoBehaviour
 		{
 			if (route.LastNode.Value.Type == "Linear")
 			{
+				route.RemoveLast();
+			}
+			else if (route.LastNode.Value.Type == "Turn")
+			{
+				RemoveTrack(route.LastNode.Value);
 				route.RemoveLast();
 			}
 			newTurn = new TurnRailNode(extendingFrom, _currentHeight, radius, angle, left);

@@ -29,10 +29,20 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] mats = { new Material((Shader)null) };
+        bool instanced;
         public bool enabled = true;
-        public Material material { get { return mats[0]; } set { mats[0] = value; } }
+        public Material material { get { return materials[0]; } set { mats[0] = value; } }
         public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
-        public Material[] materials { get { return mats; } set { mats = value; } }
+        // As in Unity, the first read of material(s) gives this renderer copies of its own.
+        public Material[] materials
+        {
+            get
+            {
+                if (!instanced) { mats = Array.ConvertAll(mats, m => m == null ? null : new Material(m)); instanced = true; }
+                return mats;
+            }
+            set { mats = value; }
+        }
         public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
     }
     public class MeshRenderer : Renderer { }
