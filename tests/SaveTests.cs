@@ -141,4 +141,35 @@ public class SaveTests
         Assert.Equal(27, station.Profits);
         Assert.Empty(Debug.Errors);
     }
+
+    static string Routes()
+    {
+        return string.Join(" ", RouteManager.sInstance.Routes.Values.Select(r => string.Join("-", r.Nodes.Select(n => n.Type + n.Position))));
+    }
+
+    [Fact]
+    public void ATrainOnItsTrackRunsAgainAfterARestart()
+    {
+        var p = TrainTests.Joined("save-train");
+        TrainTests.PickTrain(p);
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes", "wait 5");
+        string routes = Routes();
+        Assert.StartsWith("Station(", routes);
+        int funds = PlayerFinances.sInstance.PlayerFunds;
+        p.Run("quit");
+
+        p = Game.Start("save-train", fresh: false);
+        Assert.Equal(routes, Routes());
+        Assert.Equal(funds, PlayerFinances.sInstance.PlayerFunds);
+        TrainController train = RouteManager.sInstance.Trains.Single();
+        Assert.Equal("Train01_A", train.TrainName);
+        var stations = StationManager.sInstance.StationList.Select(s => s.GetComponent<StationRules>().connectedStation).ToArray();
+        Assert.All(stations, s => Assert.Equal(0, s.Profits));
+        Vector3 at = train.transform.Find("Bone01").position;
+        p.Run("wait 120");
+        Assert.True(Vector3.Distance(at, train.transform.Find("Bone01").position) > 5);
+        // Each arrival pays at least the carriages' profit and effect: 3 * (100 + 10).
+        Assert.All(stations, s => Assert.True(s.Profits >= 330));
+        Assert.Empty(Debug.Errors);
+    }
 }

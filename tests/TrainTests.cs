@@ -35,7 +35,7 @@ public class TrainTests
     /// keeps the turn, so their platforms face each other) and lays rail between them: from
     /// platform 3 of the first to platform 1 of the second (and 4 to 2 for a second track).
     /// </summary>
-    static Player Joined(string name, int funds = 200000, int tracks = 1)
+    internal static Player Joined(string name, int funds = 200000, int tracks = 1)
     {
         var p = Game.Start(name, saved: Game.Returning.Append(("1_playerFunds", funds)).ToArray());
         string station = "tap " + Cards + "CardStation/StatusButton/ButtonBuilding";
@@ -54,7 +54,7 @@ public class TrainTests
     }
 
     /// <summary>The first train card, then the two stations' platforms on one track, then confirm.</summary>
-    static void PickTrain(Player p, int platform = 3)
+    internal static void PickTrain(Player p, int platform = 3)
     {
         Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
         Play(p, TapGizmo(0, platform), TapGizmo(1, platform - 2), Confirm);
