@@ -268,4 +268,24 @@ public class TrackTests
         Assert.Equal(new[] { "Station", "Linear", "Turn", "Linear" }, Routes.Single().Nodes.Select(n => n.Type));
         Assert.Empty(Debug.Errors);
     }
+
+    [Fact]
+    public void DeleteModeRefusesATrackThatATrainUses()
+    {
+        var p = TrainTests.Joined("track-delete-used");
+        TrainTests.PickTrain(p);
+        Play(p, "tap " + Yes, "wait 5");
+        IRoute route = Routes.Single();
+        Vector3 middle = (route.FirstNode.Value.Position + route.LastNode.Value.Position) / 2;
+
+        Play(p, "tap GUI/GameFace/Build", "drag 480 620 480 620", "tap GUI/Build/Break");
+        Tap(p, middle);
+        Assert.Equal("[label Dialog(Clone)/Message] Dialog Station Occupied", Game.Screen.Last());
+        Assert.Null(GameObject.Find(Yes));
+        Assert.Empty(RouteManager.sInstance._deleteStacks);
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk", "tap GUI/Cloud/Back/CloudConfirm", "tap GUI/Cloud/Back/CloudClose");
+        Assert.Same(route, Routes.Single());
+        Assert.True(route.FirstNode.Next.Value.IsOccupying);
+        Assert.Empty(Debug.Errors);
+    }
 }
