@@ -152,6 +152,27 @@ public class EconomyTests
     }
 
     [Fact]
+    public void AnOwnedSpecialTrainIsPlacedFromTheShopWithSixCarriages()
+    {
+        var p = TrainTests.Joined("use-train-placed");
+        ItemController.GetInstance().AddItem("Train05_A", 1);
+        int funds = PlayerFinances.sInstance.PlayerFunds;
+        foreach (string c in new[] { "tap GUI/GameFace/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
+        {
+            p.Run(c);
+            p.Run("wait 1");
+        }
+        TrainController train = RouteManager.sInstance.Trains.Single();
+        Assert.Equal("Train05_A", train.TrainName);
+        Assert.Equal(6, train.getNumberCarriagesCurrent());
+        Assert.True(train._started);
+        Assert.Equal(0, ItemController.GetInstance().GetItemCount("Train05_A"));
+        Assert.Equal(funds, PlayerFinances.sInstance.PlayerFunds);
+        Assert.True(GUIGameFace.sInstance.gameObject.active);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void TheTickerScrollsItsMessagesInTurn()
     {
         var p = Game.Start("ticker", saved: Returning);

@@ -24,7 +24,7 @@ public class TrainTests
     static Vector3 OnScreen(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
     /// <summary>A press and release on the map where the platform's gizmo shows.</summary>
-    static string TapGizmo(int station, int platform)
+    internal static string TapGizmo(int station, int platform)
     {
         Vector3 s = OnScreen(StationAt(station).GetPlatform(platform).GizmoObject.transform.position);
         return string.Format("drag {0:0} {1:0} {0:0} {1:0}", s.x, s.y);
