@@ -4,7 +4,7 @@ using Xunit;
 [Collection("game")]
 public class CameraTests
 {
-    static Player Play(string name) { return Game.Start(name, saved: new[] { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0) }); }
+    static Player Play(string name) { return Game.Start(name, saved: Game.Returning); }
 
     /// <summary>A station prefab with a city of its own (station building itself is issue 6's).</summary>
     static GameObject MakeStation()

@@ -5,13 +5,12 @@ using Xunit;
 [Collection("game")]
 public class EconomyTests
 {
-    static readonly (string, int)[] Returning = { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0) };
     const string Cards = "GUI/Build/ScrollView/ScrollViewContents/CardStation/StatusButton/";
 
     /// <summary>A returning player past quest 4 (the card strip scrolls), at the station card that is open to research.</summary>
     static Player AtOpenStationCard(string name)
     {
-        var p = Game.Start(name, saved: Returning);
+        var p = Game.Start(name, saved: Game.Returning);
         QuestManager.GetInstance().CurrentQuestID = 4;
         p.Run("tap GUI/GameFace/Build");
         p.Run("tap GUI/Build/ArrowRight");
@@ -88,7 +87,7 @@ public class EconomyTests
     [Fact]
     public void TheFirstQuestIsMetAndItsRewardLands()
     {
-        var p = Game.Start("quest", saved: Returning);
+        var p = Game.Start("quest", saved: Game.Returning);
         var quests = QuestManager.GetInstance();
         Assert.Equal("Quest: reach 100 Population", MessageArea.sInstance.AlwaysMessageList[0]);
         Station(GridArithmetic.CentreScreenMapCoords(), 100);
@@ -109,7 +108,7 @@ public class EconomyTests
     [Fact]
     public void ANewPlayerLevelShowsTheRankUpUntilItsAnimationEnds()
     {
-        var p = Game.Start("rankup", saved: Returning);
+        var p = Game.Start("rankup", saved: Game.Returning);
         var quests = QuestManager.GetInstance();
         quests.CurrentQuestID = 1;
         quests.NextQuest();
@@ -126,7 +125,7 @@ public class EconomyTests
     [Fact]
     public void AShopTicketPurchaseIsNotPaidSoNothingIsGranted()
     {
-        var p = Game.Start("shop", saved: Returning);
+        var p = Game.Start("shop", saved: Game.Returning);
         p.Run("tap GUI/GameFace/Item");
         p.Run("tap GUI/Item/ButtonTicket1");
         Assert.Equal(3, ItemController.GetInstance().GetItemCount("GoldTicket"));
@@ -137,7 +136,7 @@ public class EconomyTests
     [Fact]
     public void AnOwnedSpecialTrainIsTakenFromTheShopToPickStations()
     {
-        var p = Game.Start("use-train", saved: Returning);
+        var p = Game.Start("use-train", saved: Game.Returning);
         ItemController.GetInstance().AddItem("Train05_A", 1);
         p.Run("tap GUI/GameFace/Item");
         p.Run("tap GUI/Item/ButtonUseTrain1");
@@ -175,7 +174,7 @@ public class EconomyTests
     [Fact]
     public void TheTickerScrollsItsMessagesInTurn()
     {
-        var p = Game.Start("ticker", saved: Returning);
+        var p = Game.Start("ticker", saved: Game.Returning);
         Transform text = MessageArea.sInstance.MessageText.transform;
         float x = text.localPosition.x;
         p.Run("wait 1");
@@ -187,7 +186,7 @@ public class EconomyTests
     [Fact]
     public void TheDailyBonusPaysOnceADay()
     {
-        var p = Game.Start("daily", saved: Returning);
+        var p = Game.Start("daily", saved: Game.Returning);
         int Worth() => PlayerFinances.sInstance.PlayerFunds + ItemController.GetInstance().GetItemCount("GoldTicket");
         int before = Worth();
         p.Run("tap GUI/GameFace/Item");
@@ -198,7 +197,7 @@ public class EconomyTests
         Assert.Null(GameObject.Find("GUI/Item/EnableBonus"));
         Assert.NotNull(GameObject.Find("GUI/Item/DisableBonus"));
 
-        p = Game.Start("daily", fresh: false, saved: Returning);
+        p = Game.Start("daily", fresh: false, saved: Game.Returning);
         p.Run("tap GUI/GameFace/Item");
         Assert.Null(GameObject.Find("GUI/Item/EnableBonus"));
         Assert.Equal(0, PlayerPrefs.GetInt("DailyPresent"));
@@ -207,7 +206,7 @@ public class EconomyTests
     [Fact]
     public void TheTownPanelShowsTheTappedStationsCityAndPages()
     {
-        var p = Game.Start("town", saved: Returning);
+        var p = Game.Start("town", saved: Game.Returning);
         Vector3 centre = GridArithmetic.CentreScreenMapCoords();
         Station(centre, 60);
         Station(centre + new Vector3(200, 0, 0), 30);
@@ -227,7 +226,7 @@ public class EconomyTests
     [Fact]
     public void TheTownPanelOpensWithNoStation()
     {
-        var p = Game.Start("no-town", saved: Returning);
+        var p = Game.Start("no-town", saved: Game.Returning);
         p.Run("tap GUI/GameFace/Town");
         Assert.True(GUIPanelManager.GetPanel("Town").gameObject.active);
         Assert.Empty(Debug.Errors);

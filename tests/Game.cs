@@ -17,6 +17,16 @@ public static class Game
         return dir;
     }
 
+    /// <summary>Each command as typed, with a second after each tap for the panels' slides.</summary>
+    public static void Play(Player p, params string[] commands)
+    {
+        foreach (string c in commands)
+        {
+            p.Run(c);
+            if (c.StartsWith("tap ")) p.Run("wait 1");
+        }
+    }
+
     /// <summary>A start with the given saved values already in the data folder (e.g. a returning player's).</summary>
     public static Player Start(string name, bool fresh = true, params (string key, int value)[] saved)
     {

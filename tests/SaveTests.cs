@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 [Collection("game")]
 public class SaveTests
@@ -11,15 +12,6 @@ public class SaveTests
     const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
     const string Confirm = "GUI/Cloud/Cloud/CloudConfirm";
 
-    // Each command as typed, with a second after each tap for the panels' slides.
-    static void Play(Player p, params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            p.Run(c);
-            if (c.StartsWith("tap ")) p.Run("wait 1");
-        }
-    }
 
     static void PlaceStation(Player p, params string[] move)
     {

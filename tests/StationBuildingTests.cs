@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 [Collection("game")]
 public class StationBuildingTests
@@ -8,15 +9,6 @@ public class StationBuildingTests
     const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
     const string Confirm = "GUI/Cloud/Cloud/CloudConfirm";
 
-    // Each command as typed, with a second after each tap for the panels' slides.
-    static void Play(Player p, params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            p.Run(c);
-            if (c.StartsWith("tap ")) p.Run("wait 1");
-        }
-    }
 
     // From the HUD: Build, the Station tab, the first card; the preview follows the screen centre.
     static void ChooseStation(Player p)

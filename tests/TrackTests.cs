@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 [Collection("game")]
 public class TrackTests
@@ -10,14 +11,6 @@ public class TrackTests
     const string Yes = "GUI/GUI Camera/Dialog(Clone)/ButtonYes";
     static readonly Color Green = new Color(0, 1, 0);
 
-    static void Play(Player p, params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            p.Run(c);
-            if (c.StartsWith("tap ")) p.Run("wait 1");
-        }
-    }
 
     /// <summary>Two stations, the second placed east of the first (the README's track example).</summary>
     static Player TwoStations(string name)

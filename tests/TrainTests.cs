@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 [Collection("game")]
 public class TrainTests
@@ -9,15 +10,6 @@ public class TrainTests
     const string Yes = "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes";
     const string Confirm = "tap GUI/Cloud/Box/CloudConfirm";
 
-    // Each command as typed, with a second after each tap for the panels' slides.
-    static void Play(Player p, params string[] commands)
-    {
-        foreach (string c in commands)
-        {
-            p.Run(c);
-            if (c.StartsWith("tap ")) p.Run("wait 1");
-        }
-    }
 
     static int Funds { get { return PlayerFinances.sInstance.PlayerFunds; } }
     static Station StationAt(int i) { return StationManager.sInstance.StationList[i].GetComponent<StationRules>().connectedStation; }
