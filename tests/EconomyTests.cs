@@ -172,6 +172,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void WithNoSpecialTrainOwnedTheUseButtonTakesNoTap()
+    {
+        var p = TrainTests.Joined("use-train-none");
+        foreach (string c in new[] { "tap GUI/GameFace/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
+        {
+            p.Run(c);
+            p.Run("wait 1");
+        }
+        Assert.Contains("Error: tap: reached nothing, the collider is off at GUI/Item/ButtonUseTrain1", Game.Screen);
+        Assert.NotEqual(GameInputManager2State.creatingTrains, GameInputManager2.sInstance.state);
+        Assert.Empty(RouteManager.sInstance.Trains);
+        Assert.Equal(0, ItemController.GetInstance().GetItemCount("Train05_A"));
+    }
+
+    [Fact]
     public void TheTickerScrollsItsMessagesInTurn()
     {
         var p = Game.Start("ticker", saved: Game.Returning);

@@ -12,7 +12,7 @@ public class UICamera : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetMouseButtonUp(0) && Engine.TapTarget != null) Engine.TapTarget.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        if (Input.GetMouseButtonUp(0) && Engine.Tappable(Engine.TapTarget) != null) Engine.TapTarget.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         if (fallThrough == null) return;
         Vector3 pos = Input.mousePosition;
         if (Input.GetMouseButtonDown(0))

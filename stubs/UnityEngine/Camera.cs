@@ -142,9 +142,10 @@ namespace UnityEngine
         static IEnumerable<RaycastHit> Hits(Ray ray, float distance, int mask, float radius)
         {
             var tap = Engine.TapTarget;
-            if (tap != null && !tap.destroyed && (mask & (1 << tap.layer)) != 0)
+            Collider own = Engine.Tappable(tap);
+            if (own != null && (mask & (1 << tap.layer)) != 0)
             {
-                yield return new RaycastHit { collider = tap.GetComponent<Collider>() ?? tap.AddComponent<BoxCollider>(), point = tap.transform.position, distance = 0, normal = -ray.direction };
+                yield return new RaycastHit { collider = own, point = tap.transform.position, distance = 0, normal = -ray.direction };
                 yield break;
             }
             Vector3 dir = ray.direction.normalized;

@@ -25,8 +25,14 @@ namespace UnityEngine
             if (c == null || c.gameObject == null) return;
             Output("[label " + c.transform.Path + "] " + text);
         }
-        /// <summary>The object a GUI tap presses: rays whose mask holds its layer hit it.</summary>
+        /// <summary>The object a tap presses: while it is tappable, rays whose mask holds its layer hit it.</summary>
         public static GameObject TapTarget;
+        /// <summary>The enabled collider of its own by which a finger reaches the object while it is active, or null.</summary>
+        public static Collider Tappable(GameObject go)
+        {
+            if (go == null || go.destroyed || !go.activeInHierarchy) return null;
+            return go.components.OfType<Collider>().FirstOrDefault(c => c.isEnabled && !c.destroyed);
+        }
         /// <summary>Called by Application.LoadLevel to build the scene again.</summary>
         public static Action<string> LoadLevel;
 
