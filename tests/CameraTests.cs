@@ -81,7 +81,7 @@ public class CameraTests
     {
         var p = Play("camera-map");
         GameObject beacon = MakeStation().GetComponent<StationRules>().connectedCity.rangeBeacon;
-        p.Run("tap GUI/GameFace/MapButton");
+        p.Run("tap GUI/GameFace/Menu/MapButton");
         MapCamController map = MapCamController.sInstance;
         Assert.True(map.camera.enabled && map.MapMarker.active && beacon.active);
         // From the map's centre 100 px right; the camera goes where the map shows 100 px above the finger.
@@ -100,7 +100,7 @@ public class CameraTests
     public void BreakModeLooksStraightDownWithTheViewSizedByTheHeight()
     {
         var p = Play("camera-build");
-        p.Run("tap GUI/GameFace/Build");
+        p.Run("tap GUI/GameFace/Menu/Build");
         p.Run("tap GUI/Build/Break");
         p.Run("wait 0.1");
         Camera cam = Camera.main;

@@ -12,7 +12,7 @@ public class EconomyTests
     {
         var p = Game.Start(name, saved: Game.Returning);
         QuestManager.GetInstance().CurrentQuestID = 4;
-        p.Run("tap GUI/GameFace/Build");
+        p.Run("tap GUI/GameFace/Menu/Build");
         p.Run("tap GUI/Build/ArrowRight");
         p.Run("wait 0.5");
         p.Run("tap " + Cards + "ButtonUnlock");
@@ -50,7 +50,7 @@ public class EconomyTests
         Assert.Contains("[label GUI/UnlockComplete/TextMessage] Station 1", Game.Screen);
         p.Run("wait 3");
         Assert.True(GUIPanelManager.IsDefaultPanelState());
-        p.Run("tap GUI/GameFace/Build");
+        p.Run("tap GUI/GameFace/Menu/Build");
         p.Run("wait 0.1");
         Assert.Equal(new[] { 3, 3, 1, 0 }, GUIBuildPanel.sInstance.GetComponentsInChildren<GUICard>().Select(c => c.Status));
         Assert.Empty(Debug.Errors);
@@ -126,7 +126,7 @@ public class EconomyTests
     public void AShopTicketPurchaseIsNotPaidSoNothingIsGranted()
     {
         var p = Game.Start("shop", saved: Game.Returning);
-        p.Run("tap GUI/GameFace/Item");
+        p.Run("tap GUI/GameFace/Menu/Item");
         p.Run("tap GUI/Item/ButtonTicket1");
         Assert.Equal(3, ItemController.GetInstance().GetItemCount("GoldTicket"));
         Assert.Contains(Game.Screen, s => s.StartsWith("Store: item 0 was not paid for"));
@@ -138,7 +138,7 @@ public class EconomyTests
     {
         var p = Game.Start("use-train", saved: Game.Returning);
         ItemController.GetInstance().AddItem("Train05_A", 1);
-        p.Run("tap GUI/GameFace/Item");
+        p.Run("tap GUI/GameFace/Menu/Item");
         p.Run("tap GUI/Item/ButtonUseTrain1");
         Assert.Equal((int)TrainTypes.resourceTrain1, RouteManager.sInstance._currentCreateTrainType);
         Assert.Equal(InputRecievers.routeManager, GameInputManager2.sInstance.inputReciever);
@@ -156,7 +156,7 @@ public class EconomyTests
         var p = TrainTests.Joined("use-train-placed");
         ItemController.GetInstance().AddItem("Train05_A", 1);
         int funds = PlayerFinances.sInstance.PlayerFunds;
-        foreach (string c in new[] { "tap GUI/GameFace/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
+        foreach (string c in new[] { "tap GUI/GameFace/Menu/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
         {
             p.Run(c);
             p.Run("wait 1");
@@ -175,7 +175,7 @@ public class EconomyTests
     public void WithNoSpecialTrainOwnedTheUseButtonTakesNoTap()
     {
         var p = TrainTests.Joined("use-train-none");
-        foreach (string c in new[] { "tap GUI/GameFace/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
+        foreach (string c in new[] { "tap GUI/GameFace/Menu/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
         {
             p.Run(c);
             p.Run("wait 1");
@@ -204,7 +204,7 @@ public class EconomyTests
         var p = Game.Start("daily", saved: Game.Returning);
         int Worth() => PlayerFinances.sInstance.PlayerFunds + ItemController.GetInstance().GetItemCount("GoldTicket");
         int before = Worth();
-        p.Run("tap GUI/GameFace/Item");
+        p.Run("tap GUI/GameFace/Menu/Item");
         p.Run("tap GUI/Item/EnableBonus");
         Assert.True(GUIPanelManager.GetPanel("DailyBounsDialog").gameObject.active);
         Assert.True(Worth() > before);
@@ -213,7 +213,7 @@ public class EconomyTests
         Assert.NotNull(GameObject.Find("GUI/Item/DisableBonus"));
 
         p = Game.Start("daily", fresh: false, saved: Game.Returning);
-        p.Run("tap GUI/GameFace/Item");
+        p.Run("tap GUI/GameFace/Menu/Item");
         Assert.Null(GameObject.Find("GUI/Item/EnableBonus"));
         Assert.Equal(0, PlayerPrefs.GetInt("DailyPresent"));
     }
@@ -242,7 +242,7 @@ public class EconomyTests
     public void TheTownPanelOpensWithNoStation()
     {
         var p = Game.Start("no-town", saved: Game.Returning);
-        p.Run("tap GUI/GameFace/Town");
+        p.Run("tap GUI/GameFace/Menu/Town");
         Assert.True(GUIPanelManager.GetPanel("Town").gameObject.active);
         Assert.Empty(Debug.Errors);
     }

@@ -21,6 +21,25 @@ public class GuiTests
     }
 
     [Fact]
+    public void TheMenuAndTheSubMenuSlideTheirButtonsAwayAndBack()
+    {
+        var p = Game.Start("menus", saved: Game.Returning);
+        Transform face = GUIGameFace.sInstance.transform;
+        Vector3 Place(string path) => face.InverseTransformPoint(GameObject.Find("GUI/GameFace/" + path).transform.position);
+        Vector3 build = Place("Menu/Build"), system = Place("SubMenu/System");
+        Game.Play(p, "tap GUI/GameFace/Menu/Menu");
+        Assert.Equal(build.y - 101, Place("Menu/Build").y, 1);
+        Game.Play(p, "tap GUI/GameFace/Menu/Menu");
+        Assert.Equal(build.y, Place("Menu/Build").y, 1);
+        Game.Play(p, "tap GUI/GameFace/SubMenu/SubMenu");
+        Assert.Equal(system.x - 80, Place("SubMenu/System").x, 1);
+        // System opens its panel and shuts the side menu.
+        Game.Play(p, "tap GUI/GameFace/SubMenu/System");
+        Assert.Equal(system.x, Place("SubMenu/System").x, 1);
+        Assert.True(GUIPanelManager.GetPanel("System").gameObject.active);
+    }
+
+    [Fact]
     public void DialogOkRunsTheCallbackAndCloses()
     {
         var p = Game.Start("dialog");

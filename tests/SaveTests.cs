@@ -15,7 +15,7 @@ public class SaveTests
 
     static void PlaceStation(Player p, params string[] move)
     {
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
         Play(p, move);
         Play(p, "tap " + Confirm);
     }
@@ -23,7 +23,7 @@ public class SaveTests
     // A building of the category's first card, placed a little off the screen centre.
     static void PlaceBuilding(Player p, string category)
     {
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_" + category,
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_" + category,
             "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 480 230", "wait 2", "tap " + Confirm);
     }
 
@@ -68,15 +68,15 @@ public class SaveTests
         PlaceStation(p, "drag 480 600 480 100", "wait 2");
         p.Run("wait 3");
         string before = World();
-        Assert.Contains("54 0 0 2", before);
+        Assert.Contains("10 0 0 2", before);
         p.Run("quit");
 
         p = Game.Start("save-world", fresh: false);
         p.Run("wait 3");
         Assert.Equal(before, World());
         Assert.Equal(2, StationManager.sInstance.StationList.Count);
-        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 54", Game.Screen);
-        Assert.Contains("[label GUI/GameFace/Top/MoneyLabel] 6,000", Game.Screen);
+        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 10", Game.Screen);
+        Assert.Contains("[label GUI/GameFace/Top/MoneyLabel] 28,000", Game.Screen);
         Assert.Empty(Debug.Errors);
     }
 

@@ -24,7 +24,7 @@ public class StartTests
     public void HudButtonsOpenAndCloseTheirPanels()
     {
         var p = Game.Start("hud", saved: Game.Returning);
-        p.Run("tap GUI/GameFace/Build");
+        p.Run("tap GUI/GameFace/Menu/Build");
         var build = GUIPanelManager.GetPanel("Build");
         Assert.True(build.gameObject.active);
         Assert.True(GameObject.Find("GUI/Build/ScrollView/ScrollViewContents").transform.childCount > 0);
@@ -32,9 +32,9 @@ public class StartTests
         Assert.False(build.gameObject.active);
         Assert.True(GUIPanelManager.IsDefaultPanelState());
 
-        p.Run("tap GUI/GameFace/MapButton");
+        p.Run("tap GUI/GameFace/Menu/MapButton");
         Assert.Contains("[label GUI/GameFace/MapGroup(Clone)/ValuePopulation] 0", Game.Screen);
-        p.Run("tap GUI/GameFace/Train");
+        p.Run("tap GUI/GameFace/Menu/Train");
         Assert.Single(GUIDialog.MessageBoxes);
     }
 
@@ -42,7 +42,7 @@ public class StartTests
     public void SystemPanelTogglesSoundSettings()
     {
         var p = Game.Start("system", saved: Game.Returning);
-        p.Run("tap GUI/GameFace/System");
+        p.Run("tap GUI/GameFace/SubMenu/System");
         p.Run("tap GUI/System/SE");
         Assert.False(SoundController.sIsSEEnabled);
         p.Run("tap GUI/System/BGM");

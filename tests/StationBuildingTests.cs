@@ -13,12 +13,12 @@ public class StationBuildingTests
     // From the HUD: Build, the Station tab, the first card; the preview follows the screen centre.
     static void ChooseStation(Player p)
     {
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
     }
 
     static void ChooseBuilding(Player p)
     {
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding");
     }
 
     static int Funds { get { return PlayerFinances.sInstance.PlayerFunds; } }
@@ -42,7 +42,7 @@ public class StationBuildingTests
         Assert.True(city.GetComponent<CityControllerRules>().rangeBeacon.active);
         Assert.Contains("[label GUI/GameFace/IconPool/BuildingLimit(Clone)] 0/5", Game.Screen);
         Play(p, "drag 480 200 480 230", "wait 2", "tap " + Confirm);
-        Assert.Equal(16000, Funds);
+        Assert.Equal(38000, Funds);
         var building = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
         Assert.False(building.IsEstablished);
         Assert.NotNull(Object.FindObjectOfType(typeof(GeneralGauge)));
@@ -50,15 +50,42 @@ public class StationBuildingTests
         p.Run("wait 35");
         Assert.True(building.IsEstablished);
         Assert.Null(Object.FindObjectOfType(typeof(GeneralGauge)));
-        Assert.Equal(54, city.GetComponent<CityControllerRules>().cityPopulation);
-        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 54", Game.Screen);
+        Assert.Equal(10, city.GetComponent<CityControllerRules>().cityPopulation);
+        Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 10", Game.Screen);
+
+        // Population 10 passes level 2's need: capacity 8 and range 100 (its beacon 200 wide).
+        p.Run("wait 3");
+        var rules = city.GetComponent<CityControllerRules>();
+        Assert.Equal((2, 8, 100f, 200f), (rules.citySize, rules.cityCapacity, rules.cityBuildingRange, rules.rangeBeacon.transform.localScale.x));
 
         ChooseStation(p);
         Play(p, "drag 480 600 480 100", "wait 2", "tap " + Confirm);
         Assert.Equal(2, Cities);
         Assert.Equal(2, StationManager.sInstance.StationList.Count);
-        Assert.Equal("[label GUI/GameFace/Top/MoneyLabel] 6,000", Game.Screen.Last(s => s.Contains("Top/MoneyLabel")));
+        Assert.Equal("[label GUI/GameFace/Top/MoneyLabel] 28,000", Game.Screen.Last(s => s.Contains("Top/MoneyLabel")));
+        ChooseBuilding(p);
+        Assert.Contains("[label GUI/GameFace/IconPool/BuildingLimit(Clone)] 1/8", Game.Screen);
         Assert.Empty(UnityEngine.Debug.Errors);
+    }
+
+    [Fact]
+    public void EachBuildingCategoryOpensOnTheFirstCardOfItsUnlockChainAndPlacesIt()
+    {
+        // UnlockManager starts one chain per category at building 0, 17, 27 and 44.
+        string[] categories = { "House", "Shop", "Office", "Production" };
+        int[] first = { 0, 17, 27, 44 };
+        for (int i = 0; i < 4; i++)
+        {
+            var p = Game.Start("category-" + i, saved: Game.Returning);
+            ChooseStation(p);
+            Play(p, "tap " + Confirm, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_" + categories[i]);
+            Assert.Equal(0, GUIPanelManager.GetPanel("Build").GetComponent<GUIBuildPanel>().CurrentPage);
+            Play(p, "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 480 230", "wait 2", "tap " + Confirm);
+            var building = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
+            BuildingSetup setup = BuildingSetups.sBuildingsToSetup[building.BuildingSetupIndex];
+            Assert.Equal("BUILDING_" + first[i], setup.Name);
+            Assert.Equal(categories[i], setup.Category.ToString());
+        }
     }
 
     [Fact]
@@ -105,10 +132,11 @@ public class StationBuildingTests
         string second = StationManager.sInstance.StationList[1].name;
 
         // The first map tap after a HUD button is swallowed (GUIGameFace sets IgnoreInput).
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
         Play(p, "tap Level01/Building(Clone)", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");
+        Assert.Contains("[label Dialog(Clone)/Message] Delete Confirm: Building", Game.Screen);
         Assert.Empty(BuildingsManager.sInstance.Buildings);
-        Assert.Equal(6000 - 200, Funds);
+        Assert.Equal(28000 - 200, Funds);
         Assert.Contains("[label GUI/GameFace/Top/PopulationLabel] 0", Game.Screen);
 
         Play(p, "tap " + second + "/SelectableObject", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");

@@ -17,8 +17,8 @@ public class TrackTests
     {
         var p = Game.Start(name, saved: Game.Returning);
         string card = "tap " + Cards + "CardStation/StatusButton/ButtonBuilding";
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", card, "tap GUI/Cloud/Cloud/CloudConfirm");
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", card, "drag 700 400 380 400", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", card, "tap GUI/Cloud/Cloud/CloudConfirm");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", card, "drag 700 400 380 400", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
         return p;
     }
 
@@ -28,7 +28,7 @@ public class TrackTests
     /// </summary>
     static void ChooseRail(Player p, int page = 0)
     {
-        Play(p, "tap GUI/GameFace/Build", "drag 480 620 480 620", "tap GUI/Build/Rail");
+        Play(p, "tap GUI/GameFace/Menu/Build", "drag 480 620 480 620", "tap GUI/Build/Rail");
         UnlockManager.GetInstance().RouteUnlock[page] = 3;
         GUIBuildPanel.sInstance.CurrentPage = page;
         Play(p, "tap " + Cards + "CardRail/StatusButton/ButtonBuilding");
@@ -89,7 +89,9 @@ public class TrackTests
         Assert.Equal(Green, piece.Bones[0].GetComponent<Renderer>().material.color);
 
         int cost = (int)(curve.Length * RouteManager.sInstance.RouteSetups[0].CostToPlace);
-        Play(p, "tap " + Confirm, "tap " + Yes);
+        Play(p, "tap " + Confirm);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Build Track: length " + (int)curve.Length + ", price " + cost, Game.Screen);
+        Play(p, "tap " + Yes);
         Assert.Equal(30000 - cost, Funds);
         Assert.Equal("[label GUI/GameFace/Top/MoneyLabel] " + Utils.MoneyFormat(30000 - cost), Game.Screen.Last(s => s.Contains("Top/MoneyLabel")));
         Assert.Same(Rail(0, 1), route.FirstNode.Value);
@@ -226,7 +228,7 @@ public class TrackTests
         Play(p, "tap " + Confirm, "tap " + Yes);
         Assert.True(Taken(a + new Vector3(125, 0, 0)));
 
-        Play(p, "tap GUI/GameFace/Build", "drag 480 620 480 620", "tap GUI/Build/Break");
+        Play(p, "tap GUI/GameFace/Menu/Build", "drag 480 620 480 620", "tap GUI/Build/Break");
         // Stations are widened for deleting, so the tap is well clear of the second station.
         Tap(p, a + new Vector3(125, 0, 0));
         Play(p, "tap " + Yes, "tap GUI/Cloud/Back/CloudClose");
@@ -271,7 +273,7 @@ public class TrackTests
         IRoute route = Routes.Single();
         Vector3 middle = (route.FirstNode.Value.Position + route.LastNode.Value.Position) / 2;
 
-        Play(p, "tap GUI/GameFace/Build", "drag 480 620 480 620", "tap GUI/Build/Break");
+        Play(p, "tap GUI/GameFace/Menu/Build", "drag 480 620 480 620", "tap GUI/Build/Break");
         Tap(p, middle);
         Assert.Equal("[label Dialog(Clone)/Message] Dialog Station Occupied", Game.Screen.Last());
         Assert.Null(GameObject.Find(Yes));

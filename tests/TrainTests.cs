@@ -31,12 +31,12 @@ public class TrainTests
     {
         var p = Game.Start(name, saved: Game.Returning.Append(("1_playerFunds", funds)).ToArray());
         string station = "tap " + Cards + "CardStation/StatusButton/ButtonBuilding";
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", station, "tap GUI/Cloud/Cloud/CloudRotation", "tap GUI/Cloud/Cloud/CloudConfirm");
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", station, "drag 480 600 480 100", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", station, "tap GUI/Cloud/Cloud/CloudRotation", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", station, "drag 480 600 480 100", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
         for (int k = 3; k < 3 + tracks; k++)
         {
             // The map is dragged until both stations show; a rail is drawn 70 px above the finger.
-            Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Rail", "tap " + Cards + "CardRail/StatusButton/ButtonBuilding");
+            Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Rail", "tap " + Cards + "CardRail/StatusButton/ButtonBuilding");
             float move = 200 - OnScreen(StationAt(0).Transform.position).y, from = move > 0 ? 250 : 550;
             Play(p, string.Format("drag 300 {0:0} 300 {1:0}", from, from + move), "wait 1");
             Vector3 a = OnScreen(StationAt(0).GetPlatform(k).Position), b = OnScreen(StationAt(1).GetPlatform(k - 2).Position);
@@ -48,7 +48,7 @@ public class TrainTests
     /// <summary>The first train card, then the two stations' platforms on one track, then confirm.</summary>
     internal static void PickTrain(Player p, int platform = 3)
     {
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
         Play(p, TapGizmo(0, platform), TapGizmo(1, platform - 2), Confirm);
     }
 
@@ -60,7 +60,7 @@ public class TrainTests
         var p = Joined("train-run");
         int funds = Funds;
         PickTrain(p);
-        Assert.Contains("[label Dialog(Clone)/Message] Dialog Build Train", Game.Screen);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Build Train: price 20000", Game.Screen);
         Play(p, Yes);
         Assert.Equal(funds - 20000, Funds);
         TrainController train = RouteManager.sInstance.Trains.Single();
@@ -91,7 +91,7 @@ public class TrainTests
     {
         var p = Joined("train-panel");
         PickTrain(p);
-        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train");
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Menu/Train");
         TrainController train = RouteManager.sInstance.Trains.Single();
         Assert.Contains("[label GUI/Train/TranNameLabel] No1.Train01 A", Game.Screen);
         Assert.Contains("[label GUI/Train/BonusValue] x1", Game.Screen);
@@ -109,7 +109,7 @@ public class TrainTests
         Assert.Same(train.selectableObject.transform.parent, train.TrainIcon.GetComponent<IconStationMoney>().traceObject);
 
         // Back to three costs nothing, and the panel shows three at once.
-        Play(p, "tap GUI/GameFace/Train", "tap GUI/Train/TrainUpgrade_3", Yes);
+        Play(p, "tap GUI/GameFace/Menu/Train", "tap GUI/Train/TrainUpgrade_3", Yes);
         Assert.Equal(funds - 5000, Funds);
         Assert.False(GameObject.Find("GUI/Train/TrainUpgrade_3").collider.enabled);
         Assert.True(GameObject.Find("GUI/Train/TrainUpgrade_4").collider.enabled);
@@ -123,7 +123,7 @@ public class TrainTests
         PickTrain(p, 3);
         Play(p, Yes);
         PickTrain(p, 4);
-        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train");
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Menu/Train");
         var trains = TrainGenerator.GetInstance().GeneratedTrainList;
         Assert.Equal(2, trains.Count);
         GUITrainPanel panel = GUITrainPanel.sInstance;
@@ -144,7 +144,7 @@ public class TrainTests
     {
         var p = Joined("train-state");
         PickTrain(p);
-        Play(p, Yes, "wait 5", "tap GUI/GameFace/TrainState");
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Menu/TrainState");
         var plate = (GUITrainStatePlate)Object.FindObjectOfType(typeof(GUITrainStatePlate));
         Assert.Contains("[label TrainStatePlate(Clone)/TrainName] Train01 A", Game.Screen);
         Assert.True(plate.SpriteRun.gameObject.active);
@@ -159,7 +159,7 @@ public class TrainTests
     {
         var p = Joined("train-remove");
         PickTrain(p);
-        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train", "tap GUI/Train/TrainUpgrade_4", Yes, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk");
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Menu/Train", "tap GUI/Train/TrainUpgrade_4", Yes, "tap GUI/GUI Camera/Dialog(Clone)/ButtonOk");
         int funds = Funds;
         Play(p, "tap GUI/Train/RouteChange");
         Assert.Contains("[label Dialog(Clone)/Message] Stop Train", Game.Screen);
@@ -185,7 +185,7 @@ public class TrainTests
         // 50,000 to start: the stations and the rail leave 2,000 for a 20,000 train.
         var p = Joined("train-poor", funds: 50000);
         Assert.Equal(2000, Funds);
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
         Assert.Contains("[label Dialog(Clone)/Message] Not Enough Money", Game.Screen);
         Assert.NotEqual(GameInputManager2State.creatingTrains, GameInputManager2.sInstance.state);
         Assert.Empty(RouteManager.sInstance.Trains);
@@ -201,7 +201,7 @@ public class TrainTests
         Play(p, Yes);
         // A second order, with the money spent between the card and the confirm: the first
         // order's cost is still stored.
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Train", "tap " + Cards + "CardTrain/StatusButton/ButtonBuilding");
         PlayerFinances.sInstance.DeductFunds(Funds - 1000);
         Play(p, TapGizmo(0, 4), TapGizmo(1, 2), Confirm);
         Assert.Contains("[label Dialog(Clone)/Message] Dialog Lack Money", Game.Screen);
@@ -236,7 +236,7 @@ public class TrainTests
         var p = Game.Start("train-research", saved: Game.Returning);
         // Past quest 4 the card strip scrolls to the card open to research.
         QuestManager.GetInstance().CurrentQuestID = 4;
-        Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Train", "tap GUI/Build/ArrowRight", "tap " + Cards + "CardTrain/StatusButton/ButtonUnlock", Yes);
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Train", "tap GUI/Build/ArrowRight", "tap " + Cards + "CardTrain/StatusButton/ButtonUnlock", Yes);
         Assert.Equal(GUICard.StatusProcessing, UnlockManager.GetInstance().TrainUnlock[1]);
         var cards = Object.FindObjectsOfType(typeof(GUICardTrain)).Cast<GUICardTrain>().Where(c => c.Index <= 2).ToList();
         p.Run("wait 125");

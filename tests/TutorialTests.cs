@@ -71,7 +71,7 @@ public class TutorialTests
         Assert.False(QuestManager.GetInstance().enabled);
         Taps(p, "QuestTutorial4(Clone)/Step1/NextStep", "QuestTutorial4(Clone)/Step2/NextStep");
         Assert.Equal(3, GUIPanelManager.GetTutorialStep());
-        Taps(p, "GUI/GameFace/Build");
+        Taps(p, "GUI/GameFace/Menu/Build");
         Assert.Equal(4, GUIPanelManager.GetTutorialStep());
         Assert.True(GameObject.Find("QuestTutorial4(Clone)/Step4") != null);
         Assert.True(GUIPanelManager.GetPanel("Build").gameObject.active);
@@ -86,7 +86,7 @@ public class TutorialTests
         QuestManager.GetInstance().NextQuest();
         p.Run("wait 0.1");
         Assert.True(GameObject.Find("TutorialDialogPanel(Clone)/TutorialDialogBusiness(Clone)/Message") != null);
-        Taps(p, "GUI/GameFace/Build");
+        Taps(p, "GUI/GameFace/Menu/Build");
         Assert.Equal(0, GUITutorialDialogPanel.sInstance.transform.childCount);
         Assert.True(GUIPanelManager.GetPanel("Build").gameObject.active);
     }
