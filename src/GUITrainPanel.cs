@@ -221,6 +221,7 @@ public class GUITrainPanel : GUIPanel
 
 								this.Hide ();
 								this.TargetTrain = null;
+								GUIPanelManager.IsTrainView = false;
 								
 								// show
 								GUIGameFace.sInstance.gameObject.SetActiveRecursively (true);
@@ -263,7 +264,7 @@ public class GUITrainPanel : GUIPanel
 				GUIPanelManager.sInstance.TutorialPanel.Next ();
 			}
 		}
-		else if (EL_Singleton<QuestManager>.GetInstance().CurrentQuestID == 5){
+		else if (EL_Singleton<QuestManager>.GetInstance().CurrentQuestID == 5 && GUIPanelManager.sInstance.TutorialPanel != null){
 			GUIPanelManager.sInstance.TutorialPanel.Next ();
 		}
 	}
@@ -452,7 +453,7 @@ public class GUITrainPanel : GUIPanel
 			this.ShowMenus ();
 			this.ViewModeGroup.SetActiveRecursively (false);
 
-			Camera.main.SendMessage ("setFollowCameraToArrayPoint", 0);
+			Camera.main.SendMessage ("setFollowCameraToArrayPoint", (object)0);
 
 			GUIGameFace.sInstance.ShowMap2DObject();
 

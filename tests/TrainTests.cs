@@ -140,6 +140,70 @@ public class TrainTests
     }
 
     [Fact]
+    public void FromQuestFiveUpgradeOpensTheChangeViewAndChangeViewCloseClosesIt()
+    {
+        var p = Joined("train-change");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train", "tap GUI/Train/BottomGroup/Upgrade");
+        GUITrainPanel panel = GUITrainPanel.sInstance;
+        Assert.False(panel.ChangeView.active);
+
+        QuestManager.GetInstance().CurrentQuestID = 5;
+        Play(p, "tap GUI/Train/BottomGroup/Upgrade");
+        Assert.True(panel.ChangeView.active);
+        Assert.False(panel.BottomGroup.active);
+        Play(p, "tap GUI/Train/ChangeView/ChangeViewClose");
+        Assert.False(panel.ChangeView.active);
+        Assert.True(panel.BottomGroup.active);
+        Play(p, "tap GUI/Train/Close");
+        Assert.False(panel.gameObject.active);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void DeleteTrainDeletesTheShownTrainAfterItsDialog()
+    {
+        var p = Joined("train-delete");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train", "tap GUI/Train/BottomGroup/DeleteTrain");
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Train Delete", Game.Screen);
+        Assert.Single(RouteManager.sInstance.Trains);
+        Play(p, Yes);
+        Assert.Empty(RouteManager.sInstance.Trains);
+        Assert.Empty(TrainGenerator.GetInstance().GeneratedTrainList);
+        Assert.False(GUITrainPanel.sInstance.gameObject.active);
+        Assert.True(GUIGameFace.sInstance.gameObject.active);
+        // The next train's icon shows again on the map.
+        PickTrain(p);
+        Play(p, Yes, "wait 5");
+        Assert.True(RouteManager.sInstance.Trains.Single().TrainIcon.active);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheViewModeButtonsSwitchAndCycleTheFollowCamera()
+    {
+        var p = Joined("train-view");
+        PickTrain(p);
+        Play(p, Yes, "wait 5", "tap GUI/GameFace/Train");
+        GUITrainPanel panel = GUITrainPanel.sInstance;
+        Transform cam = Camera.main.transform;
+        Assert.Equal("FollowCameraPos", cam.parent.name);
+        Play(p, "tap GUI/Train/SwitchView");
+        Assert.True(panel.ViewModeGroup.active);
+        Assert.Equal("SideCameraPos", cam.parent.name);
+        Play(p, "tap GUI/Train/ViewModeGroup/SwitchViewDirection");
+        Assert.Equal("FollowCameraPos", cam.parent.name);
+        Play(p, "tap GUI/Train/ViewModeGroup/SwitchViewDirection");
+        Assert.Equal("SideCameraPos", cam.parent.name);
+        Play(p, "tap GUI/Train/ViewModeGroup/SwitchViewBack");
+        Assert.False(panel.ViewModeGroup.active);
+        Assert.Equal("FollowCameraPos", cam.parent.name);
+        Assert.True(cam.IsChildOf(panel.TargetTrain.transform));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void TheTrainStatePanelListsEachTrainWithItsRunState()
     {
         var p = Joined("train-state");
