@@ -13,9 +13,9 @@ public class TrackTests
 
 
     /// <summary>Two stations, the second placed east of the first (the README's track example).</summary>
-    static Player TwoStations(string name)
+    static Player TwoStations(string name, int funds = 0)
     {
-        var p = Game.Start(name, saved: Game.Returning);
+        var p = Game.Start(name, saved: funds > 0 ? Game.Returning.Append(("1_playerFunds", funds)).ToArray() : Game.Returning);
         string card = "tap " + Cards + "CardStation/StatusButton/ButtonBuilding";
         Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", card, "tap GUI/Cloud/Cloud/CloudConfirm");
         Play(p, "tap GUI/GameFace/Build", "tap GUI/Build/Station", card, "drag 700 400 380 400", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
@@ -105,6 +105,28 @@ public class TrackTests
     }
 
     [Fact]
+    public void EachPlatformOfAStationLaysItsOwnTrackToTheNextStationAndBothAreSaved()
+    {
+        // From the second station's two west platforms to the first station's two east ones: two
+        // curves side by side.
+        var p = TwoStations("track-platforms", 200000);
+        for (int k = 0; k < 2; k++)
+        {
+            ChooseRail(p);
+            Drag(p, Rail(1, 3 + k).Position, Rail(0, 1 + k).Position);
+            Assert.True(RouteManager.sInstance.LastIsValid);
+            Play(p, "tap " + Confirm, "tap " + Yes);
+        }
+        Assert.Equal(new IRailNode[] { Rail(1, 3), Rail(0, 1), Rail(1, 4), Rail(0, 2) }, Routes.SelectMany(r => new[] { r.FirstNode.Value, r.LastNode.Value }));
+        string[] saved = Routes.Select(r => string.Join("-", r.Nodes.Select(n => n.Type + n.Position))).ToArray();
+        p.Run("quit");
+
+        Game.Start("track-platforms", fresh: false);
+        Assert.Equal(saved, Routes.Select(r => string.Join("-", r.Nodes.Select(n => n.Type + n.Position))));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void UndoTakesBackOneDragStepAndFreesItsCellsAndCancelDropsTheRest()
     {
         var p = TwoStations("track-undo");
@@ -153,8 +175,8 @@ public class TrackTests
         // Extended again from the right rail and undone, the left rail (which draws the double
         // pieces) is drawn at its rewound length.
         ChooseRail(p, 1);
-        Drag(p, a + new Vector3(295, 0, -22), a + new Vector3(340, 0, -20));
-        Drag(p, a + new Vector3(338, 0, -22), a + new Vector3(390, 0, -20));
+        Drag(p, a + new Vector3(295, 0, -27), a + new Vector3(340, 0, -20));
+        Drag(p, a + new Vector3(338, 0, -27), a + new Vector3(390, 0, -20));
         Play(p, "tap GUI/Cloud/Box/CloudUndo");
         IRailNode left = doubles.Single(r => r.IsLeftTwin).LastNode.Previous.Value;
         Assert.Equal(a.x + 340, left.EndPosition.x, 1);
