@@ -89,19 +89,21 @@ public class EconomyTests
     {
         var p = Game.Start("quest", saved: Game.Returning);
         var quests = QuestManager.GetInstance();
-        Assert.Equal("Quest: reach 100 Population", MessageArea.sInstance.AlwaysMessageList[0]);
+        Assert.Equal("Quest: reach 4 Buildings", MessageArea.sInstance.AlwaysMessageList[0]);
+        quests.CurrentQuestID = 1;
         Station(GridArithmetic.CentreScreenMapCoords(), 100);
         p.Run("wait 0.5");
         Assert.True(GUIPanelManager.GetPanel("ClearedMessage").gameObject.active);
         Assert.Contains("[label GUI/ClearedMessage/RewardText] x10,000", Game.Screen);
         p.Run("tap GUI/ClearedMessage");
-        Assert.Equal(0, quests.CurrentQuestID);
+        Assert.Equal(1, quests.CurrentQuestID);
         p.Run("wait 2");
         p.Run("tap GUI/ClearedMessage");
         Assert.Equal(60000, PlayerFinances.sInstance.PlayerFunds);
-        Assert.Equal(1, quests.CurrentQuestID);
+        Assert.Equal(2, quests.CurrentQuestID);
         Assert.False(GUIPanelManager.GetPanel("ClearedMessage").gameObject.active);
-        Assert.Equal(GameString.GetString("QUEST_1"), MessageArea.sInstance.AlwaysMessageList[0]);
+        p.Run("wait 3");
+        Assert.Equal(GameString.GetString("QUEST_2"), MessageArea.sInstance.AlwaysMessageList[0]);
         Assert.Empty(Debug.Errors);
     }
 

@@ -20,10 +20,10 @@ public class TutorialTests
         return p;
     }
 
-    [Fact]
-    public void ANewGamePlaysTheOpeningAndTheTutorialThenTheNextStartGoesStraightToPlay()
+    /// <summary>A new game played through the opening and the first-run tutorial.</summary>
+    static Player FirstRun(string name)
     {
-        var p = Game.Start("first-run");
+        var p = Game.Start(name);
         Assert.False(GUIGameFace.sInstance.gameObject.active);
         Assert.False(GameInputManager2.sInstance.enabled);
         p.Run("wait 10");
@@ -40,11 +40,18 @@ public class TutorialTests
         Taps(p, Enumerable.Range(6, 10).Select(i => T + "Step" + i.ToString("00") + "/NextStep").ToArray());
         Assert.Contains("[label TutorialPanel(Clone)/Step13/MessageBox/Message] Select First Point", Game.Screen);
         Taps(p, T + "Step16/EndTutorial");
+        return p;
+    }
 
+    [Fact]
+    public void ANewGamePlaysTheOpeningAndTheTutorialThenTheNextStartGoesStraightToPlay()
+    {
+        var p = FirstRun("first-run");
         Assert.Null(GameObject.Find("TutorialPanel(Clone)"));
         Assert.Single(StationManager.sInstance.StationList);
         Assert.Equal(3, BuildingsManager.sInstance.Buildings.Count);
-        Assert.Equal(-1, GUIPanelManager.GetTutorialSequence());
+        // The first quest's tutorial follows.
+        Assert.Equal(2, GUIPanelManager.GetTutorialSequence());
         Assert.Equal(0, QuestManager.GetInstance().CurrentQuestID);
         Assert.Equal(0, PlayerPrefs.GetInt("1_Tutorial"));
         Assert.True(GUIGameFace.sInstance.gameObject.active);
@@ -60,22 +67,95 @@ public class TutorialTests
         Assert.Equal(0, QuestManager.GetInstance().CurrentQuestID);
     }
 
-    [Fact]
-    public void QuestTutorialFourStartsAtItsQuestAndWaitsForTheHudButton()
+    const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
+
+    /// <summary>The quest before, cleared: the next quest starts with its tutorial (after the rank-up, where the level changes).</summary>
+    static void StartQuest(Player p, int quest)
     {
-        var p = Game.Start("quest-tutorial", saved: Game.Returning);
-        QuestManager.GetInstance().CurrentQuestID = 3;
+        QuestManager.GetInstance().CurrentQuestID = quest - 1;
         QuestManager.GetInstance().NextQuest();
-        p.Run("wait 0.1");
-        Assert.Equal(4, GUIPanelManager.GetTutorialSequence());
-        Assert.False(QuestManager.GetInstance().enabled);
-        Taps(p, "QuestTutorial4(Clone)/Step1/NextStep", "QuestTutorial4(Clone)/Step2/NextStep");
-        Assert.Equal(3, GUIPanelManager.GetTutorialStep());
-        Taps(p, "GUI/GameFace/Menu/Build");
-        Assert.Equal(4, GUIPanelManager.GetTutorialStep());
-        Assert.True(GameObject.Find("QuestTutorial4(Clone)/Step4") != null);
-        Assert.True(GUIPanelManager.GetPanel("Build").gameObject.active);
+        p.Run("wait 3");
+    }
+
+    static void AssertEndedAndCleared(int quest)
+    {
+        Assert.Equal(-1, GUIPanelManager.GetTutorialSequence());
+        Assert.Equal(quest, QuestManager.GetInstance().CurrentQuestID);
+        Assert.True(GUIPanelManager.GetPanel("ClearedMessage").gameObject.active);
         Assert.Empty(UnityEngine.Debug.Errors);
+    }
+
+    [Fact]
+    public void QuestTutorialTwoFollowsTheFirstRunAndItsHouseClearsTheFirstQuest()
+    {
+        var p = FirstRun("quest-tutorial-2");
+        const string Q = "tap QuestTutorial2(Clone)/";
+        Game.Play(p, Q + "Step1/NextStep", Q + "Step2/NextStep", "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding");
+        Assert.Equal(6, GUIPanelManager.GetTutorialStep());
+        // The map is dragged back to the city, then the house is confirmed.
+        Game.Play(p, "drag 200 300 600 300", "wait 3", "tap GUI/Cloud/Cloud/CloudConfirm", "wait 35");
+        Assert.Equal(4, BuildingsManager.sInstance.GetEstablishedCount());
+        AssertEndedAndCleared(0);
+    }
+
+    /// <summary>Tutorials 3 and 4: a building of the category is placed, tapped while it is built and finished with a gold ticket.</summary>
+    static void BuildingTutorial(int sequence, int quest, string category)
+    {
+        var p = Game.Start("quest-tutorial-" + sequence, saved: Game.Returning);
+        Game.Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding", "tap GUI/Cloud/Cloud/CloudConfirm");
+        StartQuest(p, quest);
+        string Q = "tap QuestTutorial" + sequence + "(Clone)/";
+        Game.Play(p, Q + "Step1/NextStep", Q + "Step2/NextStep", "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_" + category,
+            "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 480 230", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm", "tap Level01/Building(Clone)");
+        Assert.Equal(9, GUIPanelManager.GetTutorialStep());
+        Game.Play(p, "tap GUI/GoldTicketDialog/ButtonYes", Q + "Step10/NextStep");
+        var building = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
+        Assert.True(building.IsEstablished);
+        Assert.Equal(category, BuildingSetups.sBuildingsToSetup[building.BuildingSetupIndex].Category.ToString());
+        AssertEndedAndCleared(quest);
+    }
+
+    [Fact]
+    public void QuestTutorialThreeAtTheBusinessQuestPlacesAnOfficeAndFinishesItWithAGoldTicket()
+    {
+        BuildingTutorial(3, 2, "Office");
+    }
+
+    [Fact]
+    public void QuestTutorialFourAtTheProductionQuestPlacesAFactoryAndFinishesItWithAGoldTicket()
+    {
+        BuildingTutorial(4, 4, "Production");
+    }
+
+    [Fact]
+    public void QuestTutorialFiveAtTheResearchQuestPagesToTheSecondHouseAndResearchesIt()
+    {
+        var p = Game.Start("quest-tutorial-5", saved: Game.Returning);
+        StartQuest(p, 6);
+        const string Q = "tap QuestTutorial5(Clone)/";
+        Game.Play(p, Q + "Step1/NextStep", Q + "Step2/NextStep", "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_House",
+            "tap GUI/Build/ArrowRight", Q + "Step7/NextStep", Q + "Step8/NextStep");
+        Assert.Equal(9, GUIPanelManager.GetTutorialStep());
+        // Unlock ends the tutorial; the research it starts clears the quest when it is done.
+        Game.Play(p, "tap " + Cards + "CardBuilding/StatusButton/ButtonUnlock", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes", "tap GUI/Build/Close", "wait 60");
+        Assert.Equal((int)eUnlockLevel.Complete, UnlockManager.GetInstance().BuildingUnlock[1]);
+        AssertEndedAndCleared(6);
+    }
+
+    [Fact]
+    public void QuestTutorialSixAtTheUpgradeQuestWalksThroughTheTrainPanel()
+    {
+        var p = TrainTests.Joined("quest-tutorial-6");
+        TrainTests.PickTrain(p);
+        Game.Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes", "wait 5");
+        StartQuest(p, 5);
+        const string Q = "tap QuestTutorial6(Clone)/";
+        Game.Play(p, Q + "Step1/NextStep", "tap GUI/GameFace/IconPool/TrainIcon(Clone)", Q + "Step3/NextStep", "tap GUI/Train/BottomGroup/Upgrade",
+            "tap GUI/Train/TrainUpgrade_4", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes", "tap GUI/Train/ChangeView/ChangeViewClose");
+        Assert.Equal(7, GUIPanelManager.GetTutorialStep());
+        Game.Play(p, "tap GUI/Train/SwitchView", "tap GUI/Train/ViewModeGroup/SwitchViewBack", "tap GUI/Train/Close");
+        Assert.Equal(4, RouteManager.sInstance.Trains.Single().getNumberCarriagesTotal());
+        AssertEndedAndCleared(5);
     }
 
     [Fact]
