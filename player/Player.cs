@@ -106,12 +106,13 @@ public class Player
         GameObject go = Engine.Find(path.StartsWith("/") ? path : "/" + path);
         if (go == null) { Debug.LogError("tap: no active object at " + path); return; }
         // A finger presses where the object is drawn; one whose colliders are all off takes no tap.
-        if (go.GetComponent<Collider>() != null && Engine.Tappable(go) == null) { Debug.LogError("tap: reached nothing, the collider is off at " + path); return; }
+        Func<bool> switchedOff = () => go.GetComponent<Collider>() != null && Engine.Tappable(go) == null;
+        if (switchedOff()) { Debug.LogError("tap: reached nothing, the collider is off at " + path); return; }
         Vector3 screen = ScreenPoint(go);
         Engine.TapTarget = go;
         Input.SetMouse(true, screen);
         Frames(1);
-        if (go.GetComponent<Collider>() != null && Engine.Tappable(go) == null) Debug.LogError("tap: released on nothing, " + path + " was switched off");
+        if (switchedOff()) Debug.LogError("tap: released on nothing, " + path + " was switched off");
         Input.SetMouse(false, screen);
         Frames(1);
         Engine.TapTarget = null;

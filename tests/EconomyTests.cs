@@ -152,17 +152,23 @@ public class EconomyTests
         Assert.Empty(Debug.Errors);
     }
 
+    /// <summary>From the shop, the first special train's use button, the two stations' platforms, confirm.</summary>
+    static void UseSpecialTrain(Player p)
+    {
+        foreach (string c in new[] { "tap GUI/GameFace/Menu/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
+        {
+            p.Run(c);
+            p.Run("wait 1");
+        }
+    }
+
     [Fact]
     public void AnOwnedSpecialTrainIsPlacedFromTheShopWithSixCarriages()
     {
         var p = TrainTests.Joined("use-train-placed");
         ItemController.GetInstance().AddItem("Train05_A", 1);
         int funds = PlayerFinances.sInstance.PlayerFunds;
-        foreach (string c in new[] { "tap GUI/GameFace/Menu/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
-        {
-            p.Run(c);
-            p.Run("wait 1");
-        }
+        UseSpecialTrain(p);
         TrainController train = RouteManager.sInstance.Trains.Single();
         Assert.Equal("Train05_A", train.TrainName);
         Assert.Equal(6, train.getNumberCarriagesCurrent());
@@ -177,11 +183,7 @@ public class EconomyTests
     public void WithNoSpecialTrainOwnedTheUseButtonTakesNoTap()
     {
         var p = TrainTests.Joined("use-train-none");
-        foreach (string c in new[] { "tap GUI/GameFace/Menu/Item", "tap GUI/Item/ButtonUseTrain1", TrainTests.TapGizmo(0, 3), TrainTests.TapGizmo(1, 1), "tap GUI/Item/DialogBox/CloudConfirm", "wait 5" })
-        {
-            p.Run(c);
-            p.Run("wait 1");
-        }
+        UseSpecialTrain(p);
         Assert.Contains("Error: tap: reached nothing, the collider is off at GUI/Item/ButtonUseTrain1", Game.Screen);
         Assert.NotEqual(GameInputManager2State.creatingTrains, GameInputManager2.sInstance.state);
         Assert.Empty(RouteManager.sInstance.Trains);
