@@ -27,6 +27,13 @@ public static class Game
         }
     }
 
+    /// <summary>A press and release where a point of the map is drawn (a finger on a building or a platform).</summary>
+    public static string TapAt(Vector3 world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(world);
+        return string.Format("drag {0:0} {1:0} {0:0} {1:0}", s.x, s.y);
+    }
+
     /// <summary>A start with the given saved values already in the data folder (e.g. a returning player's).</summary>
     public static Player Start(string name, bool fresh = true, params (string key, int value)[] saved)
     {

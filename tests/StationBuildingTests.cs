@@ -120,6 +120,25 @@ public class StationBuildingTests
     }
 
     [Fact]
+    public void ABuildingUnderConstructionTappedAnywhereInItsCellOffersTheGoldTicket()
+    {
+        var p = Game.Start("tap-building", saved: Game.Returning);
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        ChooseBuilding(p);
+        Play(p, "drag 480 200 480 230", "wait 2", "tap " + Confirm);
+        Vector3 at = BuildingsManager.sInstance.Buildings.Single().transform.position;
+        foreach (float dx in new[] { -3f, 0, 3f })
+            foreach (float dz in new[] { -3f, 0, 3f })
+            {
+                Play(p, TapAt(at + new Vector3(dx, 0, dz)), "wait 1");
+                Assert.True(GameObject.Find("GUI/GoldTicketDialog").active, "no dialog at " + dx + ", " + dz);
+                Play(p, "tap GUI/GoldTicketDialog/ButtonNo");
+            }
+        Assert.Empty(UnityEngine.Debug.Errors);
+    }
+
+    [Fact]
     public void DeleteModeRemovesTheBuildingThenTheSecondStationWithItsCity()
     {
         var p = Game.Start("delete", saved: Game.Returning);

@@ -18,8 +18,7 @@ public class TrainTests
     /// <summary>A press and release on the map where the platform's gizmo shows.</summary>
     internal static string TapGizmo(int station, int platform)
     {
-        Vector3 s = OnScreen(StationAt(station).GetPlatform(platform).GizmoObject.transform.position);
-        return string.Format("drag {0:0} {1:0} {0:0} {1:0}", s.x, s.y);
+        return Game.TapAt(StationAt(station).GetPlatform(platform).GizmoObject.transform.position);
     }
 
     /// <summary>

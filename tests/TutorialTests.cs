@@ -98,18 +98,21 @@ public class TutorialTests
         AssertEndedAndCleared(0);
     }
 
-    /// <summary>Tutorials 3 and 4: a building of the category is placed, tapped while it is built and finished with a gold ticket.</summary>
+    /// <summary>Tutorials 3 and 4: a building of the category is placed beside a house, tapped while it is built and finished with a gold ticket.</summary>
     static void BuildingTutorial(int sequence, int quest, string category)
     {
         var p = Game.Start("quest-tutorial-" + sequence, saved: Game.Returning);
-        Game.Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Game.Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding", "tap GUI/Cloud/Cloud/CloudConfirm",
+            "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 480 230", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
         StartQuest(p, quest);
         string Q = "tap QuestTutorial" + sequence + "(Clone)/";
         Game.Play(p, Q + "Step1/NextStep", Q + "Step2/NextStep", "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap GUI/Build/Categories/Category_" + category,
-            "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 480 230", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm", "tap Level01/Building(Clone)");
+            "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding", "drag 480 200 460 140", "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
+        var building = BuildingsManager.sInstance.Buildings.Last().GetComponent<PlayerBuildingControl>();
+        Assert.Equal(2, BuildingsManager.sInstance.Buildings.Count);
+        Game.Play(p, Game.TapAt(building.transform.position));
         Assert.Equal(9, GUIPanelManager.GetTutorialStep());
         Game.Play(p, "tap GUI/GoldTicketDialog/ButtonYes", Q + "Step10/NextStep");
-        var building = BuildingsManager.sInstance.Buildings.Single().GetComponent<PlayerBuildingControl>();
         Assert.True(building.IsEstablished);
         Assert.Equal(category, BuildingSetups.sBuildingsToSetup[building.BuildingSetupIndex].Category.ToString());
         AssertEndedAndCleared(quest);

@@ -102,8 +102,8 @@ namespace UnityEngine
         public bool enabled { get { return isEnabled; } set { isEnabled = value; } }
         public bool isTrigger;
         public PhysicMaterial material;
-        /// <summary>The hit distance along the ray (its direction of any length), or -1.</summary>
-        internal virtual float Intersect(Ray ray, float radius) { return -1; }
+        /// <summary>The hit distance along the ray (its direction of any length), or -1, and the hit point.</summary>
+        internal virtual float Intersect(Ray ray, float radius, out Vector3 point) { point = ray.origin; return -1; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
     public class PhysicMaterial : Object { }
@@ -112,23 +112,30 @@ namespace UnityEngine
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
-        internal override float Intersect(Ray ray, float radius)
+        internal override float Intersect(Ray ray, float radius, out Vector3 point)
         {
+            point = ray.origin;
             Vector3 o = transform.InverseTransformPoint(ray.origin);
             Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             Vector3 s = transform.lossyScale;
             Vector3 pad = new Vector3(radius / Mathf.Max(Mathf.Abs(s.x), 1e-6f), radius / Mathf.Max(Mathf.Abs(s.y), 1e-6f), radius / Mathf.Max(Mathf.Abs(s.z), 1e-6f));
             Vector3 min = center - size * 0.5f - pad, max = center + size * 0.5f + pad;
-            float tmin = 0, tmax = float.PositiveInfinity;
+            float tmin = 0, tmax = float.PositiveInfinity, face = 0;
+            int axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 float oi = o[i], di = d[i];
                 if (Mathf.Abs(di) < 1e-9f) { if (oi < min[i] || oi > max[i]) return -1; continue; }
                 float t1 = (min[i] - oi) / di, t2 = (max[i] - oi) / di;
                 if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                tmin = Mathf.Max(tmin, t1); tmax = Mathf.Min(tmax, t2);
+                if (t1 > tmin) { tmin = t1; axis = i; face = di > 0 ? min[i] : max[i]; }
+                tmax = Mathf.Min(tmax, t2);
                 if (tmin > tmax) return -1;
             }
+            // The hit lies on the face it enters, as a physics engine gives it.
+            Vector3 local = o + d * tmin;
+            if (axis >= 0) local[axis] = face;
+            point = transform.TransformPoint(local);
             return tmin;
         }
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); } }
@@ -153,9 +160,10 @@ namespace UnityEngine
                 foreach (var c in go.components.OfType<Collider>().ToArray())
                 {
                     if (!c.isEnabled || c.destroyed) continue;
-                    float t = c.Intersect(new Ray(ray.origin, dir), radius);
+                    Vector3 point;
+                    float t = c.Intersect(new Ray(ray.origin, dir), radius, out point);
                     if (t < 0 || t > distance) continue;
-                    yield return new RaycastHit { collider = c, point = ray.origin + dir * t, distance = t, normal = -dir };
+                    yield return new RaycastHit { collider = c, point = point, distance = t, normal = -dir };
                 }
         }
         public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
