@@ -138,6 +138,51 @@ public class StationBuildingTests
         Assert.Empty(UnityEngine.Debug.Errors);
     }
 
+    /// <summary>Drags the map until the screen centre, where the preview stands, is over a point of the map.</summary>
+    static void CentreOn(Player p, Vector3 target)
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            Vector3 d = target - GridArithmetic.CentreScreenMapCoords();
+            if (Mathf.Abs(d.x) < 2 && Mathf.Abs(d.z) < 2) return;
+            Vector3 move = new Vector3(d.x, d.z) / 2.3f;
+            Vector3 to = new Vector3(480, 320) - move * Mathf.Min(1, 250 / move.magnitude);
+            Play(p, string.Format("drag 480 320 {0:0} {1:0}", to.x, to.y), "wait 2");
+        }
+    }
+
+    [Fact]
+    public void ACityAtLevelThreeTakesAHouseWithinItsWiderRangeAndRefusesOneBeyond()
+    {
+        var p = Game.Start("city-range", saved: new[] { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0), ("1_playerFunds", 100000) });
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        var city = Level01GlobalRules.sInstance.cityControllerArr[0].GetComponent<CityControllerRules>();
+        Vector3 at = city.transform.position;
+        foreach (float x in new[] { -40f, -20, 0, 20, 40 })
+        {
+            ChooseBuilding(p);
+            CentreOn(p, at + new Vector3(x, 0, -50));
+            Play(p, "tap " + Confirm);
+        }
+        p.Run("wait 38");
+        Assert.Equal((50, 3, 120f), (city.cityPopulation, city.citySize, city.cityBuildingRange));
+
+        // 107 from the city: beyond level 2's range of 100, within level 3's.
+        ChooseBuilding(p);
+        CentreOn(p, at + new Vector3(0, 0, -107));
+        Play(p, "tap " + Confirm, "wait 38");
+        Assert.Equal(6, BuildingsManager.sInstance.Buildings.Count);
+        Assert.Equal(60, city.cityPopulation);
+        Assert.DoesNotContain("[label Dialog(Clone)/Message] Dialog Bad Position", Game.Screen);
+
+        ChooseBuilding(p);
+        CentreOn(p, at + new Vector3(0, 0, -127));
+        Play(p, "tap " + Confirm);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Bad Position", Game.Screen);
+        Assert.Equal(6, BuildingsManager.sInstance.Buildings.Count);
+    }
+
     [Fact]
     public void DeleteModeRemovesTheBuildingThenTheSecondStationWithItsCity()
     {
