@@ -31,7 +31,7 @@ public static class Game
     public static string TapAt(Vector3 world)
     {
         Vector3 s = Camera.main.WorldToScreenPoint(world);
-        return string.Format("drag {0:0} {1:0} {0:0} {1:0}", s.x, s.y);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} {1}", s.x, s.y);
     }
 
     /// <summary>A start with the given saved values already in the data folder (e.g. a returning player's).</summary>

@@ -154,7 +154,7 @@ public class StationBuildingTests
     [Fact]
     public void ACityAtLevelThreeTakesAHouseWithinItsWiderRangeAndRefusesOneBeyond()
     {
-        var p = Game.Start("city-range", saved: new[] { ("AccountHasBeenSetup", 1), ("1_Tutorial", 0), ("1_playerFunds", 100000) });
+        var p = Game.Start("city-range", saved: Game.Returning.Append(("1_playerFunds", 100000)).ToArray());
         ChooseStation(p);
         Play(p, "tap " + Confirm);
         var city = Level01GlobalRules.sInstance.cityControllerArr[0].GetComponent<CityControllerRules>();

@@ -49,8 +49,7 @@ public class TrackTests
 
     static void Tap(Player p, Vector3 world)
     {
-        Vector3 a = Screen(world);
-        p.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {0} {1}", a.x, a.y));
+        p.Run(Game.TapAt(world));
         p.Run("wait 1");
     }
 
