@@ -46,12 +46,11 @@ public class LinearRailNode : BaseRailNode
 	// get point from specified distance relative to the node
 	public override Vector3 PointInNode(float distance)
 	{
-		if (_link.Next != null)
+		// A next node at this node's own position gives zero length, and the point is Position.
+		if (_link.Next != null && _length > 0)
 		{
 			IRailNode next		= _link.Next.Value;
 			Vector3[] path 		= {Position, next.Position};
-			// With zero length this divides by zero, so it only makes sense while a next node
-			// exists.
 			float pathPercent 	= distance / _length;
 			Vector3 point 		= iTween.PointOnPath(path, pathPercent);
 			return point;
@@ -96,7 +95,7 @@ public class LinearRailNode : BaseRailNode
 				float lastLength		= _lengthHistory[_lengthHistory.Count - 1];
 				if (_length != lastLength)
 				{
-					if (_lengthHistory.Count == _routeManager.linearHistoryLength)
+					while (_lengthHistory.Count >= _routeManager.linearHistoryLength)
 					{
 						_lengthHistory.RemoveAt(0);
 					}

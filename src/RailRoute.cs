@@ -361,10 +361,10 @@ public class RailRoute : IRoute
         }
 
         // The route now ends at node. A turn, curve or tunnel end is capped with a linear node at
-        // node's position.
+        // node's end position.
         if (_nodes.Last.Value.Type == "Turn" || _nodes.Last.Value.Type == "Curve" || _nodes.Last.Value.Type == "Tunnel")
         {
-            IRailNode linear = new LinearRailNode(node.Position, node.RaisedHeight);
+            IRailNode linear = new LinearRailNode(node.EndPosition, node.RaisedHeight);
             AddNode(linear);
         }
 

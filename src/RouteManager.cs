@@ -1455,7 +1455,8 @@ public class RouteManager : MonoBehaviour
 	
 	/// <summary>
 	/// Creates the junction now, unless JoinRouteToRoute already found a loose EndToEnd junction at
-	/// the target's start (_junctionCreated). In that case the existing junction is reused.
+	/// the target's start (_junctionCreated). In that case the existing junction is reused. An
+	/// EndToEnd twin junction is made in the EndToEnd branch below, at the twin curve's end.
 	/// </summary>
 	private void FinalizeConnectingToTrack (IRoute route)
 	{
@@ -1465,7 +1466,7 @@ public class RouteManager : MonoBehaviour
 		{
 			junction = CreateJunction(_connectingNode, _connectPoint, _currentJunctionType);
 			
-			if (_actionToTake == PossibleActions.beforeDoubleExtending)
+			if (_actionToTake == PossibleActions.beforeDoubleExtending && _currentJunctionType != JunctionType.EndToEnd)
 			{
 				twinJunction = CreateJunction(_twinConnectingNode, GetTwinPoint(_connectPoint, _connectingNode, false), _currentJunctionType);
 			}
@@ -3000,7 +3001,7 @@ public class RouteManager : MonoBehaviour
 		
 		if (_currentStationQueue.Contains(station))
 		{
-			action.Index = _currentStationQueue.LastIndexOf(station);
+			action.Index = _currentStationQueue.IndexOf(station);
 			action.Added = false;
 			_currentStationQueue.Remove(station);
 		}
@@ -4422,8 +4423,9 @@ public class RouteManager : MonoBehaviour
 		
 	/// <summary>
 	/// Overrides boneCount and boneDistance for junction pieces and picks the left or right prefab.
-	/// Nothing and ConnectToFollowing use opposite sign tests on the same vector. Returns null for
-	/// any other junction type.
+	/// Nothing and ConnectToOrigin (whose curve arrives against the target, as Nothing's does) and
+	/// ConnectToFollowing use opposite sign tests on the same vector. Returns null for any other
+	/// junction type.
 	/// </summary>
 	private GameObject GetJunctionTrackSection(IRailNode node, ref int boneCount, ref float boneDistance)
 	{
@@ -4503,7 +4505,7 @@ public class RouteManager : MonoBehaviour
 				}
 			}
 		}
-		if (junction.Junction.Type == JunctionType.Nothing)
+		if (junction.Junction.Type == JunctionType.Nothing || junction.Junction.Type == JunctionType.ConnectToOrigin)
 		{
 			boneCount = 3;
 			boneDistance = 60f;

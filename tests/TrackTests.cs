@@ -304,4 +304,45 @@ public class TrackTests
         Assert.True(route.FirstNode.Next.Value.IsOccupying);
         Assert.Empty(Debug.Errors);
     }
+
+    [Fact]
+    public void SplittingATrackRightAfterATurnEndsItWhereTheTurnEnds()
+    {
+        var p = TwoStations("track-split-turn");
+        ChooseRail(p);
+        Vector3 a = Rail(1, 1).Position;
+        Drag(p, a, a + new Vector3(80, 0, 0));
+        Drag(p, a + new Vector3(78, 0, 0), a + new Vector3(140, 0, -40));
+        Play(p, "tap " + Confirm, "tap " + Yes);
+        IRoute route = Routes.Single();
+        IRailNode turn = route.LastNode.Previous.Value;
+        Assert.Equal("Turn", turn.Type);
+
+        // As deleting does for a node with track after it.
+        route.SplitAtNode(turn);
+        Assert.Same(turn, route.LastNode.Previous.Value);
+        Assert.Equal(turn.EndPosition, route.LastNode.Value.Position);
+        Assert.Equal(0, route.LastNode.Value.Length);
+    }
+
+    [Fact]
+    public void AJunctionWhereATrackJoinsAnotherAgainstItsDirectionIsDrawn()
+    {
+        var p = TwoStations("track-connect-origin", 200000);
+        Vector3 a = Rail(1, 1).Position, b = Rail(1, 2).Position;
+        ChooseRail(p);
+        Drag(p, a, a + new Vector3(200, 0, 0));
+        Play(p, "tap " + Confirm, "tap " + Yes);
+        ChooseRail(p);
+        Drag(p, b, b + new Vector3(100, 0, 0));
+        Play(p, "tap " + Confirm, "tap " + Yes);
+
+        // The calls that finish a drag joining a track from ahead (FinalizeConnectingToTrack).
+        IRailNode target = Rail(1, 1).Route.FirstNode.Next.Value;
+        Junction junction = target.Route.JunctionSplit(target, a + new Vector3(150, 0, 0), JunctionType.ConnectToOrigin);
+        Rail(1, 2).Route.AddNode(junction.TurningNode);
+        RouteManager.sInstance.PlaceTrack(junction.OriginNode);
+        Assert.NotEmpty(Pieces(junction.OriginNode));
+        Assert.Empty(Debug.Errors);
+    }
 }
