@@ -125,8 +125,10 @@ public class CreateTrainGlobal : MonoBehaviour
 
         //destroy stuff
 
-        foreach (Transform child in theTrain.transform)
+        // Backwards, since DestroyImmediate takes each child out of the list at once.
+        for (int index = theTrain.transform.childCount - 1; index >= 0; index--)
         {
+            Transform child = theTrain.transform.GetChild(index);
             if (child != theTrain.transform)
             {
                 DestroyImmediate(child.gameObject);

@@ -68,26 +68,24 @@ public class GUITrainPanel : GUIPanel
 
 		// Skips the slide-in while a tween is still moving the top group, so the groups are not
 		// offset twice.
-		if (TopGroup.GetComponent<iTween> () != null) {
-			return;
-		}
-
-		// ads remover pack has been purchased
-		if ((EL_Singleton<ItemController>.GetInstance().GetItemCount("AdsRemover")) > 0) {
-			// show at default position
-			if (EL_Singleton<QuestManager>.GetInstance().CurrentQuestID >= 7) {
-				// but to bottom
-				this.BottomGroup.transform.localPosition = new Vector3(0, -2, 0);
-			} else {
-				this.BottomGroup.transform.localPosition = new Vector3(0, 72, 0);
+		if (TopGroup.GetComponent<iTween> () == null) {
+			// ads remover pack has been purchased
+			if ((EL_Singleton<ItemController>.GetInstance().GetItemCount("AdsRemover")) > 0) {
+				// show at default position
+				if (EL_Singleton<QuestManager>.GetInstance().CurrentQuestID >= 7) {
+					// but to bottom
+					this.BottomGroup.transform.localPosition = new Vector3(0, -2, 0);
+				} else {
+					this.BottomGroup.transform.localPosition = new Vector3(0, 72, 0);
+				}
 			}
-		}
 
-		TopGroup.transform.Translate (Vector3.up * 400f);
-		BottomGroup.transform.Translate (Vector3.up * -400f);
+			TopGroup.transform.Translate (Vector3.up * 400f);
+			BottomGroup.transform.Translate (Vector3.up * -400f);
 		
-		iTween.MoveBy (TopGroup, iTween.Hash ("y", -400, "islocal", true, "easetype", iTween.EaseType.easeInOutQuad, "time", 0.3f));
-		iTween.MoveBy (BottomGroup, iTween.Hash ("y", 400, "islocal", true, "easetype", iTween.EaseType.easeInOutQuad, "time", 0.3f));
+			iTween.MoveBy (TopGroup, iTween.Hash ("y", -400, "islocal", true, "easetype", iTween.EaseType.easeInOutQuad, "time", 0.3f));
+			iTween.MoveBy (BottomGroup, iTween.Hash ("y", 400, "islocal", true, "easetype", iTween.EaseType.easeInOutQuad, "time", 0.3f));
+		}
 		
 		// hide game panel
 		GUIGameFace.sInstance.gameObject.SetActiveRecursively(false);
@@ -219,6 +217,10 @@ public class GUITrainPanel : GUIPanel
 								this.TopGroup.transform.localPosition = new Vector3 (this.TopGroup.transform.localPosition.x, 360, this.TopGroup.transform.localPosition.z);
 								this.BottomGroup.transform.localPosition = new Vector3 (this.BottomGroup.transform.localPosition.x, 70, this.BottomGroup.transform.localPosition.z);
 
+								// SE sound
+								SoundController.SetOnlySEClipsOnOff (true);
+
+								CameraControl.sInstance.LightCameraEnabled (false);
 								this.Hide ();
 								this.TargetTrain = null;
 								GUIPanelManager.IsTrainView = false;

@@ -920,11 +920,6 @@ public class TrainController : MonoBehaviour
 					section.gameObject.transform.Rotate(-90, 90, 0);
 				}
 			}
-
-			if( position != null ) {
-				// Sections that were placed directly are lowered by 10 after positioning.
-				section.gameObject.transform.position -= new Vector3(0,10,0);
-			}
 		}
 	}
 	

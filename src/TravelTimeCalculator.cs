@@ -116,10 +116,13 @@ public class TravelTimeCalculator
 		}
 		else
 		{
-			if (node.Distance + node.Length >= node.Route.Length - this._arrivalSlowDownDistance)
+			// A train at rest does not brake (TrainController.CheckArrival brakes only at speed), so
+			// a node it starts at rest is timed as outside the slowdown zone.
+			if (node.Distance + node.Length > node.Route.Length - this._arrivalSlowDownDistance && this._currentVelocity > 0)
 			{
 				slowDown = true;
-				slowDownDistance = node.Route.Length - this._arrivalSlowDownDistance - node.Distance;
+				// The part of the node before the zone; none when the node lies wholly in it.
+				slowDownDistance = Mathf.Max(0, node.Route.Length - this._arrivalSlowDownDistance - node.Distance);
 			}
 			else
 			{
@@ -138,7 +141,7 @@ public class TravelTimeCalculator
 		}
 		else
 		{
-			float timeToReachMax = (this._maxVelocity - this._currentVelocity) / this._maxAcceleration;
+			float timeToReachMax = (maxVelocity - this._currentVelocity) / this._maxAcceleration;
 			float distanceTravelledAtMaxAcceleration = this._currentVelocity * timeToReachMax + 0.5f * this._maxAcceleration * timeToReachMax * timeToReachMax;
 			
 			if (distanceTravelledAtMaxAcceleration > distanceToTravel)
@@ -172,6 +175,12 @@ public class TravelTimeCalculator
 			return timeOnNode;
 		}
 		
+		// The rest of the node lies in the zone, where the train brakes evenly to a stop at the
+		// route's end: its speed falls with the root of the distance left.
+		float brakeDistance = node.Route.Length - node.Distance - distanceToTravel;
+		float exitVelocity = this._currentVelocity * Mathf.Sqrt(Mathf.Max(0, 1 - (node.Length - distanceToTravel) / brakeDistance));
+		timeOnNode += 2 * (node.Length - distanceToTravel) / (this._currentVelocity + exitVelocity);
+		this._currentVelocity = exitVelocity;
 		return timeOnNode;
 	}
 	

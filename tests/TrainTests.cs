@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -69,6 +70,7 @@ public class TrainTests
         p.Run("wait 5");
         Assert.True(train._started);
         Assert.InRange(train.transform.Find("Bone01").position.z, 60f, 300f);
+        Assert.True(train.transform.Find("Bone01").position.y >= RouteManager.sInstance.surfaceHeight);
         p.Run("wait 120");
         // Each arrival pays at least the carriages' profit and effect: 3 * (100 + 10).
         Assert.True(StationAt(0).Profits >= 330 && StationAt(1).Profits >= 330);
@@ -172,6 +174,10 @@ public class TrainTests
         Assert.Empty(TrainGenerator.GetInstance().GeneratedTrainList);
         Assert.False(GUITrainPanel.sInstance.gameObject.active);
         Assert.True(GUIGameFace.sInstance.gameObject.active);
+        // The train view is left as Close leaves it: effects heard again, the light camera off.
+        Assert.False(GUIPanelManager.IsTrainView);
+        Assert.DoesNotContain(SoundController.sInstance.GetComponents<AudioSource>(), s => s.mute);
+        Assert.False(CameraControl.sInstance.DirectionalLight.enabled);
         // The next train's icon shows again on the map.
         PickTrain(p);
         Play(p, Yes, "wait 5");
@@ -291,6 +297,50 @@ public class TrainTests
         Assert.True(Vector3.Distance(cam.parent.position, cam.position) < 0.01f);
         Assert.True(Vector3.Distance(before, cam.position) > 5);
         Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void ARebuiltTrainKeepsNoOldPieceAndTheStatePanelScrollsAsFarAtEachOpening()
+    {
+        Game.Start("train-rebuild", saved: Game.Returning);
+        // Direct calls, no frames: four trains that are not placed on a route.
+        var trains = Enumerable.Range(0, 4).Select(i => TrainGenerator.GetInstance().GetNewTrain(0, 3)).ToList();
+        // A base object with a second piece besides the front car.
+        new GameObject("Shadow").transform.parent = trains[0].transform;
+        TrainGenerator.GetInstance().ModifyTrainLength(trains[0], 4);
+        Assert.Equal(new[] { "Bone01" }, trains[0].transform.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(4, Carriages(trains[0].GetComponent<TrainController>()));
+
+        // Four plates, one beyond the three that fit: the second opening scrolls no further.
+        var panel = GameObject.Find("GUI").GetComponentsInChildren<GUITrainStatePanel>(true).Single();
+        panel.OnPreShow();
+        float max = panel.scrollMaxY;
+        panel.OnClose();
+        panel.OnPreShow();
+        Assert.Equal(max, panel.scrollMaxY);
+    }
+
+    static float PathTime(float arrivalDistance, float slowDownFactor, params IRailNode[] nodes)
+    {
+        var route = new RailRoute();
+        foreach (IRailNode node in nodes) route.AddNode(node);
+        var path = new PathData { Routes = new Stack<IRoute>(new IRoute[] { route }) };
+        // Top speed 10, acceleration 1.
+        return new TravelTimeCalculator(slowDownFactor, arrivalDistance, 10, 1, null, null).CalculatePathTime(path);
+    }
+
+    [Fact]
+    public void TravelTimeReachesEachBendsCapAndBrakesToAStopOverTheArrivalDistance()
+    {
+        Game.Start("train-time", saved: Game.Returning);
+        // A quarter bend of radius 200 capped at 5: 5 s to reach 5 over 12.5, the rest at 5.
+        float bend = 100 * Mathf.PI;
+        Assert.Equal(5 + (bend - 12.5f) / 5, PathTime(0, 5 * bend / 90, new LinearRailNode(Vector3.zero, 0),
+            new TurnRailNode(Vector3.zero, 0, 200, 90, false), new LinearRailNode(Vector3.one, 0)), 3);
+        // 450 straight, the last 200 braking from 10 to a stop (40 s), across two nodes: 15 s for the
+        // first 100, 15 s for the next 150 at 10.
+        Assert.Equal(70, PathTime(200, 0, new LinearRailNode(Vector3.zero, 0), new LinearRailNode(Vector3.forward * 100, 0),
+            new LinearRailNode(Vector3.forward * 400, 0), new LinearRailNode(Vector3.forward * 450, 0)), 3);
     }
 
     [Fact]

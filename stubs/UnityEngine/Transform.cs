@@ -121,7 +121,8 @@ namespace UnityEngine
         }
         public Transform FindChild(string path) { return Find(path); }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.parent = null; }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+        // By index over the live list, as Unity's: a child removed meanwhile shifts the rest.
+        public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         internal IEnumerable<Transform> Tree(bool includeInactive)
         {
