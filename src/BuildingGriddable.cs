@@ -179,7 +179,8 @@ public class BuildingGriddable : IGriddable
     }
     /// <summary>
     /// Each field is wrapped as "_value_", so neighbouring values are separated by a double
-    /// underscore. Non-string fields contribute their ToString text.
+    /// underscore. Non-string fields contribute their ToString text, the per-size building counts
+    /// one after another.
     /// </summary>
     public string CalculateSaveString()
     {
@@ -188,7 +189,7 @@ public class BuildingGriddable : IGriddable
         saveString +=  "_" + _griddableType + "_";
         saveString +=  "_" + _buildingPriority + "_";
         saveString +=  "_" + _buildingGridSize + "_";
-        saveString +=  "_" + _belowCitySizeNumBuildings + "_";
+        saveString +=  "_" + string.Join(string.Empty, System.Array.ConvertAll(_belowCitySizeNumBuildings, v => v.ToString())) + "_";
         saveString +=  "_" + _botLeftSquare + "_";
         saveString +=  "_" + _costToDelete + "_";
         saveString +=  "_" + _costToPlace + "_";

@@ -55,7 +55,7 @@ public class CityControllerRules : MonoBehaviour {
 
   public void DeleteAllBuildings () {
    // Each building is also removed from BuildingsManager and its build count is returned before it
-   // is destroyed.
+   // is destroyed. The city's totals, which come only from its completed buildings, go back to 0.
    for (int i = 0; i < playerBuildingArr.Count; i++) {
      if(playerBuildingArr[i] != null){
       PlayerBuildingControl _playerBuildingControl = playerBuildingArr[i];
@@ -76,6 +76,9 @@ public class CityControllerRules : MonoBehaviour {
     }
     // Cleared after the loop so indices stay valid while iterating.
     playerBuildingArr.Clear();
+    cityPopulation = 0;
+    cityBusiness = 0;
+    cityProduction = 0;
     CityGrid.GetInstance().TransformAndGridDelete();    
   }
 

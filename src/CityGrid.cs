@@ -551,10 +551,12 @@ public class CityGrid : IGrid
     public int CalcurateRouteNodeDisntance()
     {
         float _distance = 0.0f;
+        // A node holds one key per cell it occupies; its length is counted once.
+        HashSet<IGriddable> _countedNodes = new HashSet<IGriddable>();
 
         foreach (KeyValuePair<Vector3, IGriddable> _cPair in _gridDict)
         {
-            if (_cPair.Value.GriddableType == "RouteNode")
+            if (_cPair.Value.GriddableType == "RouteNode" && _countedNodes.Add(_cPair.Value))
             {
                 IRailNode _Node = _cPair.Value as IRailNode;
                 _distance += _Node.Length;

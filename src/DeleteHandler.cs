@@ -161,15 +161,15 @@ public class DeleteHandler : MonoBehaviour {
                         BuildingGriddable building = griddable as BuildingGriddable;
                         Vector3 botLeftSquare = building.BotLeftSquare;
                         GameObject buildingGO = building.BuildTransform.gameObject;
-                        // A second tap on a marked building removes the mark; each list drops the
-                        // first match, so a duplicate cost elsewhere in the list may be the one
-                        // removed.
+                        // A second tap on a marked building, on any of its squares, removes the
+                        // mark: the entries at the mark's index in each list.
                         if (botLeftSquareList.Contains(botLeftSquare))
                         {
+                            int markIndex = botLeftSquareList.IndexOf(botLeftSquare);
                             ColorGameObjectDefault(buildingGO);
                             gameObjectsHighlighted.Remove(buildingGO);
-                            gridLocationsToBeCleared.Remove(GridArithmetic.GetGridFromLocation(worldPosition));
-                            costToDeleteList.Remove(building.CostToDelete);
+                            gridLocationsToBeCleared.RemoveAt(markIndex);
+                            costToDeleteList.RemoveAt(markIndex);
                             botLeftSquareList.Remove(botLeftSquare);
                         }
                         else
@@ -222,9 +222,9 @@ public class DeleteHandler : MonoBehaviour {
                     for (int i = 0; i < list.Count && acceptClick == false && i < 5000; i++)
                     {
                         acceptClick = RouteManager.sInstance.AcceptClickStart(mousePos, list[i], new Vector3(-1.0f, -1.0f, -1.0f));
-                        // Shown only when no other message box is open, so one failed candidate
-                        // does not stack dialogs.
-                        if (!acceptClick && GUIDialog.MessageBoxes.Count == 0)
+                        // Shown only when the last candidate fails too and no other message box
+                        // is open.
+                        if (!acceptClick && i == list.Count - 1 && GUIDialog.MessageBoxes.Count == 0)
                         {
                             GUIDialog.Show(GameString.GetString("DIALOG_STATION_OCCUPIED"), GUIDialog.GUIDialogButton.OK);
                         }

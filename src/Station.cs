@@ -273,6 +273,7 @@ public class Station : IGriddable
 	
 	public void EarnBusinessProfits(){
 		this.Profits += this.CityBusiness;
+		this.Profits = Mathf.Clamp(this.Profits,0,999999);
 		
 		this.ShowMoneyIcon();
 	}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -59,5 +60,31 @@ public class GridAndSaveRulesTests
         PlayerPrefs.Save();
         PlayerPrefs.Reload();
         Assert.True(PlayerPrefs.HasKey("AccountHasBeenSetup"));
+    }
+
+    [Fact]
+    public void ARangeCheckCoversEveryCellOfAnOddOrOneWideFootprint()
+    {
+        Game.Start("grid-range", saved: Game.Returning);
+        var grid = CityGrid.GetInstance();
+        // Cell (1, 0, 1): a footprint of 3 runs -1..1 around its root, one of 1 only over it.
+        grid.OccupyCells(new BuildingGriddable(null), new List<Vector3> { new Vector3(15, 0, 15) });
+        Assert.True(grid.IsGridCellRangeOccupied(Vector3.zero, new Vector3(3, 1, 3)));
+        Assert.True(grid.IsGridCellRangeOccupied(new Vector3(1, 0, 0), new Vector3(1, 1, 3)));
+        Assert.False(grid.IsGridCellRangeOccupied(new Vector3(-1, 0, 0), new Vector3(3, 1, 3)));
+    }
+
+    [Fact]
+    public void AGoneBuildingLeavesTheOtherOccupantsOfItsColumn()
+    {
+        Game.Start("grid-column");
+        var grid = CityGrid.GetInstance();
+        var gone = new BuildingGriddable(null, BuildingTypes.cityGeneratedBuilding, 0, Vector3.one, new Vector2[0], Vector3.zero, 0, 0);
+        var above = new BuildingGriddable(null, BuildingTypes.station, 0, Vector3.one, new Vector2[0], Vector3.zero, 0, 0);
+        grid.OccupyCells(gone, new List<Vector3> { new Vector3(5, 1, 5), new Vector3(15, 6, 5) });
+        grid.OccupyCells(above, new List<Vector3> { new Vector3(5, 6, 5) });
+        grid.TransformAndGridDelete();
+        Assert.Same(above, grid.GetOccupierXZ(new Vector3(5, 0, 5), DesiredSelections.station));
+        Assert.Null(grid.GetOccupierXZ(new Vector3(15, 0, 5), DesiredSelections.nothing));
     }
 }

@@ -212,4 +212,43 @@ public class StationBuildingTests
         Assert.Equal(new Vector3(50, 20, 20), size);
         Assert.Empty(UnityEngine.Debug.Errors);
     }
+
+    [Fact]
+    public void DeletingAllBuildingsOfACityTakesBackWhatItsCompletedHouseAdded()
+    {
+        var p = Game.Start("delete-all", saved: Game.Returning);
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        ChooseBuilding(p);
+        Play(p, "drag 480 200 480 230", "wait 2", "tap " + Confirm, "wait 38");
+        var city = Level01GlobalRules.sInstance.cityControllerArr[0].GetComponent<CityControllerRules>();
+        Assert.Equal((10, 2), (city.cityPopulation, city.citySize));
+
+        // DestroyStation calls this before the city goes with its station.
+        city.DeleteAllBuildings();
+        p.Run("wait 3");
+        Assert.Equal((0, 1, 0), (city.cityPopulation, city.citySize, city.station.CityPop));
+    }
+
+    [Fact]
+    public void InDeleteModeATapOnAnotherSquareOfAMarkedBuildingUnmarksIt()
+    {
+        var p = Game.Start("delete-unmark", saved: Game.Returning);
+        ChooseStation(p);
+        Play(p, "tap " + Confirm);
+        // A building two cells by two.
+        BuildingSetups.sBuildingsToSetup[4].buildingGridSize = new Vector3(2, 1, 2);
+        ChooseBuilding(p);
+        Play(p, "drag 480 200 480 230", "wait 2", "tap " + Confirm);
+        GameObject building = BuildingsManager.sInstance.Buildings.Single();
+
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+        Vector3 at = building.transform.position;
+        Play(p, TapAt(at + new Vector3(-5, 0, -5)), "wait 1", TapAt(at + new Vector3(5, 0, 5)), "wait 1");
+        Assert.Empty(DeleteHandler.sInstance.gridLocationsToBeCleared);
+        // The first tap's dialog is still open; its Yes deletes nothing now.
+        Play(p, "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");
+        Assert.Same(building, BuildingsManager.sInstance.Buildings.Single());
+        Assert.Equal(38000, Funds);
+    }
 }

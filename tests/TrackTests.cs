@@ -304,4 +304,19 @@ public class TrackTests
         Assert.True(route.FirstNode.Next.Value.IsOccupying);
         Assert.Empty(Debug.Errors);
     }
+
+    [Fact]
+    public void TheLaidLineCountsEachTrackOnceHoweverManyCellsItCovers()
+    {
+        var p = TwoStations("track-length", 200000);
+        for (int k = 1; k <= 2; k++)
+        {
+            ChooseRail(p);
+            Vector3 a = Rail(1, k).Position;
+            Drag(p, a, a + new Vector3(400, 0, 0));
+            Play(p, "tap " + Confirm, "tap " + Yes);
+        }
+        // Two tracks of 400 and the eight platforms of 40: 1120, one whole thousand.
+        Assert.Equal(1, CityGrid.GetInstance().CalcurateRouteNodeDisntance());
+    }
 }
