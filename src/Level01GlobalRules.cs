@@ -743,8 +743,10 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		int deleteCost = 0;
 		int placeCost;
-		Vector3 buildingGridSize = stationToCreate.buildingGridSize;
+		// CreateNewTrainStation occupies the rotated footprint.
+		Vector3 buildingGridSize = RotatedGridSize( stationToCreate.buildingGridSize );
 		List<Vector3> newGridSquaresToDestroy = new List<Vector3>();
+		List<BuildingGriddable> buildingsToDelete = new List<BuildingGriddable>();
 		Vector3 gridLocation;
 		bool hitRoute = false;
 		Vector3 gridLocationToCompare;
@@ -774,8 +776,8 @@ public class Level01GlobalRules : MonoBehaviour
 
                 Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(botLeftSquare3);
                 
-				// An occupied "Building" cell adds its delete cost to the price. The cell may be
-				// added to the list more than once; ClearGridLocation returns early for cells
+				// Each building on the footprint adds its delete cost to the price once. A cell may
+				// be added to the list more than once; ClearGridLocation returns early for cells
 				// already freed.
 				if( _grid.IsCellOccupied( locationWithoutGrid ) ) 
 				{					
@@ -785,7 +787,11 @@ public class Level01GlobalRules : MonoBehaviour
 					case "Building":
 						newGridSquaresToDestroy.Add( botLeftSquare3 );
 						BuildingGriddable asBuilding = occupier as BuildingGriddable;
-                        deleteCost += asBuilding.CostToDelete;
+						if( !buildingsToDelete.Contains( asBuilding ) )
+						{
+							buildingsToDelete.Add( asBuilding );
+							deleteCost += asBuilding.CostToDelete;
+						}
 						break;
 					case "RouteNode":
 						hitRoute = true;
@@ -832,8 +838,9 @@ public class Level01GlobalRules : MonoBehaviour
 
         int deleteCost = 0;
         int placeCost;
-        Vector3 buildingGridSize = stationToCreate.buildingGridSize;
+        Vector3 buildingGridSize = RotatedGridSize(stationToCreate.buildingGridSize);
         List<Vector3> newGridSquaresToDestroy = new List<Vector3>();
+        List<BuildingGriddable> buildingsToDelete = new List<BuildingGriddable>();
         Vector3 gridLocation;
         bool hitRoute = false;
         Vector3 gridLocationToCompare;
@@ -869,7 +876,11 @@ public class Level01GlobalRules : MonoBehaviour
                         case "Building":
                             newGridSquaresToDestroy.Add(botLeftSquare3);
                             BuildingGriddable asBuilding = occupier as BuildingGriddable;
-                            deleteCost += asBuilding.CostToDelete;
+                            if (!buildingsToDelete.Contains(asBuilding))
+                            {
+                                buildingsToDelete.Add(asBuilding);
+                                deleteCost += asBuilding.CostToDelete;
+                            }
                             break;
                         case "RouteNode":
                             hitRoute = true;

@@ -46,6 +46,7 @@ public class PlayerFinances : MonoBehaviour, IPlayerFinances {
 		_rulesTargetGameObject = GameObject.Find("Level01");
 		_playerPrices = FindObjectOfType(typeof(PlayerPrices)) as PlayerPrices;
 		_gameInputManagerTarget = GameObject.Find("GameInputManager2");
+		genericTweenPlayer = GameObject.Find("GenericTweenPlayer");
 	}
 
 	private void Start() {
@@ -263,7 +264,7 @@ public class PlayerFinances : MonoBehaviour, IPlayerFinances {
 
 		
 		// Both track laying and demolition must be affordable. When they are not, nothing is
-		// stored and no dialog opens.
+		// stored and the alert opens instead.
 		if (_playerFunds >= (buildingDelCost + trackLayingCost))
 		{
 			gridLocationsToDelStorage = gridLocationsToDel;
@@ -271,6 +272,11 @@ public class PlayerFinances : MonoBehaviour, IPlayerFinances {
 			trackLayingCostStorage = trackLayingCost;
 			ConfirmCancel.CreateConfirmCancelDialog("Are you sure you want to lay all this track?", "Cost to lay track : " + trackLayingCost, "Cost to demolish: " + buildingDelCost, gameObject);
 			GameObject.Find("GenericConfirmCancelGroup").SendMessage("EnterScreen");
+		} else
+		{
+			// Alert id 0 makes AlertDialogReply restore BuildGroup_2b.
+			AlertDialog.CreateAlertDialog(string.Empty, "Not enough funds!", string.Empty, gameObject, 0);
+			GameObject.Find("GenericAlertGroup").SendMessage("EnterScreen");
 		}
 	}
 

@@ -250,4 +250,11 @@ public class EconomyTests
         Assert.True(GUIPanelManager.GetPanel("Town").gameObject.active);
         Assert.Empty(Debug.Errors);
     }
+
+    [Fact]
+    public void SellingATrainReachesTheTweenPlayerWithoutAnError()
+    {
+        Game.Start("sell-train", saved: Game.Returning);
+        Assert.Null(Record.Exception(() => PlayerFinances.sInstance.SellTrain()));
+    }
 }

@@ -20,6 +20,32 @@ public class StartTests
         Assert.Equal(0, QuestManager.GetInstance().CurrentQuestID);
     }
 
+    /// <summary>A returning player's start with the level's start type stored, as a restart leaves it.</summary>
+    static void StartAs(string name, string startType)
+    {
+        Application.persistentDataPath = Game.Folder(name);
+        PlayerPrefs.Reload();
+        PlayerPrefs.SetString("StartType", startType);
+        PlayerPrefs.Save();
+        Game.Start(name, fresh: false, saved: Game.Returning);
+    }
+
+    [Fact]
+    public void ALoadStartWithoutASlotAndATutorialStartSwitchTheirPanels()
+    {
+        // No slot stored: the level loads slot 1 and the main GUI is switched off.
+        StartAs("load-start", "LoadStart");
+        Assert.Null(GameObject.Find("MainGUI"));
+        Assert.Equal("IntroStart", AccountManagerCS.getKeyString("StartType", ""));
+        Assert.Empty(Debug.Errors);
+
+        StartAs("tutorial-start", "TutorialStart");
+        Assert.Null(GameObject.Find("IntroGUI"));
+        Assert.Null(GameObject.Find("StartMenuGUI"));
+        Assert.True(GameObject.Find("MainGUI") != null);
+        Assert.Empty(Debug.Errors);
+    }
+
     [Fact]
     public void HudButtonsOpenAndCloseTheirPanels()
     {

@@ -105,6 +105,24 @@ public class StationBuildingTests
     }
 
     [Fact]
+    public void ARotatedStationChargesAndClearsOnlyTheCellsItTakes()
+    {
+        var p = Game.Start("rotated-station", saved: Game.Returning);
+        // Three cells wide and one deep: turned 90 degrees it takes one cell across and three deep.
+        BuildingSetups.sBuildingsToSetup[0].buildingGridSize = new Vector3(3, 1, 1);
+        ChooseStation(p);
+        Play(p, "tap GUI/Cloud/Cloud/CloudRotation");
+        // A house beside the turned station, in a cell it would take unturned.
+        Vector3 centre = GridArithmetic.GetGridFromLocation(GridArithmetic.CentreScreenMapCoords());
+        Level01GlobalRules.sInstance.CreateBuilding(BuildingSetups.sBuildingsToSetup[4], centre + Vector3.right, null);
+        Play(p, "tap " + Confirm);
+        Assert.Equal(1, Cities);
+        Assert.Single(BuildingsManager.sInstance.Buildings);
+        Assert.Equal(40000, Funds);
+        Assert.Empty(UnityEngine.Debug.Errors);
+    }
+
+    [Fact]
     public void ABuildingPreviewRotatesAndCancelsWithoutBuilding()
     {
         var p = Game.Start("rotate", saved: Game.Returning);
