@@ -189,7 +189,7 @@ public class BuildingGriddable : IGriddable
         saveString +=  "_" + _griddableType + "_";
         saveString +=  "_" + _buildingPriority + "_";
         saveString +=  "_" + _buildingGridSize + "_";
-        saveString +=  "_" + string.Join(string.Empty, System.Array.ConvertAll(_belowCitySizeNumBuildings, v => v.ToString())) + "_";
+        saveString +=  "_" + string.Join(string.Empty, _belowCitySizeNumBuildings) + "_";
         saveString +=  "_" + _botLeftSquare + "_";
         saveString +=  "_" + _costToDelete + "_";
         saveString +=  "_" + _costToPlace + "_";

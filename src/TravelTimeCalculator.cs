@@ -118,7 +118,7 @@ public class TravelTimeCalculator
 		{
 			// A train at rest does not brake (TrainController.CheckArrival brakes only at speed), so
 			// a node it starts at rest is timed as outside the slowdown zone.
-			if (node.Distance + node.Length > node.Route.Length - this._arrivalSlowDownDistance && this._currentVelocity > 0)
+			if (node.Distance + node.Length >= node.Route.Length - this._arrivalSlowDownDistance && this._currentVelocity > 0)
 			{
 				slowDown = true;
 				// The part of the node before the zone; none when the node lies wholly in it.
