@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /**
@@ -65,7 +66,7 @@ public static class DailyPresent
                  // Not Initialized
                  sIsDairyPresentEnable = true;
                  // 起動時のサーバ時刻を保存
-                 PlayerPrefs.SetString(BOOT_SERVER_TIME, boot_time.ToString());
+                 PlayerPrefs.SetString(BOOT_SERVER_TIME, boot_time.ToString(CultureInfo.InvariantCulture));
                  // デイリープレゼントフラグリセット
                  PlayerPrefs.SetInt(DAILY_PRESENT_SLOT, 1);
                  // DailyPresentReset
@@ -74,7 +75,7 @@ public static class DailyPresent
 			else 
 			{
                 // 保存した時刻の日付を格納しておくprev_boot_time
-				DateTime prev_boot_time = DateTime.Parse(date_str);
+				DateTime prev_boot_time = DateTime.Parse(date_str, CultureInfo.InvariantCulture);
 
                 // 起動時(最新のサーバ時刻)とprev_boot_timeの"日"の要素を比較
 				if (boot_time.Day > prev_boot_time.Day ||
@@ -84,7 +85,7 @@ public static class DailyPresent
 					// デイリープレゼントが使える場合
 					sIsDairyPresentEnable = true;
 					// サーバ時刻保存
-                    PlayerPrefs.SetString(BOOT_SERVER_TIME, boot_time.ToString());
+                    PlayerPrefs.SetString(BOOT_SERVER_TIME, boot_time.ToString(CultureInfo.InvariantCulture));
 					// デイリーフラグリセット
                     PlayerPrefs.SetInt(DAILY_PRESENT_SLOT, 1);
                     sIsDailyPresentSlot = true;

@@ -699,7 +699,10 @@ public class GUIBuildPanel : GUIPanel {
 		ScrollViewContents.transform.localPosition = 
 			new Vector3(0.0f, ScrollViewContents.transform.localPosition.y, ScrollViewContents.transform.localPosition.z);
 		
+		// Hidden as well, so the cards built in this frame are the only ones found until the old
+		// ones are gone at the frame's end.
 		for (int i = 0; i < ScrollViewContents.transform.childCount; i++) {
+			ScrollViewContents.transform.GetChild(i).gameObject.SetActiveRecursively(false);
 			Destroy(ScrollViewContents.transform.GetChild(i).gameObject);
 		}
 	}
@@ -835,11 +838,11 @@ public class GUIBuildPanel : GUIPanel {
 		OnMoveCompleted();
 		
 		
-		// Disable arrow
-		if (CurrentPage == 0) {
+		// Disable arrow; a strip that OnMoveCompleted locked keeps both hidden
+		if (ScrollDetect && CurrentPage == 0) {
 			ArrowLeft.SetActiveRecursively(false);
 			ArrowRight.SetActiveRecursively(true);
-		} else if (CurrentPage == ScrollViewContents.transform.childCount-1) {
+		} else if (ScrollDetect && CurrentPage == ScrollViewContents.transform.childCount-1) {
 			ArrowLeft.SetActiveRecursively(true);
 			ArrowRight.SetActiveRecursively(false);
 		}

@@ -225,16 +225,16 @@ public class GUICloudPanel : GUIPanel {
                                 gameObject.SetActiveRecursively(false);
                                 GUIGameFace.sInstance.gameObject.SetActiveRecursively(true);
                                 GUIBuildPanel.sInstance.BuildStateGroup.SetActiveRecursively(false);
+                                // The tutorial moves on only when the station was allowed.
+                                if (GUITutorialPanel.sInstance != null)
+                                {
+                                    GUITutorialPanel.sInstance.NextStep(0);
+                                }
                             }
                             else
                             {
                                 GUIDialog.Show(messageOutParam2.ReturnValue.ToString(), GUIDialog.GUIDialogButton.OK);
                             }
-                        }
-                        // This runs whether or not the station was allowed.
-                        if (GUITutorialPanel.sInstance != null)
-                        {
-                            GUITutorialPanel.sInstance.NextStep(0);
                         }
                         break;
                     case "playerBuilding":

@@ -23,9 +23,8 @@ public class GUIDebug : GUIPanel {
     }
 
     public void OnGUI() {
-        // The overlay appears only once two or more exceptions are stored, so a single exception
-        // is never shown.
-        if (Errors.Count > 1) {
+        // The overlay appears as soon as one exception is stored.
+        if (Errors.Count > 0) {
             string buffer = string.Empty;
             foreach (string line in Errors) {
                 // Concatenation in OnGUI runs every GUI event, so cost grows with the list until

@@ -68,7 +68,8 @@ public class GUIGameFace : GUIPanel {
 
     public void CloseSubMenu()
     {
-        if (IsCloseSubmenu)
+        // As in CloseOrShowSubMenu, a running slide is not doubled.
+        if (IsCloseSubmenu || SubMenu.GetComponent<iTween>() != null)
         {
             return;
         }

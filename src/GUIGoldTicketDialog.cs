@@ -156,9 +156,11 @@ public class GUIGoldTicketDialog : GUIController {
                 GUIPanelManager.Show("Item");
                 break;
         }
-        // Restores camera input on every press that passes the tutorial gates, including unmatched
-        // ones.
-        GlobalObjects.CameraInputSetDefault();
+        // Restores camera input once a press has closed the dialog; a press on the panel or an
+        // unmatched element leaves it open and the camera held.
+        if (!Visible) {
+            GlobalObjects.CameraInputSetDefault();
+        }
     }
 
     public override void OnEscape() {

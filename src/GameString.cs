@@ -58,8 +58,9 @@ public class GameString : MonoBehaviour
 	
 	public static string GetString(string iID, params string[] args)
 	{
-		// A missing ID passes a null format, and string.Format then throws ArgumentNullException.
-		return string.Format(GetString(iID), args);
+		// A missing ID gives null, as GetString does, instead of a null format for string.Format.
+		string format = GetString(iID);
+		return format == null ? null : string.Format(format, args);
 	}
 	
 	void OnDrawGizmos()
@@ -69,12 +70,11 @@ public class GameString : MonoBehaviour
 	// Use this for initialization
 	void Start () {
 		sStringMap = new Hashtable();
-		sIndex = 0;
 		
 		foreach(String string1 in Strings)
 		{
-			// Only the language at sIndex, reset to 0 just above, goes into the map. Calling
-			// SetIndex after Start does not rebuild it.
+			// Only the language at sIndex (0 unless SetIndex chose another) goes into the map.
+			// Calling SetIndex after Start does not rebuild it.
 			sStringMap[string1.ID] = string1.Strings[sIndex];
 		}
 	}

@@ -68,6 +68,7 @@ public class MessageArea : MonoBehaviour
         }
         else if (AlwaysMessageList.Count > 0)
         {
+            CurrentMessageType = BoardMessageType.Always;
             MessageText.text = GetCurrentAlwaysMessage();
         }
         else

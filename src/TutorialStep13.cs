@@ -66,8 +66,8 @@ public class TutorialStep13 : MonoBehaviour
 		else{
 			MessageBox.SetActiveRecursively(false);
 		}
-		// OK and its pointer finger show in opposite cases, so exactly one of them is visible.
-		ButtonOK.SetActiveRecursively(selectedNorth != 2);
+		// OK and its pointer finger show together, once both points are selected.
+		ButtonOK.SetActiveRecursively(selectedNorth == 2);
 		FingerOK.SetActiveRecursively(selectedNorth == 2);
 	}
 }

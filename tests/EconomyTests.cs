@@ -205,6 +205,14 @@ public class EconomyTests
     [Fact]
     public void TheDailyBonusPaysOnceADay()
     {
+        // The device's regional format changes between the two starts of the day.
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        try { PaysOnceADay(); } finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+    }
+
+    static void PaysOnceADay()
+    {
         var p = Game.Start("daily", saved: Game.Returning);
         int Worth() => PlayerFinances.sInstance.PlayerFunds + ItemController.GetInstance().GetItemCount("GoldTicket");
         int before = Worth();
@@ -216,10 +224,12 @@ public class EconomyTests
         Assert.Null(GameObject.Find("GUI/Item/EnableBonus"));
         Assert.NotNull(GameObject.Find("GUI/Item/DisableBonus"));
 
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
         p = Game.Start("daily", fresh: false, saved: Game.Returning);
         p.Run("tap GUI/GameFace/Menu/Item");
         Assert.Null(GameObject.Find("GUI/Item/EnableBonus"));
         Assert.Equal(0, PlayerPrefs.GetInt("DailyPresent"));
+        Assert.Empty(Debug.Errors);
     }
 
     [Fact]

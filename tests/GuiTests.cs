@@ -40,6 +40,17 @@ public class GuiTests
     }
 
     [Fact]
+    public void ALanguageChosenBeforeTheStringTableStartsIsTheOneLoaded()
+    {
+        var p = new Player(Game.Folder("language"), output: s => Game.Screen.Add(s));
+        var table = (GameString)Object.FindObjectOfType(typeof(GameString));
+        foreach (GameString.String s in table.Strings) s.Strings = new[] { s.Strings[0], "2:" + s.Strings[0] };
+        GameString.SetIndex(1);
+        p.Run("wait 0.5");
+        Assert.Equal("2:Break", GameString.GetString("BREAK"));
+    }
+
+    [Fact]
     public void DialogOkRunsTheCallbackAndCloses()
     {
         var p = Game.Start("dialog");

@@ -105,6 +105,25 @@ public class StationBuildingTests
     }
 
     [Fact]
+    public void ALockedStripShowsNoArrowAndEachTabCentresItsOwnCard()
+    {
+        var p = Game.Start("strip", saved: Game.Returning);
+        Play(p, "tap GUI/GameFace/Menu/Build");
+        GUIBuildPanel panel = GUIBuildPanel.sInstance;
+        // Checked on the frame of the tab's tap (its new cards start a frame later): before quest 4
+        // the strip stays on its page.
+        p.Run("tap GUI/Build/Building");
+        Assert.False(panel.ArrowRight.active);
+        Assert.IsType<GUICardBuilding>(panel.CurrentCard);
+        // From quest 4 the strip pages, but the rail strip never does.
+        p.Run("wait 1");
+        QuestManager.GetInstance().CurrentQuestID = 4;
+        p.Run("tap GUI/Build/Rail");
+        Assert.False(panel.ArrowRight.active);
+        Assert.IsType<GUICardRail>(panel.CurrentCard);
+    }
+
+    [Fact]
     public void ABuildingPreviewRotatesAndCancelsWithoutBuilding()
     {
         var p = Game.Start("rotate", saved: Game.Returning);

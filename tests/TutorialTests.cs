@@ -20,8 +20,8 @@ public class TutorialTests
         return p;
     }
 
-    /// <summary>A new game played through the opening and the first-run tutorial.</summary>
-    static Player FirstRun(string name)
+    /// <summary>A new game played through the opening and the first-run tutorial (or up to the step after lastStep).</summary>
+    static Player FirstRun(string name, int lastStep = 15)
     {
         var p = Game.Start(name);
         Assert.False(GUIGameFace.sInstance.gameObject.active);
@@ -37,7 +37,8 @@ public class TutorialTests
         p.Run("wait 5");
         Taps(p, T + "Step01/Inner5/NextStep", T + "Step02/NextStep", T + "Step03/NextStep", T + "Step04/NextStep");
         p.Run("wait 4");
-        Taps(p, Enumerable.Range(6, 10).Select(i => T + "Step" + i.ToString("00") + "/NextStep").ToArray());
+        Taps(p, Enumerable.Range(6, lastStep - 5).Select(i => T + "Step" + i.ToString("00") + "/NextStep").ToArray());
+        if (lastStep < 15) return p;
         Assert.Contains("[label TutorialPanel(Clone)/Step13/MessageBox/Message] Select First Point", Game.Screen);
         Taps(p, T + "Step16/EndTutorial");
         return p;
@@ -65,6 +66,38 @@ public class TutorialTests
         Assert.Null(GUITutorialPanel.sInstance);
         Assert.True(GUIGameFace.sInstance.gameObject.active);
         Assert.Equal(0, QuestManager.GetInstance().CurrentQuestID);
+    }
+
+    [Fact]
+    public void TheTrainStepShowsItsOkButtonWithItsFingerOnceBothPointsAreSelected()
+    {
+        var p = FirstRun("tutorial-points", 12);
+        var step = GameObject.Find("TutorialPanel(Clone)/Step13").GetComponent<TutorialStep13>();
+        // The first and the last point: two platforms of the station, on a route.
+        var gizmos = RouteManager.sInstance._stationGizmos.Take(2).Select(g => g.GetComponent<GizmoControl>()).ToArray();
+        for (int i = 0; i < 2; i++)
+        {
+            ((IRailNode)gizmos[i].GetTarget()).Route = new RailRoute();
+            gizmos[i].SetSelected(i + 1, i == 1);
+        }
+        p.Run("wait 0.1");
+        Assert.True(step.FingerOK.active);
+        Assert.True(step.ButtonOK.active);
+    }
+
+    [Fact]
+    public void AStationRefusedDuringTheTutorialKeepsItsStep()
+    {
+        var p = FirstRun("tutorial-refused", 6);
+        GUIPanelManager.Show("Build");
+        Game.Play(p, "tap GUI/Build/Station", "tap " + Cards + "CardStation/StatusButton/ButtonBuilding");
+        int step = GUITutorialPanel.sInstance.CurrentStep;
+        // The map is dragged until the tutorial's station is at the centre, where a second one is too near.
+        Vector3 d = (new Vector3(480, 320, 0) - Camera.main.WorldToScreenPoint(StationManager.sInstance.StationList[0].transform.position)) / 2;
+        Game.Play(p, string.Format("drag {0:0} {1:0} {2:0} {3:0}", 480 - d.x, 320 - d.y, 480 + d.x, 320 + d.y), "wait 2", "tap GUI/Cloud/Cloud/CloudConfirm");
+        Assert.Single(StationManager.sInstance.StationList);
+        Assert.Contains("[label Dialog(Clone)/Message] Dialog Close Station", Game.Screen);
+        Assert.Equal(step, GUITutorialPanel.sInstance.CurrentStep);
     }
 
     const string Cards = "GUI/Build/ScrollView/ScrollViewContents/";
