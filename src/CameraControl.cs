@@ -162,6 +162,7 @@ public class CameraControl : MonoBehaviour {
       if (!followingObject_) {
          originalRotation_ = this.transform.rotation;
          originalPosition_ = this.transform.position;
+         followingObject_ = true;
       }
 
 
@@ -207,12 +208,11 @@ public class CameraControl : MonoBehaviour {
    }
 
     public void followObject(GameObject ob) {
-        followObject_ = ob;
         SelectableObject _selectable = ob.GetComponent<SelectableObject>();
-        // Objects without SelectableObject are ignored, but followObject_ has already been
-        // replaced.
+        // Objects without SelectableObject are ignored; the current target stays.
         if (_selectable != null)
         {
+            followObject_ = ob;
             SelectableObjectType _selectableObjectType = _selectable.type;
 
             if (!followingObject_)
@@ -343,8 +343,7 @@ public class CameraControl : MonoBehaviour {
    }
 
    public void SetToBuildView(){
-    // Entering is skipped while following or already in build view, but inBuildView is still set
-    // true below.
+    // Entering is skipped while following or already in build view.
     if(!followingObject_ && !inBuildView){
       SetOrthographicCamera();
       preBuildViewRotation = transform.rotation;
@@ -371,8 +370,8 @@ public class CameraControl : MonoBehaviour {
           _currentTrainController.TrainIcon.GetComponent<IconStationMoney>().SetPoolObject(Level01GlobalRules.sInstance.BuildIconPool.transform);
           _currentTrainController.TrainIcon.active = true;
       }
-   }
      inBuildView = true;
+   }
    }
   
   public void UnSetToBuildView(){

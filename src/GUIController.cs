@@ -17,7 +17,7 @@ public class GUIController : MonoBehaviour {
 
     protected Transform mTouchStartObject;
     private Vector2 mTouchStartPosition;
-    private Stack<Vector2> mTouchPositionList;
+    private Queue<Vector2> mTouchPositionList;
     private bool mIsScrolling;
 
     static int SCROLL_SAMPLING_RATE = 20;
@@ -120,10 +120,10 @@ public class GUIController : MonoBehaviour {
 			{
                 
 				// A release over nothing resets the button and calls OnButtonUp without pressing
-				// it.
+				// it, and forgets the press.
 				if (tp==TouchPhase.Ended && mTouchStartObject != null && mTouchStartObject.gameObject.tag.StartsWith("Button"))
 				{
-					if (mTouchStartObject.gameObject.tag == "Button")
+					if (mTouchStartObject.gameObject.tag == "Button" || mTouchStartObject.gameObject.tag == "ButtonNoSE")
                     {
                         mTouchStartObject.localScale = Vector3.one;
                         SetColor(mTouchStartObject.gameObject, Color.white);
@@ -141,6 +141,7 @@ public class GUIController : MonoBehaviour {
 					}
 					
 					OnButtonUp(mTouchStartObject);
+					mTouchStartObject = null;
 				}
 			}			
 		}
@@ -148,13 +149,12 @@ public class GUIController : MonoBehaviour {
         // scroll
         if (ScrollDetect)
         {
-            if (mTouchPositionList == null) mTouchPositionList = new Stack<Vector2>();
+            if (mTouchPositionList == null) mTouchPositionList = new Queue<Vector2>();
             // start check
             if (tp == TouchPhase.Stationary)
             {
-                // Without input the start point returns to zero, so the next Moved frame measures
-                // from the origin and crosses the 30 pixel threshold at once.
-                mTouchStartPosition = Vector2.zero;
+                // A resting finger keeps its place as the start point; without input it is zero.
+                mTouchStartPosition = touchPosition;
             }
             else if (tp == TouchPhase.Began) // start touch, set position
             {
@@ -181,7 +181,7 @@ public class GUIController : MonoBehaviour {
                 {
                 if (mTouchStartObject != null && mTouchStartObject.gameObject.tag.StartsWith("Button"))
                 {
-                    if (mTouchStartObject.gameObject.tag == "Button")
+                    if (mTouchStartObject.gameObject.tag == "Button" || mTouchStartObject.gameObject.tag == "ButtonNoSE")
                     {
                         mTouchStartObject.localScale = Vector3.one;
                         SetColor(mTouchStartObject.gameObject, Color.white);
@@ -201,14 +201,13 @@ public class GUIController : MonoBehaviour {
                 Vector2 deltaPosition = mTouchStartPosition - touchPosition;
                 OnScroll(touchPosition, deltaPosition);
                 mTouchStartPosition = touchPosition;
-                mTouchPositionList.Push(deltaPosition);
+                mTouchPositionList.Enqueue(deltaPosition);
                 if (mTouchPositionList.Count > SCROLL_SAMPLING_RATE)
-                    mTouchPositionList.Peek();
+                    mTouchPositionList.Dequeue();
             }
         }
-        // GetKey is true every frame the key is held, so OnEscape can run on many frames for one
-        // press.
-        if (Input.GetKey(KeyCode.Escape))
+        // GetKeyDown is true only on the frame the key goes down, so one press runs OnEscape once.
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             OnEscape();
         }

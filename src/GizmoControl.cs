@@ -40,8 +40,7 @@ public class GizmoControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sets the label text and switches the art to frame 1 of ClipPattern; label visibility is left
-    /// as it was.
+    /// Shows the label with the number and switches the art to frame 1 of ClipPattern.
     /// </summary>
     public void SetSelected(int number, bool last){
 
@@ -51,6 +50,7 @@ public class GizmoControl : MonoBehaviour {
 
         //set number
         _number = number;
+        _labelObject.SetActiveRecursively(true);
         exSpriteFont label = _labelObject.GetComponent<exSpriteFont>();
         label.text = number.ToString();
 

@@ -77,6 +77,43 @@ public class CameraTests
     }
 
     [Fact]
+    public void TheInfoOrSelectFollowFromFreeModeRidesTheTargetsFirstViewPoint()
+    {
+        var p = Play("camera-info");
+        GameObject station = MakeStation();
+        Transform cam = Camera.main.transform;
+        CameraControl.sInstance.guiGroup = new GameObject("Info");
+        CameraControl.sInstance.InfoOrSelectButtonFollowObject(station.transform.Find("SelectableObject").gameObject);
+        p.Run("wait 1");
+        Assert.Same(station.transform.Find("SelectableObject/CameraPivot/StationCameraPos"), cam.parent);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void WhileFollowingAStationAnObjectWithoutViewsOrABuildViewRequestLeavesTheCameraOnItsView()
+    {
+        var p = Play("camera-follow-keep");
+        GameObject station = MakeStation();
+        Transform cam = Camera.main.transform;
+        Vector3 free = cam.position;
+        p.Run("tap Station(Clone)/SelectableObject");
+        Transform view = station.transform.Find("SelectableObject/CameraPivot/StationCameraPos");
+        // An object that is no SelectableObject is not followed.
+        Camera.main.SendMessage("followObject", new GameObject("Plain"));
+        p.Run("wait 1");
+        Assert.Same(view, cam.parent);
+        // The build view is not entered while following, so leaving it changes nothing.
+        Camera.main.SendMessage("SetToBuildView");
+        Camera.main.SendMessage("UnSetToBuildView");
+        p.Run("wait 1");
+        Assert.Same(view, cam.parent);
+        Assert.True(view.rotation == cam.rotation);
+        p.Run("tap GUI/Town/Close");
+        Assert.Equal(free, cam.position);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
     public void TheMapButtonShowsTheMapAndADragOnItMovesTheCameraThere()
     {
         var p = Play("camera-map");
