@@ -918,7 +918,7 @@ public class GUIBuildPanel : GUIPanel {
 			{
 				if (mTouchStartObject.gameObject.tag.StartsWith("Button"))
 				{
-					if (mTouchStartObject.gameObject.tag == "Button")
+					if (mTouchStartObject.gameObject.tag == "Button" || mTouchStartObject.gameObject.tag == "ButtonNoSE")
 					{	
 						mTouchStartObject.transform.localScale = Vector3.one;
 						SetColor(mTouchStartObject.gameObject , Color.white);

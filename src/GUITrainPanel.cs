@@ -285,7 +285,7 @@ public class GUITrainPanel : GUIPanel
 		if (this.IsViewMode) {
 			// show
 			this.ShowMenus ();
-			Camera.main.SendMessage ("setFollowCameraToArrayPoint", 0);
+			Camera.main.SendMessage ("setFollowCameraToArrayPoint", (object)0);
 			this.ViewModeGroup.SetActiveRecursively (false);
 			
 			this.IsViewMode = false;

@@ -136,6 +136,8 @@ public class GuiTests
         Input.Keys.Remove(KeyCode.Escape);
         Assert.False(panel.ViewModeGroup.active);
         Assert.True(panel.gameObject.active);
+        // As SwitchViewBack: the camera is back on view point 0.
+        Assert.Equal("FollowCameraPos", Camera.main.transform.parent.name);
         Assert.Empty(Debug.Errors);
     }
 }
