@@ -21,6 +21,13 @@ public class StationBuildingTests
         Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Building", "tap " + Cards + "CardBuilding/StatusButton/ButtonBuilding");
     }
 
+    /// <summary>Delete mode, the map dragged to show the first station; the first map tap after a HUD
+    /// button is swallowed (GUIGameFace sets IgnoreInput), so a short drag takes it.</summary>
+    static void EnterDeleteMode(Player p)
+    {
+        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+    }
+
     static int Funds { get { return PlayerFinances.sInstance.PlayerFunds; } }
     static int Cities { get { return Level01GlobalRules.sInstance.cityControllerArr.Count; } }
 
@@ -232,8 +239,7 @@ public class StationBuildingTests
         Play(p, "drag 480 600 480 100", "wait 2", "tap " + Confirm);
         string second = StationManager.sInstance.StationList[1].name;
 
-        // The first map tap after a HUD button is swallowed (GUIGameFace sets IgnoreInput).
-        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+        EnterDeleteMode(p);
         Play(p, "tap Level01/Building(Clone)", "tap GUI/GUI Camera/Dialog(Clone)/ButtonYes");
         Assert.Contains("[label Dialog(Clone)/Message] Delete Confirm: Building", Game.Screen);
         Assert.Empty(BuildingsManager.sInstance.Buildings);
@@ -279,7 +285,7 @@ public class StationBuildingTests
         Play(p, "drag 480 200 480 230", "wait 2", "tap " + Confirm);
         GameObject building = BuildingsManager.sInstance.Buildings.Single();
 
-        Play(p, "tap GUI/GameFace/Menu/Build", "tap GUI/Build/Break", "drag 480 170 480 630", "wait 2", "drag 480 400 480 400");
+        EnterDeleteMode(p);
         Vector3 at = building.transform.position;
         Play(p, TapAt(at + new Vector3(-5, 0, -5)), "wait 1", TapAt(at + new Vector3(5, 0, 5)), "wait 1");
         Assert.Empty(DeleteHandler.sInstance.gridLocationsToBeCleared);
