@@ -81,15 +81,12 @@ public class RouteIO
         {
             if(train["TrainType"] != null)
             {
-                int trainType = 0;
-                trainType = int.Parse((string)train["TrainType"]);
-                _routeManager._currentCreateTrainType = trainType;
+                _routeManager._currentCreateTrainType = int.Parse((string)train["TrainType"]);
             }
 
             if(train["CurrentTrainLength"] != null)
             {
-                int trainLength = 0;
-                trainLength = int.Parse((string)train["CurrentTrainLength"]);
+                int trainLength = int.Parse((string)train["CurrentTrainLength"]);
                 // A saved length of zero falls back to ChangeCarriagesTo, which must then be
                 // present.
                 if(trainLength == 0)
