@@ -752,7 +752,7 @@ public class RouteManager : MonoBehaviour
 		
 		// A route whose only node after its start station is a turn or curve is shown red and
 		// blocked, unless it is snapping to a station.
-		if (_selectedRoute.Nodes.Count == 2 && (route.FirstNode.Value as IRailNode).Type == "Station" && second.Type != "Linear"
+		if (_selectedRoute.Nodes.Count == 2 && route.FirstNode.Value.Type == "Station" && second.Type != "Linear"
 		    && ! _nowConnectingToStation)
 		{
 			second.SetTrackMaterial(nonOccupyingRouteMaterial);
@@ -1027,13 +1027,13 @@ public class RouteManager : MonoBehaviour
 				float lengthBack = linear.LengthHistory[linear.LengthHistory.Count - 2];
 				this.ExtendRoute(linear.Route, lengthBack - linear.Length);
 				linear.LengthHistory.RemoveAt(linear.LengthHistory.Count - 2);
-				this.CommitToUndergroundGrid((IRailNode)linear);
+				this.CommitToUndergroundGrid(linear);
 				if (node.Twin != null)
 				{
 					LinearRailNode twinLinear = (LinearRailNode)node.Twin;
 					this.ExtendRoute(twinLinear.Route, lengthBack - twinLinear.Length);
 					twinLinear.LengthHistory.RemoveAt(twinLinear.LengthHistory.Count - 2);
-					this.CommitToUndergroundGrid((IRailNode)twinLinear);
+					this.CommitToUndergroundGrid(twinLinear);
 				}
 				// Both rails are rewound before the redraw, as the left rail draws the double piece.
 				this.UpdateTrack(linear.Route);
@@ -1872,7 +1872,7 @@ public class RouteManager : MonoBehaviour
 		// it (over 90 degrees), or within 30 units. Example with a threshold of 15 and +z from the
 		// origin: a mouse at (5,0,60) is about 4 degrees off, so the route extends by 60; a mouse
 		// at (40,0,30) is 45 degrees off, so the drag switches to turning.
-		if (angle <= this.angleThreshold || angle > 90d || toMouse.magnitude <= 30f)
+		if (angle <= this.angleThreshold || angle > 90f || toMouse.magnitude <= 30f)
 		{
 			if (distanceFromNode > 15f)
 			{
