@@ -18,7 +18,7 @@ public class RouteManager : MonoBehaviour
 	private IPlayerFinances _playerFinances;
 	public RouteInfo[] RouteSetups;
 	private IRoute _selectedRoute;
-	private IRoute _conncetingRoute;
+	private IRoute _connectingRoute;
 	private IRailNode _connectingNode;
 	private IRailNode _twinConnectingNode;
 	private IRoute _splitRoute;
@@ -324,9 +324,9 @@ public class RouteManager : MonoBehaviour
 		_currentCreateTrainType = type;
 	}
 	
-	public void SetTrainCreateLength(int l)
+	public void SetTrainCreateLength(int length)
 	{
-		_currentCreatTrainLength = l;
+		_currentCreatTrainLength = length;
 	}
 	
 	private void Awake()
@@ -413,18 +413,18 @@ public class RouteManager : MonoBehaviour
 	
 	public void addStationNodeGizmo (IRailNode station, Vector3 gizmoOffset)
 	{
-		Vector3 sp = GridArithmetic.GetMapHeightAtLocation(station.Position);
-		sp -= station.Direction * (station.Length / 4);
-		Vector3 np = sp + gizmoOffset * 5.0f;
-		np.y += 5f;
-		GameObject obj = (GameObject)GameObject.Instantiate(TrainStationGizmoPrefab, 
-		                                                    np, 
-		                                                    Quaternion.identity);
-		obj.GetComponent<GizmoControl>().SetTarget(station);
-		obj.transform.LookAt(sp, Vector3.up);
-		obj.transform.Rotate(-90, 90, 0);
-		_stationGizmos.Add(obj);
-		((StationRailNode)station).GizmoObject = obj;
+		Vector3 stationPoint = GridArithmetic.GetMapHeightAtLocation(station.Position);
+		stationPoint -= station.Direction * (station.Length / 4);
+		Vector3 gizmoPosition = stationPoint + gizmoOffset * 5.0f;
+		gizmoPosition.y += 5f;
+		GameObject gizmo = (GameObject)GameObject.Instantiate(TrainStationGizmoPrefab, 
+		                                                      gizmoPosition, 
+		                                                      Quaternion.identity);
+		gizmo.GetComponent<GizmoControl>().SetTarget(station);
+		gizmo.transform.LookAt(stationPoint, Vector3.up);
+		gizmo.transform.Rotate(-90, 90, 0);
+		_stationGizmos.Add(gizmo);
+		((StationRailNode)station).GizmoObject = gizmo;
 		updateStationGizmos();
 	}
 	
@@ -785,9 +785,9 @@ public class RouteManager : MonoBehaviour
 	/// Only a building in a cell blocks the node; other occupiers pass. Points are generated for
 	/// the current shape, leaving the node's own Points (the cells it occupies) as they are.
 	/// </summary>
-	private bool CheckBuilding (IRailNode second)
+	private bool CheckBuilding (IRailNode node)
 	{
-		List<Vector3> points = second.GeneratePoints(true, true);
+		List<Vector3> points = node.GeneratePoints(true, true);
 		
 		if (points != null)
 		{
@@ -947,19 +947,19 @@ public class RouteManager : MonoBehaviour
 	/// A, B with A, B selected gives false; with only A selected it gives true.
 	/// </summary>
 	public bool ManageResult () {
-		int len = 0;
-		int sel = 0;
+		int unrecordedCount = 0;
+		int selectedCount = 0;
 		foreach(GameObject obj in this._stationGizmos) {
 			GizmoControl ctrl = obj.GetComponent<GizmoControl>();
 			if (ctrl._selected) {
-				sel++;
+				selectedCount++;
 				if (!currentPoint.Contains(obj)) {
-					len ++;
+					unrecordedCount ++;
 				}
 			}
 		}
 		
-		return !(len == 0 && (currentPoint.Count == sel));
+		return !(unrecordedCount == 0 && (currentPoint.Count == selectedCount));
 		
 	} 
 	
@@ -1163,13 +1163,13 @@ public class RouteManager : MonoBehaviour
 			}
 			return;
 		}
-		IRailNode newTurn = null;
+		IRailNode newTail = null;
 		// A route ending in a turn or curve gets a new zero-length linear tail at its end, so the
 		// next extension has a node to grow.
 		if (route.LastNode.Value.Type == "Turn" || route.LastNode.Value.Type == "Curve")
 		{
-			newTurn = new LinearRailNode(route.LastNode.Value.EndPosition, route.LastNode.Value.RaisedHeight);
-			route.AddNode(newTurn);
+			newTail = new LinearRailNode(route.LastNode.Value.EndPosition, route.LastNode.Value.RaisedHeight);
+			route.AddNode(newTail);
 		}
 		
 		_updateNode = route.LastNode.Previous.Value;
@@ -1234,10 +1234,10 @@ public class RouteManager : MonoBehaviour
 		{
 			if (route.Twin.LastNode.Value.Type == "Turn" || route.Twin.LastNode.Value.Type == "Curve")
 			{
-				IRailNode newTwinTurn = new LinearRailNode(route.Twin.LastNode.Value.EndPosition, route.Twin.LastNode.Value.RaisedHeight);
-				route.Twin.AddNode(newTwinTurn);
-				newTurn.Twin = newTwinTurn;
-				newTwinTurn.Twin = newTurn;
+				IRailNode newTwinTail = new LinearRailNode(route.Twin.LastNode.Value.EndPosition, route.Twin.LastNode.Value.RaisedHeight);
+				route.Twin.AddNode(newTwinTail);
+				newTail.Twin = newTwinTail;
+				newTwinTail.Twin = newTail;
 			}
 			
 			IRailNode twin = _updateNode.Twin;
@@ -1609,13 +1609,13 @@ public class RouteManager : MonoBehaviour
 		float distance = perp.magnitude;
 		perp.y = 0f;
 		perp.Normalize();
-		float angle2 = Vector3.Angle(perp, extendingDirection);
+		float leanAngle = Vector3.Angle(perp, extendingDirection);
 		// Example: extending along +z from the origin with the mouse at (50,0,100). d is 100,
 		// testPoint is (0,0,80), and perp points along (50,0,20) at about 68 degrees, 54 units
 		// away. If that exceeds angleThreshold, the drag becomes a turn.
-		if (angle2 <= 90f && d > 0f)
+		if (leanAngle <= 90f && d > 0f)
 		{
-			if (angle2 > this.angleThreshold && distance > 30f)
+			if (leanAngle > this.angleThreshold && distance > 30f)
 			{
 				bool success = this.GetArc(this._extendingFrom, extendingDirection, this._worldMousePosition, out radius, out angle, out left);
 				if (radius > 10f && success)
@@ -1650,18 +1650,18 @@ public class RouteManager : MonoBehaviour
 						float twinRadius, twinAngle;
 						IRailNode lastNode = TurnRoute(_selectedRoute, radius, angle, left);
 						Vector3 twinExtendingFrom = _selectedRoute.Twin.LastNode.Value.Position;
-						Vector3 worldSnapPoint2 = GetTwinPoint(_worldMousePosition, _selectedRoute.LastNode.Value, false);
-						success = this.GetArc(twinExtendingFrom, extendingDirection, worldSnapPoint2, out twinRadius, out twinAngle, out twinLeft);
-						d = Vector3.Dot(worldSnapPoint2 - twinExtendingFrom, extendingDirection);
+						Vector3 twinMousePosition = GetTwinPoint(_worldMousePosition, _selectedRoute.LastNode.Value, false);
+						success = this.GetArc(twinExtendingFrom, extendingDirection, twinMousePosition, out twinRadius, out twinAngle, out twinLeft);
+						d = Vector3.Dot(twinMousePosition - twinExtendingFrom, extendingDirection);
 						testPoint = twinExtendingFrom + extendingDirection * (d - 20f);
-						perp = worldSnapPoint2 - testPoint;
+						perp = twinMousePosition - testPoint;
 						perp.y = 0f;
 						perp.Normalize();
-						angle2 = Vector3.Angle(perp, extendingDirection);
+						leanAngle = Vector3.Angle(perp, extendingDirection);
 						// The twin turn is accepted only when it passes the same checks and bends
 						// to the same side as the main turn. Otherwise the main rail is reverted
 						// to a straight line, so the two rails never bend apart.
-						if (success && angle2 <= 90f && d > 0f && angle2 >= this.angleThreshold && twinRadius > 10f && left == twinLeft)
+						if (success && leanAngle <= 90f && d > 0f && leanAngle >= this.angleThreshold && twinRadius > 10f && left == twinLeft)
 						{
 							IRailNode twinLastNode = TurnRoute(_selectedRoute.Twin, twinRadius, twinAngle, twinLeft);
 							lastNode.Twin = twinLastNode;
@@ -2659,8 +2659,8 @@ public class RouteManager : MonoBehaviour
 		}
 		route.RemoveLast();
 		probableJunction = route.LastNode.Value;
-		IRailNode toSplit = new LinearRailNode(lastNode.Position, lastNode.RaisedHeight);
-		route.AddNode(toSplit);
+		IRailNode newTail = new LinearRailNode(lastNode.Position, lastNode.RaisedHeight);
+		route.AddNode(newTail);
 		if (route.LastNode.Value.Length == 0 && route.LastNode.Previous.Value == route.FirstNode.Value)
 		{
 			DestroyRoute(route);
@@ -2900,9 +2900,9 @@ public class RouteManager : MonoBehaviour
 			{	
 				if (distanceFromEnd < this.splitDistance)
 				{
-					StationRailNode s = _selectedNode.Route.LastNode.Value as StationRailNode;
+					StationRailNode lastStation = _selectedNode.Route.LastNode.Value as StationRailNode;
 					
-					if ( s == null)
+					if ( lastStation == null)
 					{
 						this._selectedRoute = _selectedNode.Route;
 						this._extendingFrom = this._selectedRoute.LastNode.Value.Position;
