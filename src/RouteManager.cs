@@ -3107,8 +3107,8 @@ public class RouteManager : MonoBehaviour
 	private void CrossJunction()
 	{
 		Vector3 snapToPoint = GetTwinPoint(_extendingFrom, _selectedNode, false);
-		Vector3 sectOnPoint = _extendingFrom + trackSectionLength * _selectedNode.Direction;
-		Vector3 twinSectOnPoint = GetTwinPoint(sectOnPoint, _selectedNode, false);
+		Vector3 secondJunctionPoint = _extendingFrom + trackSectionLength * _selectedNode.Direction;
+		Vector3 secondTwinJunctionPoint = GetTwinPoint(secondJunctionPoint, _selectedNode, false);
 		bool isLeftTwin = _selectedRoute.IsLeftTwin;
 		Junction firstJunction = CreateJunction(_selectedNode, _extendingFrom, JunctionType.CrossConnectOrigin);
 		Junction firstTwinJunction = CreateJunction(_selectedNode.Twin, snapToPoint, JunctionType.CrossConnectOrigin);
@@ -3125,8 +3125,8 @@ public class RouteManager : MonoBehaviour
 		firstTwinJunction.OriginNode.Twin = firstJunction.OriginNode;
 		firstTwinJunction.OriginNode.TrackType = TrackType.doubleTrack;
 		
-		Junction secondJunction = CreateJunction(firstJunction.FollowingNode, sectOnPoint, JunctionType.CrossConnectFollowing);
-		Junction secondTwinJunction = CreateJunction(firstTwinJunction.FollowingNode, twinSectOnPoint, JunctionType.CrossConnectFollowing);
+		Junction secondJunction = CreateJunction(firstJunction.FollowingNode, secondJunctionPoint, JunctionType.CrossConnectFollowing);
+		Junction secondTwinJunction = CreateJunction(firstTwinJunction.FollowingNode, secondTwinJunctionPoint, JunctionType.CrossConnectFollowing);
 		secondJunction.FollowingNode.Route.Twin = secondTwinJunction.FollowingNode.Route;
 		secondJunction.FollowingNode.Route.IsLeftTwin = isLeftTwin;
 		secondJunction.FollowingNode.Twin = secondTwinJunction.FollowingNode;
@@ -3365,12 +3365,12 @@ public class RouteManager : MonoBehaviour
 		
 		IRailNode fromLine = route.LastNode.Previous.Value;
 		Vector3 startPosition;
-		bool fromTunnel = false;
+		bool midDrag = false;
 		
 		if (!route.FirstExtend && (fromLine.Type == "Linear" || fromLine.Type == "Junction"))
 		{
 			startPosition = fromLine.Position;
-			fromTunnel = true;
+			midDrag = true;
 		}
 		else 
 		{
@@ -3384,8 +3384,8 @@ public class RouteManager : MonoBehaviour
 				startPosition = fromLine.EndPosition;
 			}
 		}
-		Vector3 endPostion = extendingFrom + extendingDirection * distance;
-		Vector3 actualDirection =  endPostion - startPosition;
+		Vector3 endPosition = extendingFrom + extendingDirection * distance;
+		Vector3 actualDirection =  endPosition - startPosition;
 		
 		// An end that would fall behind the segment start is refused, so a drag can shorten a
 		// segment to zero but never reverse it.
@@ -3398,7 +3398,7 @@ public class RouteManager : MonoBehaviour
 			if (route.FirstExtend)
 			{
 				route.LastNode.Value.RaisedHeight = _currentHeight;
-				if (_selectedNode == route.LastNode.Previous.Value && fromTunnel)
+				if (_selectedNode == route.LastNode.Previous.Value && midDrag)
 				{
 					_highlightNode = _selectedNode;
 					_selectedNode = route.LastNode.Value;
@@ -3406,7 +3406,7 @@ public class RouteManager : MonoBehaviour
 					_extensionStart = _extendingFrom;
 				}
 				
-				IRailNode newExtension = new LinearRailNode(endPostion, _currentHeight);
+				IRailNode newExtension = new LinearRailNode(endPosition, _currentHeight);
 				route.AddNode(newExtension);
 				route.FirstExtend = false;
 			}
@@ -3414,7 +3414,7 @@ public class RouteManager : MonoBehaviour
 			{
 				IRailNode currentExtending = route.LastNode.Value;
 				currentExtending.RaisedHeight = _currentHeight;
-				currentExtending.Position = endPostion;
+				currentExtending.Position = endPosition;
 				route.LastNode.Previous.Value.Update();
 				currentExtending.Update();
 			}
@@ -3502,9 +3502,9 @@ public class RouteManager : MonoBehaviour
 	/// A ConnectToFollowing curve arrives along the target's direction and a ConnectToOrigin curve
 	/// arrives against it. Both are forced valid.
 	/// </summary>
-	private IRailNode CurveRouteTowardsRoute(IRoute route, IRailNode destinationNode, Vector3 connectPoint, bool shouldConnetToFollowing, bool isTwin)
+	private IRailNode CurveRouteTowardsRoute(IRoute route, IRailNode destinationNode, Vector3 connectPoint, bool shouldConnectToFollowing, bool isTwin)
 	{
-		if (shouldConnetToFollowing)
+		if (shouldConnectToFollowing)
 		{
 			_currentJunctionType = JunctionType.ConnectToFollowing;
 			IRailNode newCurve = CurveRoute(route, destinationNode, connectPoint, destinationNode.Direction, isTwin);
@@ -4509,8 +4509,8 @@ public class RouteManager : MonoBehaviour
 		{
 			boneCount = 3;
 			boneDistance = 60f;
-			Vector3 alpha = junction.Junction.TurningNode.GetLink().Previous.Value.Position - junction.Junction.OriginNode.GetLink().Previous.Value.Position;
-			if (Vector3.Dot(junction.Junction.OriginNode.GetLink().Previous.Value.RightPerpendicular, alpha) < 0)
+			Vector3 turnOffset = junction.Junction.TurningNode.GetLink().Previous.Value.Position - junction.Junction.OriginNode.GetLink().Previous.Value.Position;
+			if (Vector3.Dot(junction.Junction.OriginNode.GetLink().Previous.Value.RightPerpendicular, turnOffset) < 0)
 			{
 				if (node.Twin != null)
 				{
@@ -4565,8 +4565,8 @@ public class RouteManager : MonoBehaviour
 		{
 			boneCount = 3;
 			boneDistance = 60f;
-			Vector3 alpha = junction.Junction.TurningNode.GetLink().Previous.Value.Position - junction.Junction.OriginNode.GetLink().Previous.Value.Position;
-			if (Vector3.Dot(junction.Junction.OriginNode.GetLink().Previous.Value.RightPerpendicular, alpha) >= 0)
+			Vector3 turnOffset = junction.Junction.TurningNode.GetLink().Previous.Value.Position - junction.Junction.OriginNode.GetLink().Previous.Value.Position;
+			if (Vector3.Dot(junction.Junction.OriginNode.GetLink().Previous.Value.RightPerpendicular, turnOffset) >= 0)
 			{
 				if (node.Twin != null)
 				{
