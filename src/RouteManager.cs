@@ -3971,15 +3971,15 @@ public class RouteManager : MonoBehaviour
 		// 150 with trackSectionLength 60 gives 2.5, which becomes 2 pieces; a positive length
 		// under half a section still gets one piece. A length at or below zero after the cuts
 		// above draws nothing.
-		int serviceNumber = (int)Mathf.Round(length / trackSectionLength);
-		if (serviceNumber == 0 && length > 0)
+		int sectionCount = (int)Mathf.Round(length / trackSectionLength);
+		if (sectionCount == 0 && length > 0)
 		{
-			serviceNumber = 1;
+			sectionCount = 1;
 		}
 		int boneCount = trackSectionBoneCount;
 		// The length is spread evenly over every bone gap of every piece. Example: 2 pieces with 5
 		// bones each give 150 / (2 * 4) = 18.75 units between bones.
-		float boneDistance = length / (serviceNumber * (trackSectionBoneCount - 1));
+		float boneDistance = length / (sectionCount * (trackSectionBoneCount - 1));
 		Vector3 lateral = new Vector3(0f, 0f, 0f);
 		
 		// Joins this node to the previous node's last piece: that piece's final bone is turned to
@@ -4035,7 +4035,7 @@ public class RouteManager : MonoBehaviour
 		}
 		GameObject rawSectionPrefab = sectionPrefab;
 		Stack<GameObject> rawTrackCache = trackCache;
-		for (int i = 0; i < serviceNumber; i++) 
+		for (int i = 0; i < sectionCount; i++) 
 		{
 			// Water is tested once per piece, at the piece's start, so a single piece is either
 			// wholly bridge or wholly track.
@@ -4057,19 +4057,19 @@ public class RouteManager : MonoBehaviour
 				trackCache = rawTrackCache;
 				sectionPrefab = rawSectionPrefab;
 			}
-			GameObject service;
+			GameObject section;
 			TrackSectionNode sectionNode;
 			if (trackCache.Count > 0)
 			{
-				service = trackCache.Pop();
-				service.transform.Translate(0, -1000, 0);
-				sectionNode = service.GetComponent<TrackSectionNode>();
+				section = trackCache.Pop();
+				section.transform.Translate(0, -1000, 0);
+				sectionNode = section.GetComponent<TrackSectionNode>();
 			}
 			else
 			{
-				service = (GameObject)GameObject.Instantiate(sectionPrefab, node.PointInNode(distance), Quaternion.identity);
-				service.name = sectionPrefab.name;
-				sectionNode = service.GetComponent<TrackSectionNode>();
+				section = (GameObject)GameObject.Instantiate(sectionPrefab, node.PointInNode(distance), Quaternion.identity);
+				section.name = sectionPrefab.name;
+				sectionNode = section.GetComponent<TrackSectionNode>();
 				sectionNode.Init();
 			}
 			sectionNode.Node = node;
@@ -4110,8 +4110,7 @@ public class RouteManager : MonoBehaviour
 						}
 						
 						pointToLookAt = GridArithmetic.GetMapHeightAtLocation(pointToLookAt);
-						float pla = node.GetRaisedHeightAt (modifier);
-						pointToLookAt.y += pla;
+						pointToLookAt.y += node.GetRaisedHeightAt (modifier);
 						
 						if (pointToLookAt.y < surfaceHeight)
 						{
@@ -4210,9 +4209,8 @@ public class RouteManager : MonoBehaviour
 					lateral = node.PointInNodeWithOffset(distance + distanceModifier, routeSpacing / 2);
 				}
 				lateral = GridArithmetic.GetMapHeightAtLocation(lateral);
-				float plateral = node.GetRaisedHeightAt(distance);
 				
-				lateral.y += plateral;
+				lateral.y += node.GetRaisedHeightAt(distance);
 				// Bones are never placed below surfaceHeight, so bones over water sit at the water
 				// level.
 				if (lateral.y < surfaceHeight)
@@ -4237,7 +4235,7 @@ public class RouteManager : MonoBehaviour
 			// This steps back one bone gap so that the next piece's first bone lands where this
 			// piece's last bone sits, keeping the pieces joined.
 			distance -= boneDistance;	
-			service.transform.position += new Vector3(0f, 0.63f, 0f);
+			section.transform.position += new Vector3(0f, 0.63f, 0f);
 		}
 	}
 	
