@@ -50,8 +50,8 @@ public class GUIQuestTutorialStep6 : GUIQuestTutorial
 			{			
 				// Requires at least one generated train whose icon carries IconStationMoney; an
 				// empty list throws here.
-				Transform FingerTransform = EL_Singleton<TrainGenerator>.GetInstance().GeneratedTrainList[0].TrainIcon.transform;
-				FingerMove.SetTraceObject(FingerTransform.GetComponent<IconStationMoney>().traceObject);			
+				Transform trainIcon = EL_Singleton<TrainGenerator>.GetInstance().GeneratedTrainList[0].TrainIcon.transform;
+				FingerMove.SetTraceObject(trainIcon.GetComponent<IconStationMoney>().traceObject);			
 				FingerMove.enabled = true;
 			}
 		}		
