@@ -40,7 +40,7 @@ public class GUIGoldTicketDialog : GUIController {
         Debug.Log("GUIGoldTicketDialog");
     }
 
-    public void Show(bool IsBuildng) {
+    public void Show(bool isBuilding) {
         GlobalObjects.CameraInputPrevent();
         // In tutorial sequences 3 and 4 at step 9 a ticket is granted when none is held, so the
         // tutorial always takes the spend path.
@@ -65,7 +65,7 @@ public class GUIGoldTicketDialog : GUIController {
             Bar.SetActiveRecursively(false);
             Arrow.text = "→";
 
-            if (IsBuildng)
+            if (isBuilding)
             {
                 useGoldTicketCaption.text = GameString.GetString("USE_GOLD_TICKET_BUILDING");
             }
@@ -145,9 +145,9 @@ public class GUIGoldTicketDialog : GUIController {
                 }
                 gameObject.SetActiveRecursively(false);
 
-                GUIBuildPanel PD = ((GUIBuildPanel)GUIPanelManager.GetPanel("Build"));
+                GUIBuildPanel buildPanel = ((GUIBuildPanel)GUIPanelManager.GetPanel("Build"));
                 // The build panel is closed before the item panel opens.
-                if (PD.gameObject.active)
+                if (buildPanel.gameObject.active)
                 {
                     GUIBuildPanel.sInstance.Hide();
                 }
