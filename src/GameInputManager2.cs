@@ -82,20 +82,20 @@ public class GameInputManager2 : MonoBehaviour {
                 InitialiseCameraDrag(mousePos);
                 break;
             case InputRecievers.routeManager:
-                Vector3 v3 = Utils.ScreenToWorld(mousePos);
+                Vector3 worldPoint = Utils.ScreenToWorld(mousePos);
                 switch (state)
                 {
                     case GameInputManager2State.creatingTrack:
                     case GameInputManager2State.deletingTrack:
                         bool acceptClick = false;
-                        List<IGriddable> list = selectionHandlerTarget.GetSelection(v3, DesiredSelections.track);
-                        if (list != null && list.Count > 0)
+                        List<IGriddable> trackPieces = selectionHandlerTarget.GetSelection(worldPoint, DesiredSelections.track);
+                        if (trackPieces != null && trackPieces.Count > 0)
                         {
                             // The first accepted track piece wins; with none, the press pans the
                             // camera.
-                            for (int i = 0; i < list.Count && acceptClick == false && i < 5000; i++)
+                            for (int i = 0; i < trackPieces.Count && acceptClick == false && i < 5000; i++)
                             {
-                                acceptClick = _routeManagerTarget.AcceptClickStart(mousePos, list[i], new Vector3(-1.0f, -1.0f, -1.0f));
+                                acceptClick = _routeManagerTarget.AcceptClickStart(mousePos, trackPieces[i], new Vector3(-1.0f, -1.0f, -1.0f));
                             }
                         }
                         if (!acceptClick)
@@ -110,12 +110,12 @@ public class GameInputManager2 : MonoBehaviour {
                         break;
                     case GameInputManager2State.creatingTrains:
                     case GameInputManager2State.changingRoutes:
-                        List<IGriddable> list2 = _routeManagerTarget.checkStationGizmos();
-                        if (list2 != null && list2.Count > 0)
+                        List<IGriddable> gizmoTargets = _routeManagerTarget.checkStationGizmos();
+                        if (gizmoTargets != null && gizmoTargets.Count > 0)
                         {
                             _targetCamera.SendMessage("SetActionToTake", "doNothing");
                             // Only the first station gizmo is used.
-                            IGriddable griddable = list2[0] as IGriddable;
+                            IGriddable griddable = gizmoTargets[0];
                             _routeManagerTarget.AcceptClickStart(mousePos, griddable, new Vector3(-1.0f, -1.0f, -1.0f));
                         }
                         else
@@ -183,18 +183,18 @@ public class GameInputManager2 : MonoBehaviour {
                 // up so the track is drawn above the finger.
                 mousePos.y += trackDragOffset;
                 }
-                Vector3 v3 = Utils.ScreenToWorld(mousePos);
+                Vector3 worldPoint = Utils.ScreenToWorld(mousePos);
                 switch (state)
                 {
                     case GameInputManager2State.creatingTrack:
                     case GameInputManager2State.deletingTrack:
-                        IGriddable griddable = selectionHandlerTarget.GetFirstSelection(v3, DesiredSelections.track);
+                        IGriddable griddable = selectionHandlerTarget.GetFirstSelection(worldPoint, DesiredSelections.track);
                         _routeManagerTarget.AcceptClickDown(mousePos, griddable, new Vector3(-1.0f, -1.0f, -1.0f));
                         _targetCamera.SendMessage("AcceptInput", mousePos);
                         break;
                     case GameInputManager2State.creatingTrains:
                     case GameInputManager2State.changingRoutes:
-                        griddable = selectionHandlerTarget.GetFirstSelection(v3, DesiredSelections.track);
+                        griddable = selectionHandlerTarget.GetFirstSelection(worldPoint, DesiredSelections.track);
                         _routeManagerTarget.AcceptClickDown(mousePos, griddable, new Vector3(-1.0f, -1.0f, -1.0f));
                         _targetCamera.SendMessage("AcceptInput", mousePos);
                         break;
@@ -316,9 +316,9 @@ public class GameInputManager2 : MonoBehaviour {
                 GUIPanelManager.sInstance.TutorialPanel.Next();
             }
             GUIPanelManager.sInstance.GoldTicketDialog.Show(true);
-            GUIPanelManager.sInstance.GoldTicketDialog.Callback = (b) =>
+            GUIPanelManager.sInstance.GoldTicketDialog.Callback = (button) =>
             {
-                if (b == GUIDialog.GUIDialogButton.Yes)
+                if (button == GUIDialog.GUIDialogButton.Yes)
                 {
                     // Checked again in the callback, as the building may have become established
                     // while the dialog was open.
