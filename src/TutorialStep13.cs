@@ -22,43 +22,43 @@ public class TutorialStep13 : MonoBehaviour
 	void Update ()
 	{
 		bool hasOne = false;
-		int selectedNorth = 0;
+		int selectedCount = 0;
 		// Only gizmos whose node has a route are shown. The first gets Finger1 and every later one
 		// moves Finger2, so the last such gizmo wins.
-		foreach(GameObject obj in RouteManager.sInstance._stationGizmos)
+		foreach(GameObject gizmoObject in RouteManager.sInstance._stationGizmos)
 		{
-			GizmoControl gizmo = obj.GetComponent<GizmoControl>();
+			GizmoControl gizmo = gizmoObject.GetComponent<GizmoControl>();
 			StationRailNode node = (StationRailNode)gizmo.GetTarget();
 			if(node.Route != null)
 			{
 				if(!hasOne)
 				{
 					hasOne = true;
-					Finger1.transform.position = obj.transform.position;
+					Finger1.transform.position = gizmoObject.transform.position;
 					Finger1.SetActiveRecursively(!gizmo._selected);	
 				}
 				else
 				{
-					Finger2.transform.position = obj.transform.position;
+					Finger2.transform.position = gizmoObject.transform.position;
 					Finger2.SetActiveRecursively(!gizmo._selected);	
 				}
 				if(gizmo._selected)
 				{
-					selectedNorth++;
+					selectedCount++;
 				}
 			}
 			else{
-				obj.SetActiveRecursively(false);	
+				gizmoObject.SetActiveRecursively(false);	
 			}
 		}
 		// The prompt asks for the first point, then the last; it hides once two points are
 		// selected.
-		if(selectedNorth == 0)
+		if(selectedCount == 0)
 		{
 			MessageBox.SetActiveRecursively(true);
 			Message.text = Message1;
 		}
-		else if(selectedNorth == 1)
+		else if(selectedCount == 1)
 		{
 			MessageBox.SetActiveRecursively(true);
 			Message.text = Message2;
@@ -67,7 +67,7 @@ public class TutorialStep13 : MonoBehaviour
 			MessageBox.SetActiveRecursively(false);
 		}
 		// OK and its pointer finger show together, once both points are selected.
-		ButtonOK.SetActiveRecursively(selectedNorth == 2);
-		FingerOK.SetActiveRecursively(selectedNorth == 2);
+		ButtonOK.SetActiveRecursively(selectedCount == 2);
+		FingerOK.SetActiveRecursively(selectedCount == 2);
 	}
 }
