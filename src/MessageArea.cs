@@ -86,23 +86,23 @@ public class MessageArea : MonoBehaviour
     {
         // Empty slots are skipped, so clearing slot 1 drops the bonus text from the rotation
         // without moving other indices.
-        List<string> tempList = new List<string>();
+        List<string> shownMessages = new List<string>();
         foreach(string s in AlwaysMessageList)
         {
             if(s.Length > 0)
             {
-                tempList.Add(s);
+                shownMessages.Add(s);
             }
         }
-        if(AlwaysMessageIndex >= tempList.Count)
+        if(AlwaysMessageIndex >= shownMessages.Count)
         {
             AlwaysMessageIndex = 0;
         }
-        if(tempList.Count == 0)
+        if(shownMessages.Count == 0)
         {
             return string.Empty;
         }
-        string result = tempList[AlwaysMessageIndex];
+        string result = shownMessages[AlwaysMessageIndex];
         AlwaysMessageIndex++;
         return result;
     }
