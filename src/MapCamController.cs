@@ -107,16 +107,16 @@ public class MapCamController : MonoBehaviour{
 		enabled = false;
 		camera.enabled = false;
 		IsMovable = false;
-		foreach(GameObject cityc in Level01GlobalRules.sInstance.cityControllerArr){
-			cityc.GetComponent<CityControllerRules>().rangeBeacon.active = false;
+		foreach(GameObject city in Level01GlobalRules.sInstance.cityControllerArr){
+			city.GetComponent<CityControllerRules>().rangeBeacon.active = false;
 		}
 	}
 		
 		/// <summary>
 		/// Enable the specified this script and game object.
 		/// </summary>
-		/// <param name="flag">If true, show beacons.</param>
-		public void Enable(bool flag){
+		/// <param name="showBeacons">If true, show beacons.</param>
+		public void Enable(bool showBeacons){
 			// Enable never sets IsMovable, so input is blocked here only if IsMovable was set
 			// elsewhere first.
 			if(IsMovable){
@@ -126,9 +126,9 @@ public class MapCamController : MonoBehaviour{
 			enabled = true;
 			camera.enabled = true;
 			
-			if(flag){
-				foreach(GameObject cityc in Level01GlobalRules.sInstance.cityControllerArr){
-					cityc.GetComponent<CityControllerRules>().rangeBeacon.active = true;
+			if(showBeacons){
+				foreach(GameObject city in Level01GlobalRules.sInstance.cityControllerArr){
+					city.GetComponent<CityControllerRules>().rangeBeacon.active = true;
 				}
 			}
 		}
