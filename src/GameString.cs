@@ -71,11 +71,11 @@ public class GameString : MonoBehaviour
 	void Start () {
 		sStringMap = new Hashtable();
 		
-		foreach(String string1 in Strings)
+		foreach(String entry in Strings)
 		{
 			// Only the language at sIndex (0 unless SetIndex chose another) goes into the map.
 			// Calling SetIndex after Start does not rebuild it.
-			sStringMap[string1.ID] = string1.Strings[sIndex];
+			sStringMap[entry.ID] = entry.Strings[sIndex];
 		}
 	}
 }

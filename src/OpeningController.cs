@@ -53,9 +53,9 @@ public class OpeningController : GUIPanel
 		
 	}
 	
-	public void OnColorUpdate(Color v)
+	public void OnColorUpdate(Color color)
 	{
-		BackgroundImage.GetComponent<exSprite>().color = v;
+		BackgroundImage.GetComponent<exSprite>().color = color;
 	}
 	
 	public IEnumerator FinishedMove()

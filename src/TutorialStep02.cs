@@ -56,9 +56,9 @@ public class TutorialStep02 : MonoBehaviour{
 	
 	public void DisableAll()
 	{
-		foreach(GameObject obj in InnerSteps)
+		foreach(GameObject step in InnerSteps)
 		{
-			obj.SetActiveRecursively(false);
+			step.SetActiveRecursively(false);
 		}
 	}
 }
