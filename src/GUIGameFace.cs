@@ -93,7 +93,7 @@ public class GUIGameFace : GUIPanel {
     {
         if (MapMenu == null)
         {
-            MapMenu = GameObject.Instantiate(MapGroupPrefab);
+            MapMenu = (GameObject)GameObject.Instantiate(MapGroupPrefab);
             MapMenu.transform.parent = this.transform;
             // Negative z places the map in front of the rest of the HUD.
             MapMenu.transform.localPosition = new Vector3(0,20,-100);
@@ -323,7 +323,7 @@ public class GUIGameFace : GUIPanel {
         Transform traceObject = iconMoney.GetComponent<IconStationMoney>().traceObject;
         iconMoney.GetComponent<IconStationMoney>().Pressed();
 
-        GameObject label = GameObject.Instantiate( (GameObject)Resources.Load("Prefab/IconStationMoneyLabel") );
+        GameObject label = (GameObject)(GameObject.Instantiate( (GameObject)Resources.Load("Prefab/IconStationMoneyLabel") ));
         // The label shows the amount read before Profits is reset below; keep this order.
         label.GetComponent<exSpriteFont>().text = "+" + traceObject.GetComponent<StationRules>().connectedStation.Profits;
         label.GetComponent<IconStationMoney>().SetTraceObject(traceObject);

@@ -22,7 +22,7 @@ public class GUITutorialDialogPanel : MonoBehaviour
     {
         // QuestLevel indexes Steps directly, so every quest level that starts a tutorial needs an
         // entry.
-        step = Instantiate(Steps[info.QuestLevel]).GetComponent<GUITutorialDialogStep>();
+        step = ((GameObject)Instantiate(Steps[info.QuestLevel])).GetComponent<GUITutorialDialogStep>();
         step.transform.parent = transform;
     }
 
