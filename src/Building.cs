@@ -16,9 +16,9 @@ public class Building : IGriddable
 	}
 
 	//constructor 1
-	public Building(Transform trasnform)
+	public Building(Transform transform)
 	{
-		_transform = trasnform;		
+		_transform = transform;		
 	}
 
 	public Transform buildTransform

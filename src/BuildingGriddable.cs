@@ -40,9 +40,9 @@ public class BuildingGriddable : IGriddable
     /// Occupied locations, centre, rotation and setup reference are not set here. They come later
     /// through the properties.
     /// </summary>
-    public BuildingGriddable(Transform trasnform, BuildingTypes griddableType, int buildingPriority, Vector3 buildingGridSize, Vector2[] belowCitySizeNumBuildings, Vector3 botLeftSquare, int costToDelete, int costToPlace)
+    public BuildingGriddable(Transform transform, BuildingTypes griddableType, int buildingPriority, Vector3 buildingGridSize, Vector2[] belowCitySizeNumBuildings, Vector3 botLeftSquare, int costToDelete, int costToPlace)
     {
-        _transform = trasnform;
+        _transform = transform;
         _buildingPriority = buildingPriority;
         _buildingGridSize = buildingGridSize;
         _belowCitySizeNumBuildings = belowCitySizeNumBuildings;
