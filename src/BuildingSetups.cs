@@ -36,9 +36,9 @@ public class BuildingSetups : EL_Singleton<BuildingSetups>
     public int GetTotalBuildingCount()
     {
         int count = 0;
-        foreach(BuildingSetup tempSetup in buildingsToSetup)
+        foreach(BuildingSetup setup in buildingsToSetup)
         {
-            count += tempSetup.GetBuildCount();
+            count += setup.GetBuildCount();
         }
         return count;
     }

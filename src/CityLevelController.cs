@@ -32,10 +32,10 @@ public class CityLevelController : MonoBehaviour {
   public CityLevelInfo GetCityLevel(int aStationType, int aCityPopulation){
     CityLevelInfo _response = null;
     for(int i = 0; i < CityLevelList.Count;i++){
-      CityLevelInfo _temp = CityLevelList[i];
-      if(_temp.StationType == aStationType){
-        if(aCityPopulation >= _temp.NeedPopulation){
-          _response = _temp;
+      CityLevelInfo _level = CityLevelList[i];
+      if(_level.StationType == aStationType){
+        if(aCityPopulation >= _level.NeedPopulation){
+          _response = _level;
         }
       }else{
         continue;
