@@ -46,18 +46,18 @@ public class CityControllerSaveInfo
         bool willParse = int.TryParse(split[0], out parsed);
         if(willParse)_citySize = parsed;
         _stationGridLocation = StringParser.ParseVector3(split[1]);
-        string[] split2 = split[2].Split(new char[] { ';' });
-        willParse = int.TryParse(split2[0], out parsed);
+        string[] counts = split[2].Split(new char[] { ';' });
+        willParse = int.TryParse(counts[0], out parsed);
         if (willParse) _peopleIn = parsed;
-        willParse = int.TryParse(split2[1], out parsed);
+        willParse = int.TryParse(counts[1], out parsed);
         if (willParse) _peopleOut = parsed;
-        willParse = int.TryParse(split2[2], out parsed);
+        willParse = int.TryParse(counts[2], out parsed);
         if (willParse) _raw = parsed;
-        willParse = int.TryParse(split2[3], out parsed);
+        willParse = int.TryParse(counts[3], out parsed);
         if (willParse) _tourismOut = parsed;
-        willParse = int.TryParse(split2[4], out parsed);
+        willParse = int.TryParse(counts[4], out parsed);
         if (willParse) _businessIn = parsed;
-        willParse = int.TryParse(split2[5], out parsed);
+        willParse = int.TryParse(counts[5], out parsed);
         if (willParse) _businessOut = parsed;
         _cityControllerPosition = StringParser.ParseVector3(split[4]);
         // A name containing '_' would already have been split, so only its first piece is kept.
