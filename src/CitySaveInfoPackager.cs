@@ -19,7 +19,7 @@ public class CitySaveInfoPackager {
 		CityControllerRules _cityControllerRules = cityController.GetComponent<CityControllerRules>();
         Station _station = _cityControllerRules.station;
         // These counts are always saved as zero.
-        int _buildingIndex = 0;  int _housesBuilt = 0;  int _stationsBuilt = 0;  int _industrialStationsBuilt = 0; int _tiresBuilt = 0; int _lightPolesBuilt = 0;
+        int _peopleIn = 0;  int _peopleOut = 0;  int _raw = 0;  int _tourismOut = 0; int _businessIn = 0; int _businessOut = 0;
         
         string _CityTransformName = _cityControllerRules.transform.name;
         cityControllerSaveInfo = new CityControllerSaveInfo(
@@ -27,7 +27,7 @@ public class CitySaveInfoPackager {
                                                     _cityControllerRules.stationGridLoc,
 													_station,
 		                                            cityController.transform.position,
-													_buildingIndex,_housesBuilt,_stationsBuilt,_industrialStationsBuilt,_tiresBuilt,_lightPolesBuilt,_CityTransformName
+													_peopleIn,_peopleOut,_raw,_tourismOut,_businessIn,_businessOut,_CityTransformName
 		                                          );
         cityControllerSaveInfoArr.Add(cityControllerSaveInfo);
       }
