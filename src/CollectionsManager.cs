@@ -52,10 +52,10 @@ public class CollectionsManager : MonoBehaviour
 	
 	public int GetInUseNum(PossibleStockAlt stock)
 	{
-        int num;
+        int count;
         // Stocks never added return 0.
-        inUseDic.TryGetValue(stock, out num);
-        return num;
+        inUseDic.TryGetValue(stock, out count);
+        return count;
 	}
 	
 	public Hashtable Serialize()
@@ -80,8 +80,8 @@ public class CollectionsManager : MonoBehaviour
 		foreach(string key in data.Keys)
 		{
 			PossibleStockAlt curStock = (PossibleStockAlt) int.Parse(key);
-			int curHashId = int.Parse((string) data[key]);
-			inUseDic[curStock] = curHashId;
+			int curCount = int.Parse((string) data[key]);
+			inUseDic[curStock] = curCount;
 		}
 	}
 	
