@@ -110,23 +110,23 @@ public class CityGrid : IGrid
 	{
 		List<Vector3> posList = new List<Vector3>();
         int xSize = (int)gridSize.x;
-        int ySize = (int)gridSize.z;
+        int zSize = (int)gridSize.z;
 
-        if (xSize == 1 && ySize == 1)
+        if (xSize == 1 && zSize == 1)
 			posList.Add(rootPos);
 		else
 		{
 			for (int _x = Mathf.FloorToInt(-1 * xSize / 2); _x < xSize - xSize / 2; _x++)
 			{
-                Vector3 tempVec3 = rootPos; 
-                tempVec3.x += _x;
+                Vector3 columnPos = rootPos; 
+                columnPos.x += _x;
 
-                for (int _z = Mathf.FloorToInt(-1 * ySize / 2); _z < ySize - ySize / 2; _z++)
+                for (int _z = Mathf.FloorToInt(-1 * zSize / 2); _z < zSize - zSize / 2; _z++)
                 {
-                    Vector3 tempVec32 = tempVec3;
-                    tempVec32.z += _z;
+                    Vector3 cellPos = columnPos;
+                    cellPos.z += _z;
 
-                    posList.Add(tempVec32);
+                    posList.Add(cellPos);
                 }
 			}
 		}
@@ -458,9 +458,8 @@ public class CityGrid : IGrid
         Vector3 v1 = Camera.main.gameObject.camera.ScreenToWorldPoint(new Vector3(0, 0, distFromCam));
         Vector3 v2 = Camera.main.gameObject.camera.ScreenToWorldPoint(new Vector3(Screen.width, 0, distFromCam));
         Vector3 distance = v2 - v1;
-        float ratio = Screen.width;
 
-        return distance.magnitude / ratio;
+        return distance.magnitude / Screen.width;
     }
 
     /// <summary>
