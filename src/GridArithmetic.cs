@@ -42,8 +42,7 @@ public class GridArithmetic
         realLocation.y = gridLocation.y * cellSizeY;
         // The terrain hit replaces the whole vector, so the grid level's y is discarded; a miss
         // gives (-1,-1,-1).
-        realLocation = GetMapHeightAtLocation(realLocation);
-        return (realLocation);
+        return GetMapHeightAtLocation(realLocation);
     }
 
     //NB legacy garbage may appear and behave differently if cached
@@ -60,8 +59,7 @@ public class GridArithmetic
         Vector2 xz = new Vector2(loc.x, loc.z);
         if (heightCache.ContainsKey(xz))
         {
-            Vector3 normalRes2 = new Vector3(loc.x, heightCache[xz], loc.z);
-            return normalRes2;
+            return new Vector3(loc.x, heightCache[xz], loc.z);
         }
 
         // Layer 8 is the map; the ray starts at height 1600 and reaches 2000 down, covering
@@ -95,15 +93,15 @@ public class GridArithmetic
         //try to sort ffast numbers to the botLeft
 
         List<Vector3> processList = new List<Vector3>();
-        Vector3 tmp = botLeftSquare;
+        Vector3 square = botLeftSquare;
         // x runs outer and z inner: size (2,_,3) from (0,0,0) gives (0,0),(0,1),(0,2),(1,0)...
         // with y always that of botLeftSquare.
         for (int x = 0; x < buildingGridSize.x; x++){
-            tmp.z = botLeftSquare.z;
-            tmp.x = botLeftSquare.x + x;
-            for (int z2 = 0; z2 < buildingGridSize.z; z2++){
-                tmp.z = botLeftSquare.z + z2;
-                processList.Add(tmp);
+            square.z = botLeftSquare.z;
+            square.x = botLeftSquare.x + x;
+            for (int z = 0; z < buildingGridSize.z; z++){
+                square.z = botLeftSquare.z + z;
+                processList.Add(square);
             }
         }
         return (processList);
@@ -150,7 +148,6 @@ public class GridArithmetic
 		//locate point
 		Vector3 mapcoords = CentreScreenMapCoords();
 		// A miss arrives as (-1,-1,-1) and comes out as grid (-1,0,-1).
-		Vector3 res = GetGridFromLocation (mapcoords);
-		return (res);
+		return GetGridFromLocation (mapcoords);
 	}
 }
