@@ -41,8 +41,7 @@ public class GlobalTimeHelper : MonoBehaviour
 
     public CurrentTimeDayLength GetGlobalTimeAndDayLength()
     {
-        CurrentTimeDayLength currTimeAndDayLen = new CurrentTimeDayLength(ArtGlobals.CURRENT_TIME, ArtGlobals.DAY_LENGTH);
-        return currTimeAndDayLen;
+        return new CurrentTimeDayLength(ArtGlobals.CURRENT_TIME, ArtGlobals.DAY_LENGTH);
     }
 
     private void SetCurrentTime(float time)
