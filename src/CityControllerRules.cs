@@ -110,21 +110,21 @@ public class CityControllerRules : MonoBehaviour {
 
     // Null when no level row matches this station type and population, which throws on the next
     // line.
-    CityLevelInfo _City = CityLevelController.sInstance.GetCityLevel(stationReferenceIndex, cityPopulation);
+    CityLevelInfo _Level = CityLevelController.sInstance.GetCityLevel(stationReferenceIndex, cityPopulation);
 
-   cityCapacity=_City.CityCapacity;
-   citySize=_City.CityLevel;
+   cityCapacity=_Level.CityCapacity;
+   citySize=_Level.CityLevel;
 
-   cityBuildingRange=_City.CityRange;
+   cityBuildingRange=_Level.CityRange;
    // Beacon diameter is twice the range, e.g. range 50 gives a 100 by 100 scale.
-   rangeBeacon.transform.localScale = new Vector3(_City.CityRange*2,5,_City.CityRange*2);
+   rangeBeacon.transform.localScale = new Vector3(_Level.CityRange*2,5,_Level.CityRange*2);
   }
 
   public void EnableRangeMask(){
-   CityLevelInfo _City = CityLevelController.sInstance.GetCityLevel(stationReferenceIndex,cityPopulation);
+   CityLevelInfo _Level = CityLevelController.sInstance.GetCityLevel(stationReferenceIndex,cityPopulation);
    rangeBeacon.active = true;
    // Uses the same capacity test as IsBuidlingCapacityFull, but against the level looked up now.
-   if(playerBuildingArr.Count>= _City.CityCapacity){
+   if(playerBuildingArr.Count>= _Level.CityCapacity){
     rangeBeacon.renderer.material.SetColor ("_TintColor", BeaconFullColor);
    }else{
     rangeBeacon.renderer.material.SetColor ("_TintColor", BeaconAvaiableColor);
@@ -133,7 +133,7 @@ public class CityControllerRules : MonoBehaviour {
       // The label is created once; its text is not refreshed while it exists.
       if (BuildingLimit == null)
       {
-          string _BuildingTxt = playerBuildingArr.Count + "/" + _City.CityCapacity;
+          string _BuildingTxt = playerBuildingArr.Count + "/" + _Level.CityCapacity;
           BuildingLimit = (GameObject)GameObject.Instantiate(BuildingLimitLabelPrefab);
           BuildingLimit.GetComponent<BuildingLimit>().SetTraceObject(transform);
           BuildingLimit.GetComponent<BuildingLimit>().SetText(_BuildingTxt);
