@@ -62,15 +62,15 @@ public class DeleteHandler : MonoBehaviour {
                 // Layer 13 holds the station colliders; a hit there whose parent is on layer 12 is
                 // treated as a station tap.
                 int layerMask = 1 << 13;
-                Ray ray = (_targetCamera.camera as Camera).ScreenPointToRay(mousePos);
+                Ray ray = _targetCamera.camera.ScreenPointToRay(mousePos);
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit, float.PositiveInfinity, layerMask))
                 {
                     GameObject go = hit.collider.gameObject;
-                    Transform parent = go.transform.parent as Transform;
+                    Transform parent = go.transform.parent;
                     if (parent != null)
                     {
-                        GameObject parentGameobject = parent.gameObject as GameObject;
+                        GameObject parentGameobject = parent.gameObject;
                         if (parentGameobject.layer == 12)
                         {
                             Vector3 location = parentGameobject.transform.position;
@@ -212,19 +212,19 @@ public class DeleteHandler : MonoBehaviour {
                 }
                 
                 // 渡されたマウス側の座標をゲーム空間へ補正後ゲーム空間からの線引きをしている
-                Vector3 v3 = Utils.ScreenToWorld(mousePos);
+                Vector3 worldPoint = Utils.ScreenToWorld(mousePos);
                 bool acceptClick = false;
-                List<IGriddable> list = GameInputManager2.sInstance.selectionHandlerTarget.GetSelection(v3, DesiredSelections.track);
-                if (list != null && list.Count > 0)
+                List<IGriddable> tracks = GameInputManager2.sInstance.selectionHandlerTarget.GetSelection(worldPoint, DesiredSelections.track);
+                if (tracks != null && tracks.Count > 0)
                 {
                     // The 5000 bound caps the scan; it stops at the first track piece that
                     // RouteManager accepts.
-                    for (int i = 0; i < list.Count && acceptClick == false && i < 5000; i++)
+                    for (int i = 0; i < tracks.Count && acceptClick == false && i < 5000; i++)
                     {
-                        acceptClick = RouteManager.sInstance.AcceptClickStart(mousePos, list[i], new Vector3(-1.0f, -1.0f, -1.0f));
+                        acceptClick = RouteManager.sInstance.AcceptClickStart(mousePos, tracks[i], new Vector3(-1.0f, -1.0f, -1.0f));
                         // Shown only when the last candidate fails too and no other message box
                         // is open.
-                        if (!acceptClick && i == list.Count - 1 && GUIDialog.MessageBoxes.Count == 0)
+                        if (!acceptClick && i == tracks.Count - 1 && GUIDialog.MessageBoxes.Count == 0)
                         {
                             GUIDialog.Show(GameString.GetString("DIALOG_STATION_OCCUPIED"), GUIDialog.GUIDialogButton.OK);
                         }
