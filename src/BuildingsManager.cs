@@ -53,8 +53,8 @@ public class BuildingsManager:MonoBehaviour {
     int _Count = 0;
     foreach(GameObject _Building in Buildings){
       if(_Building.GetComponent<PlayerBuildingControl>().IsEstablished){
-        int _BuildingType = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
-        if(BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Production){
+        int _SetupIndex = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
+        if(BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Production){
           _Count ++;
         }
       }
@@ -66,9 +66,9 @@ public class BuildingsManager:MonoBehaviour {
     int _Count = 0;
     foreach(GameObject _Building in Buildings){
       if(_Building.GetComponent<PlayerBuildingControl>().IsEstablished){
-        int _BuildingType = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
-        if(BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Production){
-          _Count += BuildingSetups.sBuildingsToSetup[_BuildingType].Effect;
+        int _SetupIndex = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
+        if(BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Production){
+          _Count += BuildingSetups.sBuildingsToSetup[_SetupIndex].Effect;
         }
       }
     }
@@ -79,10 +79,10 @@ public class BuildingsManager:MonoBehaviour {
     int _Count = 0;
     foreach(GameObject _Building in Buildings){
       if(_Building.GetComponent<PlayerBuildingControl>().IsEstablished){
-        int _BuildingType = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
+        int _SetupIndex = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
         // Offices and shops both count as business.
-        if(BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Office ||
-           BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Shop ){
+        if(BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Office ||
+           BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Shop ){
           _Count ++;
         }
       }
@@ -94,10 +94,10 @@ public class BuildingsManager:MonoBehaviour {
     int _Count = 0;
     foreach(GameObject _Building in Buildings){
       if(_Building.GetComponent<PlayerBuildingControl>().IsEstablished){
-        int _BuildingType = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
-        if(BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Office ||
-           BuildingSetups.sBuildingsToSetup[_BuildingType].Category == BuildingCategory.Shop ){
-          _Count += BuildingSetups.sBuildingsToSetup[_BuildingType].Effect;
+        int _SetupIndex = _Building.GetComponent<PlayerBuildingControl>().BuildingSetupIndex;
+        if(BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Office ||
+           BuildingSetups.sBuildingsToSetup[_SetupIndex].Category == BuildingCategory.Shop ){
+          _Count += BuildingSetups.sBuildingsToSetup[_SetupIndex].Effect;
         }
       }
     }
