@@ -82,9 +82,9 @@ public class CameraControl : MonoBehaviour {
     /// While free mode is on, this component, the height controller and all rigidbody motion are
     /// frozen; turning it off restores the pose stored when it was turned on.
     /// </summary>
-    public void SetFreeCameraMode(bool flag)
+    public void SetFreeCameraMode(bool freeMode)
     {
-        if (flag)
+        if (freeMode)
         {
             mStoredCameraPosition = transform.position;
             mStoredCameraRotation = transform.rotation; ;
@@ -117,9 +117,9 @@ public class CameraControl : MonoBehaviour {
       mMinHeight = camHeightObject.GetComponent<CameraHeightController>().MinHeight;
    }
 
-    public void LightCameraEnabled(bool flag)
+    public void LightCameraEnabled(bool lightOn)
     {
-        DirectionalLight.enabled = flag;
+        DirectionalLight.enabled = lightOn;
     }
 
    public void SetOrthographicCamera(){
@@ -549,10 +549,10 @@ public class CameraControl : MonoBehaviour {
         GameObject.Find("SaveHandler").SendMessage("SaveCameraHeightReply", _TempCamFloatAndInt);
     }
 
-    public void SetCameraHeight(float f)
+    public void SetCameraHeight(float height)
     {
         Vector3 _p = camHeightObject.transform.position;
-        _p.y = f;
+        _p.y = height;
         camHeightObject.transform.position = _p;
     }
 }
