@@ -60,8 +60,7 @@ public class ArtGlobals
 		RaycastHit hit;
 		if (Physics.Raycast(new Vector3(loc.x, 2000, loc.z), -Vector3.up, out hit) )
 		{
-			Vector2 uv = hit.textureCoord;	
-			return uv;
+			return hit.textureCoord;
 		}
 		return new Vector2(0,0);
 	}
