@@ -38,8 +38,8 @@ public class ColorMesh : MonoBehaviour
 
         foreach (GameObject gObj in objectsWithMats)
         {
-            Renderer[] gUiRenderers = gObj.GetComponentsInChildren<Renderer>(true);
-            foreach (Renderer lRenderer in gUiRenderers)
+            Renderer[] lRenderers = gObj.GetComponentsInChildren<Renderer>(true);
+            foreach (Renderer lRenderer in lRenderers)
             {
                 // Reading materials gives per-renderer material instances, so tinting does not
                 // touch the shared assets.
@@ -60,8 +60,8 @@ public class ColorMesh : MonoBehaviour
     {
         foreach (GameObject gObj in objectsWithMats)
         {
-            Renderer[] gUiRenderers = gObj.GetComponentsInChildren<Renderer>(true);
-            foreach (Renderer lRenderer in gUiRenderers)
+            Renderer[] lRenderers = gObj.GetComponentsInChildren<Renderer>(true);
+            foreach (Renderer lRenderer in lRenderers)
             {
                 int lCount = lRenderer.materials.Length;
                 if (lCount == 0)
@@ -84,8 +84,8 @@ public class ColorMesh : MonoBehaviour
     {
         foreach (GameObject gObj in objectsWithMats)
         {
-            Renderer[] gUiRenderers = gObj.GetComponentsInChildren<Renderer>(true);
-            foreach (Renderer lRenderer in gUiRenderers)
+            Renderer[] lRenderers = gObj.GetComponentsInChildren<Renderer>(true);
+            foreach (Renderer lRenderer in lRenderers)
             {
                 // Works on sharedMaterials, which are the same objects saved in Awake, so restore
                 // copies a material onto itself.
@@ -121,8 +121,8 @@ public class ColorMesh : MonoBehaviour
         mOriginalMaterials = new Dictionary<Renderer, Material[]>();
         foreach (GameObject gObj in objectsWithMats)
         {
-            Renderer[] gUiRenderers = gObj.GetComponentsInChildren<Renderer>(true);
-            foreach (Renderer lRenderer in gUiRenderers)
+            Renderer[] lRenderers = gObj.GetComponentsInChildren<Renderer>(true);
+            foreach (Renderer lRenderer in lRenderers)
             {
                 // A renderer reached through two entries of objectsWithMats is recorded once.
                 if (mOriginalMaterials.ContainsKey(lRenderer))
