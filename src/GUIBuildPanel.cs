@@ -158,13 +158,13 @@ public class GUIBuildPanel : GUIPanel {
 	
 	/// <summary>
 	/// Button names follow "Category_&lt;Name&gt;". Removing "Category" from "Category_Office"
-	/// leaves "_Office", and splitting on '_' gives {"", "Office"}, so name[1] is the enum member
+	/// leaves "_Office", and splitting on '_' gives {"", "Office"}, so parts[1] is the enum member
 	/// name. Enum.Parse throws if that part is not a BuildingCategory member.
 	/// </summary>
 	public void OnButtonCategory(Transform iTransform) {
 		if (iTransform.name.StartsWith("Category")) {
-			string[] name = iTransform.name.Replace("Category", string.Empty).Split('_');
-			CurrentBuildingCategory = (BuildingCategory)(int)Enum.Parse(typeof(BuildingCategory), name[1]);
+			string[] parts = iTransform.name.Replace("Category", string.Empty).Split('_');
+			CurrentBuildingCategory = (BuildingCategory)(int)Enum.Parse(typeof(BuildingCategory), parts[1]);
 			UpdateScrollViewBuildingContents(CurrentBuildingCategory);
 		}
 	}
@@ -925,7 +925,7 @@ public class GUIBuildPanel : GUIPanel {
 					}
 					else if (mTouchStartObject.gameObject.tag == "ButtonImageEffect")
 					{
-						exSprite sprite = mTouchStartObject.GetComponent<exSprite>() as exSprite;
+						exSprite sprite = mTouchStartObject.GetComponent<exSprite>();
 						exSpriteAnimClip.FrameInfo atlasInfo = mTouchStartObject.GetComponent<exSpriteAnimation>().defaultAnimation.frameInfos[0];
 						sprite.SetSprite(atlasInfo.atlas, atlasInfo.index, false);				
 					}
@@ -957,9 +957,9 @@ public class GUIBuildPanel : GUIPanel {
 	/// The page is clamped to between 0 and childCount - 1. When the page is already at an edge,
 	/// the tween still runs and re-snaps to that page.
 	/// </summary>
-	public void MovePage(float page) {
+	public void MovePage(float direction) {
 		// Scroll moves to left
-		if (page < 0) {
+		if (direction < 0) {
 			if (CurrentPage-1 >= 0) {
 				CurrentPage--;
 			}
