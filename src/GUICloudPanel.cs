@@ -214,12 +214,12 @@ public class GUICloudPanel : GUIPanel {
                 switch (currentlyBuilding)
                 {
                     case "station":
-                        using (MessageOutParam messageOutParam2 = new MessageOutParam())
+                        using (MessageOutParam stationCheck = new MessageOutParam())
                         {
-                            EL_Singleton<GlobalObjects>.GetInstance().RulesTarget.gameObject.SendMessage("CheckIfAllowedStation2", messageOutParam2);
+                            EL_Singleton<GlobalObjects>.GetInstance().RulesTarget.gameObject.SendMessage("CheckIfAllowedStation2", stationCheck);
                             // A null ReturnValue means the station is allowed; otherwise it holds
                             // the message to show.
-                            if (messageOutParam2.ReturnValue == null)
+                            if (stationCheck.ReturnValue == null)
                             {
                                 Level01GlobalRules.sInstance.ConfirmCancelReply(true);
                                 gameObject.SetActiveRecursively(false);
@@ -233,15 +233,15 @@ public class GUICloudPanel : GUIPanel {
                             }
                             else
                             {
-                                GUIDialog.Show(messageOutParam2.ReturnValue.ToString(), GUIDialog.GUIDialogButton.OK);
+                                GUIDialog.Show(stationCheck.ReturnValue.ToString(), GUIDialog.GUIDialogButton.OK);
                             }
                         }
                         break;
                     case "playerBuilding":
-                        using (MessageOutParam messageOutParam3 = new MessageOutParam())
+                        using (MessageOutParam buildingCheck = new MessageOutParam())
                         {
-                            EL_Singleton<GlobalObjects>.GetInstance().RulesTarget.gameObject.SendMessage("CheckIfAllowedBuilding2", messageOutParam3);
-                            if (messageOutParam3.ReturnValue == null)
+                            EL_Singleton<GlobalObjects>.GetInstance().RulesTarget.gameObject.SendMessage("CheckIfAllowedBuilding2", buildingCheck);
+                            if (buildingCheck.ReturnValue == null)
                             {
                                 // Each tutorial sequence has its own step for placing a building;
                                 // Next is called only when the building is allowed.
@@ -266,7 +266,7 @@ public class GUICloudPanel : GUIPanel {
                             {
                                 // Unlike the station case, the returned value is a string key that
                                 // is looked up before showing.
-                                GUIDialog.Show(GameString.GetString(System.Convert.ToString(messageOutParam3.ReturnValue)), GUIDialog.GUIDialogButton.OK);
+                                GUIDialog.Show(GameString.GetString(System.Convert.ToString(buildingCheck.ReturnValue)), GUIDialog.GUIDialogButton.OK);
                             }
                         }
                         break;
@@ -307,7 +307,7 @@ public class GUICloudPanel : GUIPanel {
                             }
                             else
                             {
-                                GUIDialog trainDialog = GUIDialog.Show(System.Convert.ToString(text), GUIDialog.GUIDialogButton.YesNo);
+                                GUIDialog trainDialog = GUIDialog.Show(text, GUIDialog.GUIDialogButton.YesNo);
                                 trainDialog.Callback = delegate(GUIDialog.GUIDialogButton button)
                                 {
                                     if (button == GUIDialog.GUIDialogButton.Yes)
@@ -375,12 +375,12 @@ public class GUICloudPanel : GUIPanel {
                     {
                         if (go.GetComponent<GizmoControl>()._selected)
                         {
-                            IGriddable obj = go.GetComponent<GizmoControl>().GetTarget();
-                            if (obj != null)
+                            IGriddable target = go.GetComponent<GizmoControl>().GetTarget();
+                            if (target != null)
                             {
-                                if (obj.GriddableType == "RouteNode")
+                                if (target.GriddableType == "RouteNode")
                                 {
-                                    IRailNode rn = (IRailNode)obj;
+                                    IRailNode rn = (IRailNode)target;
                                     bool nativeNode = RouteManager.sInstance.OnNodeSelected(rn);
                                     if(!nativeNode && rn.Twin != null)
                                     {
