@@ -93,13 +93,13 @@ public class GUIDailyBonusPanel : GUIPanel {
     }
     // controller
     private void PayOutGoldTicket( int lotNum ) {
-        int val = payoutTable[ lotNum ];
-        EL_Singleton<ItemController>.GetInstance().AddItem("GoldTicket", val);
+        int tickets = payoutTable[ lotNum ];
+        EL_Singleton<ItemController>.GetInstance().AddItem("GoldTicket", tickets);
 
     }
     private void PayOutMoney( int lotNum ) {
-        int val = payoutTable[ lotNum ];
-        EL_Singleton<GlobalObjects>.GetInstance().PlayerFinances.AddFunds( val );
+        int money = payoutTable[ lotNum ];
+        EL_Singleton<GlobalObjects>.GetInstance().PlayerFinances.AddFunds( money );
     }
 
     // utility
