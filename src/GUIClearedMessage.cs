@@ -35,7 +35,7 @@ public class GUIClearedMessage : GUIPanel {
 		iTween.RotateBy(Blight, iTween.Hash("z", 1f, "looptype", iTween.LoopType.loop, "easetype", iTween.EaseType.linear, "time", 10f));
 	}
 
-	public void SetReward(RewardTypes aRewardType, int aText)
+	public void SetReward(RewardTypes aRewardType, int aAmount)
 	{
 		// Frame 0 of RewardIconTypes is the money icon and frame 1 the ticket icon; any other
 		// reward type shows the ticket icon.
@@ -44,7 +44,7 @@ public class GUIClearedMessage : GUIPanel {
 		} else {
 			RewardIcon.SetSprite( RewardIconTypes.frameInfos[1].atlas, RewardIconTypes.frameInfos[1].index );
 		}
-		RewardText.text = "x" + Utils.MoneyFormat(aText);
+		RewardText.text = "x" + Utils.MoneyFormat(aAmount);
 	}
 	
 	public void SetClearText(string Message)
