@@ -729,7 +729,7 @@ public class GUIBuildPanel : GUIPanel {
 				// Index and Page are the slot in the full setup list, but the card is placed at
 				// slot s among stations only. The two match only when stations come first in
 				// buildingsToSetup.
-				if (EL_Singleton<UnlockManager>.GetInstance().StationUnlock[item.Index] == 3) {
+				if (EL_Singleton<UnlockManager>.GetInstance().StationUnlock[item.Index] == GUICard.StatusUnlocked) {
 					CurrentPage = i;
 				}
 				item.BuildingSetup = setup;
@@ -781,7 +781,7 @@ public class GUIBuildPanel : GUIPanel {
 					item.Page = c;
 					// An unlock state of 3 moves the strip to that card. When several cards have
 					// it, the last one wins.
-					if (EL_Singleton<UnlockManager>.GetInstance().BuildingUnlock[item.Index] == 3) {
+					if (EL_Singleton<UnlockManager>.GetInstance().BuildingUnlock[item.Index] == GUICard.StatusUnlocked) {
 						CurrentPage = c;
 					}
 		
@@ -815,7 +815,7 @@ public class GUIBuildPanel : GUIPanel {
 			item.GUIBuildPanel = this;
 			item.Index = i;
 			item.Page = i;
-			if (EL_Singleton<UnlockManager>.GetInstance().TrainUnlock[i] == 3) {
+			if (EL_Singleton<UnlockManager>.GetInstance().TrainUnlock[i] == GUICard.StatusUnlocked) {
 				CurrentPage = i;
 			}
 			item.name = "CardTrain";
