@@ -25,7 +25,7 @@ public class GUIBuildPanel : GUIPanel {
 	public PlayerBuildings PlayerBuilding;
 	public BuildingCategory CurrentBuildingCategory;
 	public int CurrentPage = 0;
-	private bool OnScrolled = false;
+	private bool HasScrolled = false;
 	[System.NonSerialized]
 	public bool IsDeleteMode = false;
 
@@ -908,7 +908,7 @@ public class GUIBuildPanel : GUIPanel {
 		if ( pos.y < (Categories.gameObject.active ? 180 : 250)
 			&& pos.x >-150 && pos.x <150 && pos.y > -200)
 		{
-			OnScrolled = true;
+			HasScrolled = true;
 			ScrollViewContents.transform.localPosition += Vector3.left * deltaPosition.x ;
 			
 			// A horizontal drag of more than 1 unit cancels the press. The pressed look of the
@@ -942,8 +942,8 @@ public class GUIBuildPanel : GUIPanel {
 	/// strip into place.
 	/// </summary>
 	public override void OnScrollFinished(Vector2 deltaPosition) {
-		if (OnScrolled) {
-			OnScrolled = false;
+		if (HasScrolled) {
+			HasScrolled = false;
 			if (this.gameObject.active == true)
 			{
 				if (deltaPosition.x != 0)
