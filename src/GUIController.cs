@@ -20,7 +20,7 @@ public class GUIController : MonoBehaviour {
     private Queue<Vector2> mTouchPositionList;
     private bool mIsScrolling;
 
-    static int SCROLL_SAMPLING_RATE = 20;
+    static int SCROLL_SAMPLE_COUNT = 20;
 	
 	public virtual void Update () {
         TouchPhase tp = TouchPhase.Stationary;
@@ -202,7 +202,7 @@ public class GUIController : MonoBehaviour {
                 OnScroll(touchPosition, deltaPosition);
                 mTouchStartPosition = touchPosition;
                 mTouchPositionList.Enqueue(deltaPosition);
-                if (mTouchPositionList.Count > SCROLL_SAMPLING_RATE)
+                if (mTouchPositionList.Count > SCROLL_SAMPLE_COUNT)
                     mTouchPositionList.Dequeue();
             }
         }
