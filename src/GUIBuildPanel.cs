@@ -25,7 +25,7 @@ public class GUIBuildPanel : GUIPanel {
 	public PlayerBuildings PlayerBuilding;
 	public BuildingCategory CurrentBuildingCategory;
 	public int CurrentPage = 0;
-	private bool OnScrolled = false;
+	private bool HasScrolled = false;
 	[System.NonSerialized]
 	public bool IsDeleteMode = false;
 
@@ -158,13 +158,13 @@ public class GUIBuildPanel : GUIPanel {
 	
 	/// <summary>
 	/// Button names follow "Category_&lt;Name&gt;". Removing "Category" from "Category_Office"
-	/// leaves "_Office", and splitting on '_' gives {"", "Office"}, so name[1] is the enum member
+	/// leaves "_Office", and splitting on '_' gives {"", "Office"}, so parts[1] is the enum member
 	/// name. Enum.Parse throws if that part is not a BuildingCategory member.
 	/// </summary>
 	public void OnButtonCategory(Transform iTransform) {
 		if (iTransform.name.StartsWith("Category")) {
-			string[] name = iTransform.name.Replace("Category", string.Empty).Split('_');
-			CurrentBuildingCategory = (BuildingCategory)(int)Enum.Parse(typeof(BuildingCategory), name[1]);
+			string[] parts = iTransform.name.Replace("Category", string.Empty).Split('_');
+			CurrentBuildingCategory = (BuildingCategory)(int)Enum.Parse(typeof(BuildingCategory), parts[1]);
 			UpdateScrollViewBuildingContents(CurrentBuildingCategory);
 		}
 	}
@@ -729,7 +729,7 @@ public class GUIBuildPanel : GUIPanel {
 				// Index and Page are the slot in the full setup list, but the card is placed at
 				// slot s among stations only. The two match only when stations come first in
 				// buildingsToSetup.
-				if (EL_Singleton<UnlockManager>.GetInstance().StationUnlock[item.Index] == 3) {
+				if (EL_Singleton<UnlockManager>.GetInstance().StationUnlock[item.Index] == GUICard.StatusUnlocked) {
 					CurrentPage = i;
 				}
 				item.BuildingSetup = setup;
@@ -781,7 +781,7 @@ public class GUIBuildPanel : GUIPanel {
 					item.Page = c;
 					// An unlock state of 3 moves the strip to that card. When several cards have
 					// it, the last one wins.
-					if (EL_Singleton<UnlockManager>.GetInstance().BuildingUnlock[item.Index] == 3) {
+					if (EL_Singleton<UnlockManager>.GetInstance().BuildingUnlock[item.Index] == GUICard.StatusUnlocked) {
 						CurrentPage = c;
 					}
 		
@@ -815,7 +815,7 @@ public class GUIBuildPanel : GUIPanel {
 			item.GUIBuildPanel = this;
 			item.Index = i;
 			item.Page = i;
-			if (EL_Singleton<UnlockManager>.GetInstance().TrainUnlock[i] == 3) {
+			if (EL_Singleton<UnlockManager>.GetInstance().TrainUnlock[i] == GUICard.StatusUnlocked) {
 				CurrentPage = i;
 			}
 			item.name = "CardTrain";
@@ -908,7 +908,7 @@ public class GUIBuildPanel : GUIPanel {
 		if ( pos.y < (Categories.gameObject.active ? 180 : 250)
 			&& pos.x >-150 && pos.x <150 && pos.y > -200)
 		{
-			OnScrolled = true;
+			HasScrolled = true;
 			ScrollViewContents.transform.localPosition += Vector3.left * deltaPosition.x ;
 			
 			// A horizontal drag of more than 1 unit cancels the press. The pressed look of the
@@ -925,7 +925,7 @@ public class GUIBuildPanel : GUIPanel {
 					}
 					else if (mTouchStartObject.gameObject.tag == "ButtonImageEffect")
 					{
-						exSprite sprite = mTouchStartObject.GetComponent<exSprite>() as exSprite;
+						exSprite sprite = mTouchStartObject.GetComponent<exSprite>();
 						exSpriteAnimClip.FrameInfo atlasInfo = mTouchStartObject.GetComponent<exSpriteAnimation>().defaultAnimation.frameInfos[0];
 						sprite.SetSprite(atlasInfo.atlas, atlasInfo.index, false);				
 					}
@@ -942,8 +942,8 @@ public class GUIBuildPanel : GUIPanel {
 	/// strip into place.
 	/// </summary>
 	public override void OnScrollFinished(Vector2 deltaPosition) {
-		if (OnScrolled) {
-			OnScrolled = false;
+		if (HasScrolled) {
+			HasScrolled = false;
 			if (this.gameObject.active == true)
 			{
 				if (deltaPosition.x != 0)
@@ -957,9 +957,9 @@ public class GUIBuildPanel : GUIPanel {
 	/// The page is clamped to between 0 and childCount - 1. When the page is already at an edge,
 	/// the tween still runs and re-snaps to that page.
 	/// </summary>
-	public void MovePage(float page) {
+	public void MovePage(float direction) {
 		// Scroll moves to left
-		if (page < 0) {
+		if (direction < 0) {
 			if (CurrentPage-1 >= 0) {
 				CurrentPage--;
 			}
