@@ -104,7 +104,7 @@ public class BuildingsManager:MonoBehaviour {
     return _Count;
   }
 
-  public void AppendDeltaTimeToBuilidings(){
+  public void AppendDeltaTimeToBuildings(){
     // Seconds since the last pause, truncated; a clock set backwards gives a negative value that
     // subtracts from build progress.
     int _DeltaSeconds = (int)(System.DateTime.Now-Timer.sInstance.LastPausedTime).TotalSeconds;

@@ -96,7 +96,7 @@ public class CityControllerRules : MonoBehaviour {
      }
   }
 
-  public bool IsBuidlingCapacityFull () {
+  public bool IsBuildingCapacityFull () {
    if(playerBuildingArr.Count>= cityCapacity){
     return true;
    }
@@ -123,7 +123,7 @@ public class CityControllerRules : MonoBehaviour {
   public void EnableRangeMask(){
    CityLevelInfo _Level = CityLevelController.sInstance.GetCityLevel(stationReferenceIndex,cityPopulation);
    rangeBeacon.active = true;
-   // Uses the same capacity test as IsBuidlingCapacityFull, but against the level looked up now.
+   // Uses the same capacity test as IsBuildingCapacityFull, but against the level looked up now.
    if(playerBuildingArr.Count>= _Level.CityCapacity){
     rangeBeacon.renderer.material.SetColor ("_TintColor", BeaconFullColor);
    }else{

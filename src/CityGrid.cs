@@ -547,7 +547,7 @@ public class CityGrid : IGrid
         }
     }
 
-    public int CalcurateRouteNodeDisntance()
+    public int CalculateRouteNodeDistance()
     {
         float _distance = 0.0f;
         // A node holds one key per cell it occupies; its length is counted once.

@@ -41,7 +41,7 @@ public abstract class GUICard : MonoBehaviour {
     /// Status values are the same ints the UnlockManager arrays store per Index, so the order 0..3
     /// must not change.
     /// </summary>
-    public const int StatusCanntUnlock  = 0;
+    public const int StatusCannotUnlock = 0;
     public const int StatusCanUnlock    = 1;
     public const int StatusProcessing   = 2;
     public const int StatusUnlocked     = 3;
@@ -145,7 +145,7 @@ public abstract class GUICard : MonoBehaviour {
     {
         Status = status;
         StatusButton.SetStatus(status);
-        if (status == StatusCanntUnlock)
+        if (status == StatusCannotUnlock)
         {
             ClearAll();
             UnlockIcon = (GameObject)Instantiate(UnlockPrefab);

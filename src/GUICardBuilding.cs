@@ -116,7 +116,7 @@ public class GUICardBuilding : GUICard{
         Effect2.text = Effect.text = BuildingSetup.Effect.ToString();
         Effect3.text = BuildingSetup.EffectExtra.ToString();
 
-        if (Status == StatusCanntUnlock)
+        if (Status == StatusCannotUnlock)
         {
             var unkn = "???";
             BuildingTime.text = unkn;

@@ -181,7 +181,7 @@ public class GUIDebug : GUIPanel {
             MessageArea.sInstance.ConsumeMessageList.Clear();
             string formatString = GameString.GetString("MSG_BUILD_COMPLETE");
             // The placeholder fills the first format argument of the build-complete text.
-            MessageArea.AddConsumeMesssage(string.Format(formatString, "XXXXXXX"));
+            MessageArea.AddConsumeMessage(string.Format(formatString, "XXXXXXX"));
             MessageArea.sInstance.ShowMessageText();
         }
         if (iTransform.name == "BusinessProfitMsg")
@@ -189,7 +189,7 @@ public class GUIDebug : GUIPanel {
             Hide();
             gameObject.active = true;
             MessageArea.sInstance.ConsumeMessageList.Clear();
-            MessageArea.AddConsumeMesssage(GameString.GetString("MSG_BUSINESS_PROFIT"));
+            MessageArea.AddConsumeMessage(GameString.GetString("MSG_BUSINESS_PROFIT"));
             MessageArea.sInstance.ShowMessageText();
         }
         if (iTransform.name == "QuestAllCompMsg")
@@ -197,7 +197,7 @@ public class GUIDebug : GUIPanel {
             Hide();
             gameObject.active = true;
             MessageArea.sInstance.ConsumeMessageList.Clear();
-            MessageArea.AddAlwaysMesssage(GameString.GetString("MSG_ALL_COMPLETE"));
+            MessageArea.AddAlwaysMessage(GameString.GetString("MSG_ALL_COMPLETE"));
             MessageArea.sInstance.ShowMessageText();
         }
         if (iTransform.name == "QuestMsg")

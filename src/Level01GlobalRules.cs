@@ -193,7 +193,7 @@ public class Level01GlobalRules : MonoBehaviour
             {
                 AudioListener.pause = false; 
                 AudioListener.volume = 1;
-                BuildingsManager.sInstance.AppendDeltaTimeToBuilidings();
+                BuildingsManager.sInstance.AppendDeltaTimeToBuildings();
                 EL_Singleton<UnlockManager>.GetInstance().AppendDeltaTime();
                 Paused = false;
             }
@@ -967,7 +967,7 @@ public class Level01GlobalRules : MonoBehaviour
         Vector3 botLeftSquare = botLeftSquareStation.GridLoc;
 
         // Needs closestCityController to have been set by a preceding SuitableRegionCheck.
-        if (closestCityController.IsBuidlingCapacityFull())
+        if (closestCityController.IsBuildingCapacityFull())
         {
             //halt the project, and issue a dialog box
             GUIDialog.Show(GameString.GetString("DIALOG_BUILD_FULL"), GUIDialog.GUIDialogButton.OK);

@@ -107,12 +107,12 @@ public class MessageArea : MonoBehaviour
         return result;
     }
 
-    public static void AddConsumeMesssage(string Text)
+    public static void AddConsumeMessage(string Text)
     {
         sInstance.ConsumeMessageList.Add(Text);
     }
 
-    public static void AddAlwaysMesssage(string Text)
+    public static void AddAlwaysMessage(string Text)
     {
         // Slot 0 is overwritten, not appended; the list must already have this entry.
         sInstance.AlwaysMessageList[0] = Text;

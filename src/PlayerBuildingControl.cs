@@ -182,7 +182,7 @@ public class PlayerBuildingControl : MonoBehaviour{
 			// BuildingSetupIndex must be a valid index into sBuildingsToSetup by now. The default
 			// -1 would throw.
 			string title = GameString.GetString( BuildingSetups.sBuildingsToSetup[ BuildingSetupIndex ].Name );
-			MessageArea.AddConsumeMesssage( string.Format(msg,title) );
+			MessageArea.AddConsumeMessage( string.Format(msg,title) );
 			
 			Completed();
 

@@ -103,7 +103,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 		case AchieveConditions.Buildings:
 			return BuildingsManager.sInstance.GetEstablishedCount();
 		case AchieveConditions.Line:
-			return CityGrid.GetInstance().CalcurateRouteNodeDisntance();
+			return CityGrid.GetInstance().CalculateRouteNodeDistance();
 		case AchieveConditions.Train:
 			return RouteManager.sInstance.Trains.Count;
 		case AchieveConditions.Street:
@@ -166,11 +166,11 @@ public class QuestManager : EL_Singleton<QuestManager>
 		QuestInfo info = GetCurrentQuest();
 		if (info != null)
 		{
-			MessageArea.AddAlwaysMesssage(GameString.GetString(info.MessageID));
+			MessageArea.AddAlwaysMessage(GameString.GetString(info.MessageID));
 		}
 		else if (mCurrentQuestID >= QuestInfos.Count)
 		{
-			MessageArea.AddAlwaysMesssage(GameString.GetString("MSG_ALL_COMPLETE"));
+			MessageArea.AddAlwaysMessage(GameString.GetString("MSG_ALL_COMPLETE"));
 		}
 	}
 	
@@ -250,7 +250,7 @@ public class QuestManager : EL_Singleton<QuestManager>
 	{
 		MessageArea.sInstance.ConsumeMessageList.Clear();
 		if (QuestInfos.Count > 0)
-			MessageArea.AddAlwaysMesssage(GameString.GetString(QuestInfos[0].MessageID));
+			MessageArea.AddAlwaysMessage(GameString.GetString(QuestInfos[0].MessageID));
 		MessageArea.sInstance.AlwaysMessageIndex = 0;
 		MessageArea.sInstance.ShowMessageText();
 	}

@@ -358,6 +358,6 @@ public class TrackTests
             Play(p, "tap " + Confirm, "tap " + Yes);
         }
         // Two tracks of 400 and the eight platforms of 40: 1120, one whole thousand.
-        Assert.Equal(1, CityGrid.GetInstance().CalcurateRouteNodeDisntance());
+        Assert.Equal(1, CityGrid.GetInstance().CalculateRouteNodeDistance());
     }
 }
