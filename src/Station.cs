@@ -52,9 +52,9 @@ public class Station : IGriddable
 	/// <summary>
 	/// This overload only stores the transform; exit nodes are not built and _exitNodes stays null.
 	/// </summary>
-	public Station(Transform trasnform) //called before the Init, basic constructor
+	public Station(Transform transform) //called before the Init, basic constructor
 	{
-		_transform = trasnform;
+		_transform = transform;
 	}
 	
 	public Station(Transform transform, float height, int exits, float routeOffset, float trackSpacing, float exitDistance)
@@ -91,11 +91,11 @@ public class Station : IGriddable
 		return 0;
 	}
 	
-	void Init(Transform trasnform, int exits)
+	void Init(Transform transform, int exits)
 	{
 		_exitNodes = new List<StationRailNode>();
 		
-		_transform = trasnform;
+		_transform = transform;
 		_exits = exits;
 		
 		_grid = CityGrid.GetInstance();

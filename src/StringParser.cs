@@ -15,8 +15,8 @@ public static class StringParser {
 		//take the brackets off the front and end of the string
 		string vectorString = sourceString.Substring(1, sourceString.Length - 2);
 		Vector3 vector;
-		string[] temp = vectorString.Split(',');
-		string tempString = temp[0];
+		string[] parts = vectorString.Split(',');
+		string tempString = parts[0];
 		float tempFloat;
 		bool success = float.TryParse(tempString, out tempFloat);
 		if(success)
@@ -25,7 +25,7 @@ public static class StringParser {
 			return new Vector3(-1, -1, -1);
 		}
 		
-		tempString = temp[1];
+		tempString = parts[1];
 		success = float.TryParse(tempString, out tempFloat);
 		if(success)
 			vector.y = tempFloat;
@@ -33,7 +33,7 @@ public static class StringParser {
 			return new Vector3(-1, -1, -1);
 		}
 		
-		tempString = temp[2];
+		tempString = parts[2];
 		success = float.TryParse(tempString, out tempFloat);
 		if(success)
 			vector.z = tempFloat;

@@ -7,9 +7,9 @@ public class TestBlock : IGriddable{
 	
 	Transform _transform;
 	
-	public TestBlock(Transform trasnform) //called before the Init, basic constructor
+	public TestBlock(Transform transform) //called before the Init, basic constructor
 	{
-		_transform = trasnform;
+		_transform = transform;
 	}
 	
 	#region IGriddable

@@ -216,11 +216,11 @@ public class UnlockManager : EL_Singleton<UnlockManager>
 			}
 		}
 	}
-	public void AddUnlockQueue(string aQueue)
+	public void AddUnlockQueue(string message)
 	{
 		// Notices raised while the Build panel is active are dropped, not held back for later.
 		if(!GUIPanelManager.GetPanel("Build").gameObject.active)
-			UnlockMessageQueue.Add(aQueue);
+			UnlockMessageQueue.Add(message);
 	}
 	public void AppendDeltaTime()
 	{
