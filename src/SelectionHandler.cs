@@ -47,10 +47,10 @@ public class SelectionHandler : MonoBehaviour
 		
 		Vector3 estimatedPos = location;
 		
-		IGriddable tIGrid = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
-		if (tIGrid != null)
+		IGriddable occupier = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
+		if (occupier != null)
 		{
-			returnVal.Add(tIGrid);
+			returnVal.Add(occupier);
 		}
 		
 		for (int circleLevel = 1; circleLevel <= radius/cellSizeX; circleLevel++)
@@ -63,52 +63,52 @@ public class SelectionHandler : MonoBehaviour
 			for (int k = 0; k < circleLevel; k++)
 			{
 				estimatedPos.z = estimatedPos.z + cellSizeX;
-				tIGrid = _grid.GetOccupierYSensitive(estimatedPos ,desiredSelection);
+				occupier = _grid.GetOccupierYSensitive(estimatedPos ,desiredSelection);
 				// Large occupiers span several cells; the Contains check keeps each one in the
 				// list only once.
-				if (tIGrid != null && !returnVal.Contains(tIGrid))
+				if (occupier != null && !returnVal.Contains(occupier))
 				{
-					returnVal.Add(tIGrid);
+					returnVal.Add(occupier);
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.x = estimatedPos.x - cellSizeX;
-				tIGrid = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
-				if (tIGrid != null && !returnVal.Contains(tIGrid))
+				occupier = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
+				if (occupier != null && !returnVal.Contains(occupier))
 				{
-					returnVal.Add(tIGrid);
+					returnVal.Add(occupier);
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.z = estimatedPos.z - cellSizeX;
-				tIGrid = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
-				if (tIGrid != null && !returnVal.Contains(tIGrid))
+				occupier = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
+				if (occupier != null && !returnVal.Contains(occupier))
 				{
-					returnVal.Add(tIGrid);
+					returnVal.Add(occupier);
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.x = estimatedPos.x + cellSizeX;
-				tIGrid = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
-				if (tIGrid != null && !returnVal.Contains(tIGrid))
+				occupier = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
+				if (occupier != null && !returnVal.Contains(occupier))
 				{
-					returnVal.Add(tIGrid);
+					returnVal.Add(occupier);
 				}
 			}
 			
 			for (int k = 0; k < circleLevel; k++)
 			{
 				estimatedPos.z = estimatedPos.z + cellSizeX;
-				tIGrid = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
-				if (tIGrid != null && !returnVal.Contains(tIGrid))
+				occupier = _grid.GetOccupierYSensitive(estimatedPos,desiredSelection);
+				if (occupier != null && !returnVal.Contains(occupier))
 				{
-					returnVal.Add(tIGrid);
+					returnVal.Add(occupier);
 				}
 			}
 		}
@@ -128,17 +128,16 @@ public class SelectionHandler : MonoBehaviour
 		Vector3 C = B - A;
 		
 		float pixelVal = Screen.width;
-		float distD = (C.magnitude / pixelVal);
 		
-		return distD;
+		return C.magnitude / pixelVal;
 	}
 	
 	public IGriddable GetFirstSelection(Vector3 location, DesiredSelections desiredSelection)
 	{
-		List<IGriddable> objs = this.GetSelection(location,desiredSelection);
-		if (objs.Count > 0)
+		List<IGriddable> selection = this.GetSelection(location,desiredSelection);
+		if (selection.Count > 0)
 		{
-			return objs[0];
+			return selection[0];
 		}
 		else
 		{
@@ -186,10 +185,10 @@ public class SelectionHandler : MonoBehaviour
 		}
 			
 		
-		IGriddable tIGrid = _grid.GetOccupier(estimatedPos);
-		if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+		IGriddable occupier = _grid.GetOccupier(estimatedPos);
+		if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 		{
-			return tIGrid;
+			return occupier;
 		}
 		
 		for (int circleLevel = 1; circleLevel <= radius/cellSizeX; circleLevel++)
@@ -199,50 +198,50 @@ public class SelectionHandler : MonoBehaviour
 			for (int k = 0; k < circleLevel; k++)
 			{
 				estimatedPos.z = estimatedPos.z + cellSizeX;
-				tIGrid = _grid.GetOccupier(estimatedPos);
-				if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+				occupier = _grid.GetOccupier(estimatedPos);
+				if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 				{
-					return tIGrid;
+					return occupier;
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.x = estimatedPos.x - cellSizeX;
-				tIGrid = _grid.GetOccupier(estimatedPos);
-				if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+				occupier = _grid.GetOccupier(estimatedPos);
+				if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 				{
-					return tIGrid;
+					return occupier;
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.z = estimatedPos.z - cellSizeX;
-				tIGrid = _grid.GetOccupier(estimatedPos);
-				if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+				occupier = _grid.GetOccupier(estimatedPos);
+				if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 				{
-					return tIGrid;
+					return occupier;
 				}
 			}
 			
 			for (int k = 0; k < circleLevel*2; k++)
 			{
 				estimatedPos.x = estimatedPos.x + cellSizeX;
-				tIGrid = _grid.GetOccupier(estimatedPos);
-				if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+				occupier = _grid.GetOccupier(estimatedPos);
+				if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 				{
-					return tIGrid;
+					return occupier;
 				}
 			}
 			
 			for (int k = 0; k < circleLevel; k++)
 			{
 				estimatedPos.z = estimatedPos.z + cellSizeX;
-				tIGrid = _grid.GetOccupier(estimatedPos);
-				if (tIGrid != null && tIGrid.GriddableType == desiredSelStrEst)
+				occupier = _grid.GetOccupier(estimatedPos);
+				if (occupier != null && occupier.GriddableType == desiredSelStrEst)
 				{
-					return tIGrid;
+					return occupier;
 				}
 			}
 		}
