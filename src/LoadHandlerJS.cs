@@ -150,10 +150,10 @@ public class LoadHandlerJS : MonoBehaviour {
 					
 					// The per-city key holds the city position as Vector3.ToString formats it, so
 					// the saved key must use that same text form.
-					string loadedString2 = AccountManagerCS.getKeyString(saveSlot + "_CityController_" + CityPositions[cityCount], "nothingFound");
-					if (loadedString2 != "nothingFound")
+					string cityString = AccountManagerCS.getKeyString(saveSlot + "_CityController_" + CityPositions[cityCount], "nothingFound");
+					if (cityString != "nothingFound")
 					{
-						cityControllerSaveInfo = new CityControllerSaveInfo(loadedString2);
+						cityControllerSaveInfo = new CityControllerSaveInfo(cityString);
 						
 						RecreateCity(cityControllerSaveInfo);
 						
@@ -441,7 +441,6 @@ public class LoadHandlerJS : MonoBehaviour {
 	{
 		string[] splitStringArray = null;
 		string editedSourceString = sourceString;
-		Vector3[] returnVectors;
 		List<Vector3> vectorsToReturn = new List<Vector3>();
 		
 		if (editedSourceString.EndsWith(";"))
@@ -457,8 +456,7 @@ public class LoadHandlerJS : MonoBehaviour {
 			vectorsToReturn.Add ( StringParser.ParseVector3( splitStringArray[i] ) );
 			
 		}
-		returnVectors = vectorsToReturn.ToArray();
-		return returnVectors;
+		return vectorsToReturn.ToArray();
 	}
 	
 }

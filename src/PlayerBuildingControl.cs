@@ -123,8 +123,8 @@ public class PlayerBuildingControl : MonoBehaviour{
 			mColorMesh = GetComponent<ColorMesh>();
 			mColorMesh.SetMaterialColor(new Color(1.0f, 1.0f, 1.0f, 0.5f));
 			
-			GameObject obj = GameObject.Instantiate(Resources.Load("Prefab/Gauge")) as GameObject;
-			mGauge = obj.GetComponent<GeneralGauge>();
+			GameObject gaugeObject = GameObject.Instantiate(Resources.Load("Prefab/Gauge")) as GameObject;
+			mGauge = gaugeObject.GetComponent<GeneralGauge>();
 			mGauge.SetTraceObject(transform);
 			mGauge.SetProgressValue(ProcessingTime, CurrentTime);
 			enabled = true;

@@ -213,8 +213,8 @@ public class PlayerFinances : MonoBehaviour, IPlayerFinances {
 			// Points are snapped to the terrain height and then to a grid cell. Each cell is kept
 			// once even if many points fall in it.
 			foreach (Vector3 loc in kvp.Value.points) {
-				Vector3 mapHeight = GridArithmetic.GetMapHeightAtLocation(loc);
-				Vector3 gridLocation = GridArithmetic.GetGridFromLocation(mapHeight);
+				Vector3 groundLocation = GridArithmetic.GetMapHeightAtLocation(loc);
+				Vector3 gridLocation = GridArithmetic.GetGridFromLocation(groundLocation);
 				if (!newGridLocations.Contains(gridLocation)) {
 					newGridLocations.Add (gridLocation);
 				}
@@ -307,8 +307,8 @@ public class PlayerFinances : MonoBehaviour, IPlayerFinances {
 				break;
 			}
 			foreach (Vector3 loc in kvp.Value.points) {
-				Vector3 mapHeight = GridArithmetic.GetMapHeightAtLocation(loc);
-				Vector3 gridLocation = GridArithmetic.GetGridFromLocation(mapHeight);
+				Vector3 groundLocation = GridArithmetic.GetMapHeightAtLocation(loc);
+				Vector3 gridLocation = GridArithmetic.GetGridFromLocation(groundLocation);
 				if (!newGridLocations.Contains(gridLocation)) {
 					newGridLocations.Add (gridLocation);
 				}
