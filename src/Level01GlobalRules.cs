@@ -276,8 +276,8 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	
 	public void StartTutorial() {
-		GameObject dummy = (GameObject) Instantiate(Resources.Load("TutorialPanel"));
-		dummy.GetComponent<GUITutorialPanel>().StartTutorial();
+		GameObject tutorialPanel = (GameObject) Instantiate(Resources.Load("TutorialPanel"));
+		tutorialPanel.GetComponent<GUITutorialPanel>().StartTutorial();
 	}
 
 
@@ -287,9 +287,9 @@ public class Level01GlobalRules : MonoBehaviour
 	
 
 	public void StartTutorialDialog() {
-		GameObject dummy = (GameObject) Instantiate(Resources.Load("TutorialDialogPanel"));
-		dummy.SetActiveRecursively(false);
-		dummy.active = true;
+		GameObject dialogPanel = (GameObject) Instantiate(Resources.Load("TutorialDialogPanel"));
+		dialogPanel.SetActiveRecursively(false);
+		dialogPanel.active = true;
 	}
 	
 
