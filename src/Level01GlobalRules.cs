@@ -766,15 +766,15 @@ public class Level01GlobalRules : MonoBehaviour
         // this code will go through all the squares that the station will occupy, and populate the records with the squares that currently occupy ground
         for (int i = 0; i < buildingGridSize.x; i++)
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 			
             for (int j = 0; j < buildingGridSize.z; j++)
             {
-                Vector3 botLeftSquare3 = botLeftSquare2;
-                botLeftSquare3.z += j;
+                Vector3 cell = columnStart;
+                cell.z += j;
 
-                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(botLeftSquare3);
+                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(cell);
                 
 				// Each building on the footprint adds its delete cost to the price once. A cell may
 				// be added to the list more than once; ClearGridLocation returns early for cells
@@ -785,7 +785,7 @@ public class Level01GlobalRules : MonoBehaviour
 					switch( occupier.GriddableType )
 					{
 					case "Building":
-						newGridSquaresToDestroy.Add( botLeftSquare3 );
+						newGridSquaresToDestroy.Add( cell );
 						BuildingGriddable asBuilding = occupier as BuildingGriddable;
 						if( !buildingsToDelete.Contains( asBuilding ) )
 						{
@@ -803,10 +803,10 @@ public class Level01GlobalRules : MonoBehaviour
 						hitRoute = true;
 						break;
 					default:	
-						newGridSquaresToDestroy.Add( botLeftSquare3 );
+						newGridSquaresToDestroy.Add( cell );
 						break;
 					}
-					newGridSquaresToDestroy.Add( botLeftSquare3 );
+					newGridSquaresToDestroy.Add( cell );
 				}
 
             }
@@ -858,15 +858,15 @@ public class Level01GlobalRules : MonoBehaviour
         // this code will go through all the squares that the station will occupy, and populate the records with the squares that currently occupy ground
         for (int i = 0; i < buildingGridSize.x; i++)
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 
             for (int j = 0; j < buildingGridSize.z; j++)
             {
-                Vector3 botLeftSquare3 = botLeftSquare2;
-                botLeftSquare3.z += j;
+                Vector3 cell = columnStart;
+                cell.z += j;
 
-                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(botLeftSquare3);
+                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(cell);
 
                 if (_grid.IsCellOccupied(locationWithoutGrid))
                 {
@@ -874,7 +874,7 @@ public class Level01GlobalRules : MonoBehaviour
                     switch (occupier.GriddableType)
                     {
                         case "Building":
-                            newGridSquaresToDestroy.Add(botLeftSquare3);
+                            newGridSquaresToDestroy.Add(cell);
                             BuildingGriddable asBuilding = occupier as BuildingGriddable;
                             if (!buildingsToDelete.Contains(asBuilding))
                             {
@@ -892,10 +892,10 @@ public class Level01GlobalRules : MonoBehaviour
                             hitRoute = true;
                             break;
                         default:
-                            newGridSquaresToDestroy.Add(botLeftSquare3);
+                            newGridSquaresToDestroy.Add(cell);
                             break;
                     }
-                    newGridSquaresToDestroy.Add(botLeftSquare3);
+                    newGridSquaresToDestroy.Add(cell);
                 }
 
             }
@@ -1269,15 +1269,15 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		for( int i = 0; i < Mathf.FloorToInt( buildingGridSize.x ); i++ )
 		{
-			Vector3 botLeftSquare2 = gridLocation;
-			botLeftSquare2.x += i;
+			Vector3 columnStart = gridLocation;
+			columnStart.x += i;
 
 			for( int j = 0; j < Mathf.FloorToInt( buildingGridSize.z ); j++ )
 			{
-				Vector3 botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				Vector3 cell = columnStart;
+				cell.z += j;
 				
-				Vector3 locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( botLeftSquare3 );
+				Vector3 locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( cell );
 
 				systemGridLocationList.Add( locationGridISpaceToPlace );
 			}
@@ -1374,8 +1374,8 @@ public class Level01GlobalRules : MonoBehaviour
 		
         List<Vector3> systemGridLocationList = new List<Vector3>();
 		string sslgl;
-		Vector3 botLeftSquare2;
-		Vector3 botLeftSquare3;
+		Vector3 columnStart;
+		Vector3 cell;
 		Vector3 locationGridISpaceToPlace;
 		
 		int cityOffsetX = 0;
@@ -1450,15 +1450,15 @@ public class Level01GlobalRules : MonoBehaviour
 		//add to grid the locations that are taken by the stations
 		for( int i = 0; i < buildingGridSize.x; i++ )
 		{
-			botLeftSquare2 = botLeftSquare;
-			botLeftSquare2.x += i;
+			columnStart = botLeftSquare;
+			columnStart.x += i;
 
 			for( int j = 0; j < buildingGridSize.z; j++ )
 			{
-				botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				cell = columnStart;
+				cell.z += j;
 				
-				locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( botLeftSquare3 );
+				locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( cell );
 				// A cell already holding a RouteNode is left out of the list, so the station does
 				// not take it over. Free cells and cells with any other occupier are claimed.
 				if( _grid.IsCellOccupied( locationGridISpaceToPlace ) )
@@ -1706,17 +1706,16 @@ public class Level01GlobalRules : MonoBehaviour
 		// Station when it was created. The rotation swap is already folded into that size.
 		for( int i = 0; i < gridWorkerExtent.x; i++ )
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 
             for( int j = 0; j < gridWorkerExtent.z; j++ )
             {
-				Vector3 botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				Vector3 cell = columnStart;
+				cell.z += j;
 				
-                Vector3 gridCellOnGrid = botLeftSquare3;
-				Vector3 stationLocation = GridArithmetic.GetLocationFromGrid( gridCellOnGrid );
-                listSquares.Add( stationLocation );
+				Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid( cell );
+                listSquares.Add( locationWithoutGrid );
             }
         }
 		
