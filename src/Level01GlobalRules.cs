@@ -703,8 +703,8 @@ public class Level01GlobalRules : MonoBehaviour
 		
         placeCost = playerBuildingToCreate.costToPlace;
 
-        GridLocRealLoc botLeftSquareStation = DetermineBotLeftSquare(gridLocRealLoc, buildingGridSize);
-        Vector3 botLeftSquare = botLeftSquareStation.GridLoc;
+        GridLocRealLoc botLeftSquareGLRL = DetermineBotLeftSquare(gridLocRealLoc, buildingGridSize);
+        Vector3 botLeftSquare = botLeftSquareGLRL.GridLoc;
         //determine closest city controller and build-ability check
         if (SuitableRegionCheck(gridLocRealLoc) == false)
         {
@@ -962,9 +962,9 @@ public class Level01GlobalRules : MonoBehaviour
 		Vector3 buildingGridSize = RotatedGridSize( playerBuildingToCreate.buildingGridSize );
 		GridLocRealLoc gridLocRealLoc = new GridLocRealLoc( GridArithmetic.CentreScreenMapCoords(), GridLocRealLocType.RealLoc );
 
-		GridLocRealLoc botLeftSquareStation = DetermineBotLeftSquare( gridLocRealLoc, buildingGridSize );
+		GridLocRealLoc botLeftSquareGLRL = DetermineBotLeftSquare( gridLocRealLoc, buildingGridSize );
 		//actual botttom left corner invisible square
-        Vector3 botLeftSquare = botLeftSquareStation.GridLoc;
+        Vector3 botLeftSquare = botLeftSquareGLRL.GridLoc;
 
         // Needs closestCityController to have been set by a preceding SuitableRegionCheck.
         if (closestCityController.IsBuidlingCapacityFull())
@@ -1089,18 +1089,18 @@ public class Level01GlobalRules : MonoBehaviour
 
 			Vector3 offsetFix = Vector3.zero;
 			Vector3 buildingGridSize = playerBuildingToCreate.buildingGridSize;
-			int xget, zget;
+			int width, depth;
 
-			xget = (int)buildingGridSize.x;
-			zget = (int)buildingGridSize.z;
+			width = (int)buildingGridSize.x;
+			depth = (int)buildingGridSize.z;
 			
 			// Buildings with an even width or depth have no centre cell, so the preview is pulled
 			// back by half a cell. With cellSizeLevel 10, a depth of 2 shifts z by 10/2 = 5;
 			// integer division means odd cell sizes round down.
-			if (zget != 1 && zget % 2 == 0) {
+			if (depth != 1 && depth % 2 == 0) {
 				offsetFix.z = cellSizeLevel / 2;
 			} 
-			if (xget != 1 && xget % 2 == 0) {
+			if (width != 1 && width % 2 == 0) {
 				offsetFix.x = cellSizeLevel / 2;
 			}
 
@@ -1127,9 +1127,7 @@ public class Level01GlobalRules : MonoBehaviour
 		botLeftSquare.x -= Mathf.Floor( buildingGridSize.x / 2 );
 		botLeftSquare.z -= Mathf.Floor( buildingGridSize.z / 2 );
 		
-		GridLocRealLoc botLeftSquareGLRL = new GridLocRealLoc( botLeftSquare, GridLocRealLocType.GridLoc );
-		
-		return botLeftSquareGLRL;
+		return new GridLocRealLoc( botLeftSquare, GridLocRealLocType.GridLoc );
 	}
 	
 	public GridLocRealLoc DetermineInstantiationLocation( GridLocRealLoc gridLocRealLoc, Vector3 buildingGridSize )
@@ -1151,8 +1149,7 @@ public class Level01GlobalRules : MonoBehaviour
 
 		// Snaps the point onto the terrain height so the preview is not left floating or buried.
 		botLeftSquareRealLoc = GridArithmetic.GetMapHeightAtLocation( botLeftSquareRealLoc );
-		GridLocRealLoc botLeftRealLocAdjusted = new GridLocRealLoc( botLeftSquareRealLoc, GridLocRealLocType.RealLocGridCentre );
-		return botLeftRealLocAdjusted;
+		return new GridLocRealLoc( botLeftSquareRealLoc, GridLocRealLocType.RealLocGridCentre );
 	}
 	
 	public void PlaceFeedbackBuilding( GridLocRealLoc gridLocRealLoc )
@@ -1161,10 +1158,10 @@ public class Level01GlobalRules : MonoBehaviour
 		GridLocRealLoc botLeftRealLocAdjusted = DetermineInstantiationLocation( gridLocRealLoc, buildingGridSize);
 		Vector3 botLeftSquareRealLoc = botLeftRealLocAdjusted.RealLocGridCentre;
 		
-		int zget = (int)buildingGridSize.z;
+		int depth = (int)buildingGridSize.z;
 		// Odd depths above 1 get half a cell added on z when first placed. For example, depth 3
 		// adds 5 with cellSizeLevel 10.
-		if (zget != 1 && zget % 2 == 1) {
+		if (depth != 1 && depth % 2 == 1) {
 			botLeftSquareRealLoc.z += cellSizeLevel / 2;
 		}
 		
@@ -1195,12 +1192,12 @@ public class Level01GlobalRules : MonoBehaviour
             return false;
         }
 		
-		BuildingSetup[] arr = buildingSetupsTarget.buildingsToSetup.ToArray();
+		BuildingSetup[] setups = buildingSetupsTarget.buildingsToSetup.ToArray();
 		int buildingsToSetupReference = -1;
 		// Finds the setup's index by reference. If it is not in buildingsToSetup, the index stays
 		// -1, and that value is stored on the control and the griddable.
-		for (int i = 0; i < arr.Length; ++i ) {
-			if (building == arr[i] ) {
+		for (int i = 0; i < setups.Length; ++i ) {
+			if (building == setups[i] ) {
 				buildingsToSetupReference = i;
 				break;
 			}
