@@ -1370,7 +1370,6 @@ public class Level01GlobalRules : MonoBehaviour
 		int bitmask_layer = ( 1 << m_station_layer ) | ( 1 << m_raw_layer ); // 10 is station, 11 is raw
 		
         List<Vector3> systemGridLocationList = new List<Vector3>();
-		string sslgl;
 		Vector3 columnStart;
 		Vector3 cell;
 		Vector3 locationGridISpaceToPlace;
@@ -1429,8 +1428,7 @@ public class Level01GlobalRules : MonoBehaviour
 		stationLocationArr.Add( botLeftSquareRealLoc );
 		
 		StationRules stationScript = buildingInstantiated.GetComponent<StationRules>();
-		sslgl = buildingInstantiated.transform.position.ToString();
-		buildingInstantiated.name = "Station: " + sslgl;
+		buildingInstantiated.name = "Station: " + buildingInstantiated.transform.position.ToString();
 		Station newStation = new Station( buildingInstantiated, stationScript.height, stationScript.exits, stationScript.routeOffset, stationScript.trackSpacing, stationScript.exitDistance );
 		
         newStation.BotLeftSquare = botLeftSquare;
@@ -1596,10 +1594,10 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	public void ClearGridLocation( Vector3 gridLocation )
 	{
-		Vector3 gridPossibleBroken;
+		Vector3 columnStart;
 		Vector3 gridCellOnGrid;
 		
-        List<Vector3> loginToGridManager = new List<Vector3>();
+        List<Vector3> cellsToDeoccupy = new List<Vector3>();
 		
 		Vector3 gridSearchLoc = GridArithmetic.GetLocationFromGrid( gridLocation );
 		// Empty cells return early. Only "Building" occupiers are removed; stations, routes and
@@ -1630,11 +1628,11 @@ public class Level01GlobalRules : MonoBehaviour
 					BuildingsManager.sInstance.Remove (buildingTransform.gameObject);
 					
 					if (occupier.GriddableType == "Building") {
-						BuildingSetup[] arr = buildingSetupsTarget.buildingsToSetup.ToArray();
+						BuildingSetup[] setups = buildingSetupsTarget.buildingsToSetup.ToArray();
 
 						// Indexes by the stored reference, so a building with reference -1 would
 						// throw here.
-						BuildingSetup building = arr[asBuilding.BuildingsToSetupReference];
+						BuildingSetup building = setups[asBuilding.BuildingsToSetupReference];
 						building.AddBuildCount(-1);
 					}
 
@@ -1642,20 +1640,20 @@ public class Level01GlobalRules : MonoBehaviour
 					
                     for( int i = 0; i < buildingGridSize.x; i++ )
                     {
-                        gridPossibleBroken = botLeftSquare;
-                        gridPossibleBroken.x += i;
+                        columnStart = botLeftSquare;
+                        columnStart.x += i;
 
 						for( int j = 0; j < buildingGridSize.y; j++ )
 						{
-							gridCellOnGrid = gridPossibleBroken;
+							gridCellOnGrid = columnStart;
 							gridCellOnGrid.z += j;
 
 							Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid( gridCellOnGrid );
-							loginToGridManager.Add( locationWithoutGrid );
+							cellsToDeoccupy.Add( locationWithoutGrid );
 						}
                    }
 
-                    _grid.DeoccupyCells( occupier, loginToGridManager );					
+                    _grid.DeoccupyCells( occupier, cellsToDeoccupy );					
 				
                     break;
 				default :
@@ -1672,13 +1670,13 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		Transform stationTransform = station.buildTransform;
 		
-		Vector3 rc = stationTransform.position;
+		Vector3 stationPosition = stationTransform.position;
 		Vector3 gridWorkerExtent = station.BuildingGridSize;
 		
 		// Walks backwards so that RemoveAt does not skip the entry after a removed one.
 		for( int i = stationLocationArr.Count - 1; i >= 0; i-- )
 		{
-			if( stationLocationArr[i] == rc )
+			if( stationLocationArr[i] == stationPosition )
 			{
 				stationLocationArr.RemoveAt( i );
 			}
