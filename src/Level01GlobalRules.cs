@@ -276,8 +276,8 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	
 	public void StartTutorial() {
-		GameObject dummy = (GameObject) Instantiate(Resources.Load("TutorialPanel"));
-		dummy.GetComponent<GUITutorialPanel>().StartTutorial();
+		GameObject tutorialPanel = (GameObject) Instantiate(Resources.Load("TutorialPanel"));
+		tutorialPanel.GetComponent<GUITutorialPanel>().StartTutorial();
 	}
 
 
@@ -287,9 +287,9 @@ public class Level01GlobalRules : MonoBehaviour
 	
 
 	public void StartTutorialDialog() {
-		GameObject dummy = (GameObject) Instantiate(Resources.Load("TutorialDialogPanel"));
-		dummy.SetActiveRecursively(false);
-		dummy.active = true;
+		GameObject dialogPanel = (GameObject) Instantiate(Resources.Load("TutorialDialogPanel"));
+		dialogPanel.SetActiveRecursively(false);
+		dialogPanel.active = true;
 	}
 	
 
@@ -703,8 +703,8 @@ public class Level01GlobalRules : MonoBehaviour
 		
         placeCost = playerBuildingToCreate.costToPlace;
 
-        GridLocRealLoc botLeftSquareStation = DetermineBotLeftSquare(gridLocRealLoc, buildingGridSize);
-        Vector3 botLeftSquare = botLeftSquareStation.GridLoc;
+        GridLocRealLoc botLeftSquareGLRL = DetermineBotLeftSquare(gridLocRealLoc, buildingGridSize);
+        Vector3 botLeftSquare = botLeftSquareGLRL.GridLoc;
         //determine closest city controller and build-ability check
         if (SuitableRegionCheck(gridLocRealLoc) == false)
         {
@@ -766,15 +766,15 @@ public class Level01GlobalRules : MonoBehaviour
         // this code will go through all the squares that the station will occupy, and populate the records with the squares that currently occupy ground
         for (int i = 0; i < buildingGridSize.x; i++)
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 			
             for (int j = 0; j < buildingGridSize.z; j++)
             {
-                Vector3 botLeftSquare3 = botLeftSquare2;
-                botLeftSquare3.z += j;
+                Vector3 cell = columnStart;
+                cell.z += j;
 
-                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(botLeftSquare3);
+                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(cell);
                 
 				// Each building on the footprint adds its delete cost to the price once. A cell may
 				// be added to the list more than once; ClearGridLocation returns early for cells
@@ -785,7 +785,7 @@ public class Level01GlobalRules : MonoBehaviour
 					switch( occupier.GriddableType )
 					{
 					case "Building":
-						newGridSquaresToDestroy.Add( botLeftSquare3 );
+						newGridSquaresToDestroy.Add( cell );
 						BuildingGriddable asBuilding = occupier as BuildingGriddable;
 						if( !buildingsToDelete.Contains( asBuilding ) )
 						{
@@ -803,10 +803,10 @@ public class Level01GlobalRules : MonoBehaviour
 						hitRoute = true;
 						break;
 					default:	
-						newGridSquaresToDestroy.Add( botLeftSquare3 );
+						newGridSquaresToDestroy.Add( cell );
 						break;
 					}
-					newGridSquaresToDestroy.Add( botLeftSquare3 );
+					newGridSquaresToDestroy.Add( cell );
 				}
 
             }
@@ -858,15 +858,15 @@ public class Level01GlobalRules : MonoBehaviour
         // this code will go through all the squares that the station will occupy, and populate the records with the squares that currently occupy ground
         for (int i = 0; i < buildingGridSize.x; i++)
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 
             for (int j = 0; j < buildingGridSize.z; j++)
             {
-                Vector3 botLeftSquare3 = botLeftSquare2;
-                botLeftSquare3.z += j;
+                Vector3 cell = columnStart;
+                cell.z += j;
 
-                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(botLeftSquare3);
+                Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid(cell);
 
                 if (_grid.IsCellOccupied(locationWithoutGrid))
                 {
@@ -874,7 +874,7 @@ public class Level01GlobalRules : MonoBehaviour
                     switch (occupier.GriddableType)
                     {
                         case "Building":
-                            newGridSquaresToDestroy.Add(botLeftSquare3);
+                            newGridSquaresToDestroy.Add(cell);
                             BuildingGriddable asBuilding = occupier as BuildingGriddable;
                             if (!buildingsToDelete.Contains(asBuilding))
                             {
@@ -892,10 +892,10 @@ public class Level01GlobalRules : MonoBehaviour
                             hitRoute = true;
                             break;
                         default:
-                            newGridSquaresToDestroy.Add(botLeftSquare3);
+                            newGridSquaresToDestroy.Add(cell);
                             break;
                     }
-                    newGridSquaresToDestroy.Add(botLeftSquare3);
+                    newGridSquaresToDestroy.Add(cell);
                 }
 
             }
@@ -962,9 +962,9 @@ public class Level01GlobalRules : MonoBehaviour
 		Vector3 buildingGridSize = RotatedGridSize( playerBuildingToCreate.buildingGridSize );
 		GridLocRealLoc gridLocRealLoc = new GridLocRealLoc( GridArithmetic.CentreScreenMapCoords(), GridLocRealLocType.RealLoc );
 
-		GridLocRealLoc botLeftSquareStation = DetermineBotLeftSquare( gridLocRealLoc, buildingGridSize );
+		GridLocRealLoc botLeftSquareGLRL = DetermineBotLeftSquare( gridLocRealLoc, buildingGridSize );
 		//actual botttom left corner invisible square
-        Vector3 botLeftSquare = botLeftSquareStation.GridLoc;
+        Vector3 botLeftSquare = botLeftSquareGLRL.GridLoc;
 
         // Needs closestCityController to have been set by a preceding SuitableRegionCheck.
         if (closestCityController.IsBuildingCapacityFull())
@@ -1089,18 +1089,18 @@ public class Level01GlobalRules : MonoBehaviour
 
 			Vector3 offsetFix = Vector3.zero;
 			Vector3 buildingGridSize = playerBuildingToCreate.buildingGridSize;
-			int xget, zget;
+			int width, depth;
 
-			xget = (int)buildingGridSize.x;
-			zget = (int)buildingGridSize.z;
+			width = (int)buildingGridSize.x;
+			depth = (int)buildingGridSize.z;
 			
 			// Buildings with an even width or depth have no centre cell, so the preview is pulled
 			// back by half a cell. With cellSizeLevel 10, a depth of 2 shifts z by 10/2 = 5;
 			// integer division means odd cell sizes round down.
-			if (zget != 1 && zget % 2 == 0) {
+			if (depth != 1 && depth % 2 == 0) {
 				offsetFix.z = cellSizeLevel / 2;
 			} 
-			if (xget != 1 && xget % 2 == 0) {
+			if (width != 1 && width % 2 == 0) {
 				offsetFix.x = cellSizeLevel / 2;
 			}
 
@@ -1127,9 +1127,7 @@ public class Level01GlobalRules : MonoBehaviour
 		botLeftSquare.x -= Mathf.Floor( buildingGridSize.x / 2 );
 		botLeftSquare.z -= Mathf.Floor( buildingGridSize.z / 2 );
 		
-		GridLocRealLoc botLeftSquareGLRL = new GridLocRealLoc( botLeftSquare, GridLocRealLocType.GridLoc );
-		
-		return botLeftSquareGLRL;
+		return new GridLocRealLoc( botLeftSquare, GridLocRealLocType.GridLoc );
 	}
 	
 	public GridLocRealLoc DetermineInstantiationLocation( GridLocRealLoc gridLocRealLoc, Vector3 buildingGridSize )
@@ -1151,8 +1149,7 @@ public class Level01GlobalRules : MonoBehaviour
 
 		// Snaps the point onto the terrain height so the preview is not left floating or buried.
 		botLeftSquareRealLoc = GridArithmetic.GetMapHeightAtLocation( botLeftSquareRealLoc );
-		GridLocRealLoc botLeftRealLocAdjusted = new GridLocRealLoc( botLeftSquareRealLoc, GridLocRealLocType.RealLocGridCentre );
-		return botLeftRealLocAdjusted;
+		return new GridLocRealLoc( botLeftSquareRealLoc, GridLocRealLocType.RealLocGridCentre );
 	}
 	
 	public void PlaceFeedbackBuilding( GridLocRealLoc gridLocRealLoc )
@@ -1161,10 +1158,10 @@ public class Level01GlobalRules : MonoBehaviour
 		GridLocRealLoc botLeftRealLocAdjusted = DetermineInstantiationLocation( gridLocRealLoc, buildingGridSize);
 		Vector3 botLeftSquareRealLoc = botLeftRealLocAdjusted.RealLocGridCentre;
 		
-		int zget = (int)buildingGridSize.z;
+		int depth = (int)buildingGridSize.z;
 		// Odd depths above 1 get half a cell added on z when first placed. For example, depth 3
 		// adds 5 with cellSizeLevel 10.
-		if (zget != 1 && zget % 2 == 1) {
+		if (depth != 1 && depth % 2 == 1) {
 			botLeftSquareRealLoc.z += cellSizeLevel / 2;
 		}
 		
@@ -1195,12 +1192,12 @@ public class Level01GlobalRules : MonoBehaviour
             return false;
         }
 		
-		BuildingSetup[] arr = buildingSetupsTarget.buildingsToSetup.ToArray();
+		BuildingSetup[] setups = buildingSetupsTarget.buildingsToSetup.ToArray();
 		int buildingsToSetupReference = -1;
 		// Finds the setup's index by reference. If it is not in buildingsToSetup, the index stays
 		// -1, and that value is stored on the control and the griddable.
-		for (int i = 0; i < arr.Length; ++i ) {
-			if (building == arr[i] ) {
+		for (int i = 0; i < setups.Length; ++i ) {
+			if (building == setups[i] ) {
 				buildingsToSetupReference = i;
 				break;
 			}
@@ -1269,15 +1266,15 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		for( int i = 0; i < Mathf.FloorToInt( buildingGridSize.x ); i++ )
 		{
-			Vector3 botLeftSquare2 = gridLocation;
-			botLeftSquare2.x += i;
+			Vector3 columnStart = gridLocation;
+			columnStart.x += i;
 
 			for( int j = 0; j < Mathf.FloorToInt( buildingGridSize.z ); j++ )
 			{
-				Vector3 botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				Vector3 cell = columnStart;
+				cell.z += j;
 				
-				Vector3 locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( botLeftSquare3 );
+				Vector3 locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( cell );
 
 				systemGridLocationList.Add( locationGridISpaceToPlace );
 			}
@@ -1373,9 +1370,8 @@ public class Level01GlobalRules : MonoBehaviour
 		int bitmask_layer = ( 1 << m_station_layer ) | ( 1 << m_raw_layer ); // 10 is station, 11 is raw
 		
         List<Vector3> systemGridLocationList = new List<Vector3>();
-		string sslgl;
-		Vector3 botLeftSquare2;
-		Vector3 botLeftSquare3;
+		Vector3 columnStart;
+		Vector3 cell;
 		Vector3 locationGridISpaceToPlace;
 		
 		int cityOffsetX = 0;
@@ -1432,8 +1428,7 @@ public class Level01GlobalRules : MonoBehaviour
 		stationLocationArr.Add( botLeftSquareRealLoc );
 		
 		StationRules stationScript = buildingInstantiated.GetComponent<StationRules>();
-		sslgl = buildingInstantiated.transform.position.ToString();
-		buildingInstantiated.name = "Station: " + sslgl;
+		buildingInstantiated.name = "Station: " + buildingInstantiated.transform.position.ToString();
 		Station newStation = new Station( buildingInstantiated, stationScript.height, stationScript.exits, stationScript.routeOffset, stationScript.trackSpacing, stationScript.exitDistance );
 		
         newStation.BotLeftSquare = botLeftSquare;
@@ -1450,15 +1445,15 @@ public class Level01GlobalRules : MonoBehaviour
 		//add to grid the locations that are taken by the stations
 		for( int i = 0; i < buildingGridSize.x; i++ )
 		{
-			botLeftSquare2 = botLeftSquare;
-			botLeftSquare2.x += i;
+			columnStart = botLeftSquare;
+			columnStart.x += i;
 
 			for( int j = 0; j < buildingGridSize.z; j++ )
 			{
-				botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				cell = columnStart;
+				cell.z += j;
 				
-				locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( botLeftSquare3 );
+				locationGridISpaceToPlace = GridArithmetic.GetLocationFromGrid( cell );
 				// A cell already holding a RouteNode is left out of the list, so the station does
 				// not take it over. Free cells and cells with any other occupier are claimed.
 				if( _grid.IsCellOccupied( locationGridISpaceToPlace ) )
@@ -1599,10 +1594,10 @@ public class Level01GlobalRules : MonoBehaviour
 	
 	public void ClearGridLocation( Vector3 gridLocation )
 	{
-		Vector3 gridPossibleBroken;
+		Vector3 columnStart;
 		Vector3 gridCellOnGrid;
 		
-        List<Vector3> loginToGridManager = new List<Vector3>();
+        List<Vector3> cellsToDeoccupy = new List<Vector3>();
 		
 		Vector3 gridSearchLoc = GridArithmetic.GetLocationFromGrid( gridLocation );
 		// Empty cells return early. Only "Building" occupiers are removed; stations, routes and
@@ -1633,11 +1628,11 @@ public class Level01GlobalRules : MonoBehaviour
 					BuildingsManager.sInstance.Remove (buildingTransform.gameObject);
 					
 					if (occupier.GriddableType == "Building") {
-						BuildingSetup[] arr = buildingSetupsTarget.buildingsToSetup.ToArray();
+						BuildingSetup[] setups = buildingSetupsTarget.buildingsToSetup.ToArray();
 
 						// Indexes by the stored reference, so a building with reference -1 would
 						// throw here.
-						BuildingSetup building = arr[asBuilding.BuildingsToSetupReference];
+						BuildingSetup building = setups[asBuilding.BuildingsToSetupReference];
 						building.AddBuildCount(-1);
 					}
 
@@ -1645,20 +1640,20 @@ public class Level01GlobalRules : MonoBehaviour
 					
                     for( int i = 0; i < buildingGridSize.x; i++ )
                     {
-                        gridPossibleBroken = botLeftSquare;
-                        gridPossibleBroken.x += i;
+                        columnStart = botLeftSquare;
+                        columnStart.x += i;
 
 						for( int j = 0; j < buildingGridSize.y; j++ )
 						{
-							gridCellOnGrid = gridPossibleBroken;
+							gridCellOnGrid = columnStart;
 							gridCellOnGrid.z += j;
 
 							Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid( gridCellOnGrid );
-							loginToGridManager.Add( locationWithoutGrid );
+							cellsToDeoccupy.Add( locationWithoutGrid );
 						}
                    }
 
-                    _grid.DeoccupyCells( occupier, loginToGridManager );					
+                    _grid.DeoccupyCells( occupier, cellsToDeoccupy );					
 				
                     break;
 				default :
@@ -1675,13 +1670,13 @@ public class Level01GlobalRules : MonoBehaviour
 		
 		Transform stationTransform = station.buildTransform;
 		
-		Vector3 rc = stationTransform.position;
+		Vector3 stationPosition = stationTransform.position;
 		Vector3 gridWorkerExtent = station.BuildingGridSize;
 		
 		// Walks backwards so that RemoveAt does not skip the entry after a removed one.
 		for( int i = stationLocationArr.Count - 1; i >= 0; i-- )
 		{
-			if( stationLocationArr[i] == rc )
+			if( stationLocationArr[i] == stationPosition )
 			{
 				stationLocationArr.RemoveAt( i );
 			}
@@ -1706,17 +1701,16 @@ public class Level01GlobalRules : MonoBehaviour
 		// Station when it was created. The rotation swap is already folded into that size.
 		for( int i = 0; i < gridWorkerExtent.x; i++ )
         {
-            Vector3 botLeftSquare2 = botLeftSquare;
-            botLeftSquare2.x += i;
+            Vector3 columnStart = botLeftSquare;
+            columnStart.x += i;
 
             for( int j = 0; j < gridWorkerExtent.z; j++ )
             {
-				Vector3 botLeftSquare3 = botLeftSquare2;
-				botLeftSquare3.z += j;
+				Vector3 cell = columnStart;
+				cell.z += j;
 				
-                Vector3 gridCellOnGrid = botLeftSquare3;
-				Vector3 stationLocation = GridArithmetic.GetLocationFromGrid( gridCellOnGrid );
-                listSquares.Add( stationLocation );
+				Vector3 locationWithoutGrid = GridArithmetic.GetLocationFromGrid( cell );
+                listSquares.Add( locationWithoutGrid );
             }
         }
 		
