@@ -20,7 +20,7 @@ public class CreateTrainGlobal : MonoBehaviour
     public GameObject GetNewTrain(int variety, int length)
     {
 
-        GameObject theTrain = Instantiate((GameObject)TrainBaseObjects[variety], new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject theTrain = Instantiate(TrainBaseObjects[variety], new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
         TrainController trainController = theTrain.GetComponent<TrainController>();
         trainController.SetArtVariety(variety);
         theTrain.transform.position = new Vector3(0f, 0f, 0f);
@@ -30,41 +30,41 @@ public class CreateTrainGlobal : MonoBehaviour
 
         // Runs length+1 times. With length 4 and CarriageLength 20: front at z=0, middles at 20
         // and 40, end vehicle at 60, end bone at 80.
-        for (int num = 0; num <= length; num++)
+        for (int piece = 0; piece <= length; piece++)
         {
 
             // Tested before length-1, so with length 1 the front takes position 0 and no end
             // vehicle is made.
-            if (num == 0)
+            if (piece == 0)
             {
-                bone = Instantiate((GameObject)TrainStartVariations[variety], new Vector3(0, 0, 0), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone = Instantiate(TrainStartVariations[variety], new Vector3(0, 0, 0), Quaternion.Euler(-90, 90, 0)) as GameObject;
                 // Names run Bone01, Bone02 and so on. ModifyTrainLength finds the camera's old
                 // parent by this name, so both methods must name pieces the same way.
-                bone.name = "Bone0" + (num + 1);
+                bone.name = "Bone0" + (piece + 1);
 
 
-                GameObject bone2 = Instantiate((GameObject)BoneStartObject, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject startBone = Instantiate(BoneStartObject, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
                 bone.transform.parent = theTrain.transform;
-                bone2.transform.parent = bone.transform;
+                startBone.transform.parent = bone.transform;
 
             }
-            else if (num == (length - 1))//at the end, add final vehicle
+            else if (piece == (length - 1))//at the end, add final vehicle
             {
-                bone = Instantiate((GameObject)TrainEndVariations[variety], new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
-                bone.name = "Bone0" + (num + 1);
+                bone = Instantiate(TrainEndVariations[variety], new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone.name = "Bone0" + (piece + 1);
                 bone.transform.parent = priorCarriage.transform;
             }
-            else if (num == length)
+            else if (piece == length)
             {
-                bone = Instantiate((GameObject)BoneEndObject, new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
-                bone.name = "Bone0" + (num + 1);
+                bone = Instantiate(BoneEndObject, new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone.name = "Bone0" + (piece + 1);
                 bone.transform.parent = priorCarriage.transform;
 
             }
             else
             {
-                bone = Instantiate((GameObject)TrainMidVariations[variety], new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
-                bone.name = "Bone0" + (num + 1);
+                bone = Instantiate(TrainMidVariations[variety], new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone.name = "Bone0" + (piece + 1);
 
                 bone.transform.parent = priorCarriage.transform;
 
@@ -137,40 +137,40 @@ public class CreateTrainGlobal : MonoBehaviour
 
         // create stuff
         GameObject bone = null;
-        for (int num = 0; num <= length; num++)
+        for (int piece = 0; piece <= length; piece++)
         {
-            if (num == 0)
+            if (piece == 0)
             {
                 //at the first position, add the front of train with linked body carriages
-                bone = Instantiate((GameObject)TrainStartVariations[variety], new Vector3(0, 0, 0), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone = Instantiate(TrainStartVariations[variety], new Vector3(0, 0, 0), Quaternion.Euler(-90, 90, 0)) as GameObject;
 
-                bone.name = "Bone0" + (num + 1);
+                bone.name = "Bone0" + (piece + 1);
 
-                GameObject bone2 = Instantiate((GameObject)BoneStartObject, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+                GameObject startBone = Instantiate(BoneStartObject, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
                 bone.transform.parent = theTrain.transform;
-                bone2.transform.parent = bone.transform;
+                startBone.transform.parent = bone.transform;
 
             }
-            else if (num == (length - 1))  //at the end, add final vehicle
+            else if (piece == (length - 1))  //at the end, add final vehicle
             {
-                bone = Instantiate((GameObject)TrainEndVariations[variety], new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone = Instantiate(TrainEndVariations[variety], new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
 
-                bone.name = "Bone0" + (num + 1);
+                bone.name = "Bone0" + (piece + 1);
 
                 bone.transform.parent = priorCarriage.transform;
 
             }
-            else if (num == length)
+            else if (piece == length)
             {
-                bone = Instantiate((GameObject)BoneEndObject, new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
-                bone.name = "Bone0" + (num + 1);
+                bone = Instantiate(BoneEndObject, new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone.name = "Bone0" + (piece + 1);
 
                 bone.transform.parent = priorCarriage.transform;
             }
             else //add body carriages inbetween
             {
-                bone = Instantiate((GameObject)TrainMidVariations[variety], new Vector3(0, 0, CarriageLength * num), Quaternion.Euler(-90, 90, 0)) as GameObject;
-                bone.name = "Bone0" + (num + 1);
+                bone = Instantiate(TrainMidVariations[variety], new Vector3(0, 0, CarriageLength * piece), Quaternion.Euler(-90, 90, 0)) as GameObject;
+                bone.name = "Bone0" + (piece + 1);
 
                 bone.transform.parent = priorCarriage.transform;
 
