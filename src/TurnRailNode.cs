@@ -60,7 +60,7 @@ public class TurnRailNode : BaseRailNode
 	{
 		base.Init();
 		// The radians are taken before the left negation, so length stays positive.
-		_angleRad 						= ((float)_angle) * Mathf.Deg2Rad;
+		_angleRad 						= _angle * Mathf.Deg2Rad;
 		
 		// adjust angle for negative direction
 		if (_left) 
@@ -93,10 +93,8 @@ public class TurnRailNode : BaseRailNode
 		// sets the direction.
 		float rotateDegrees = (((_length - distance) / _length) * _angle) + _derivationAngle;
 		
-		float rot				= rotateDegrees * ((float)Mathf.PI / (float)180);
-		Vector3 p				= new Vector3(_center.x + (_radius * Mathf.Cos(rot)), _center.y, _center.z + (_radius * Mathf.Sin(rot)));
-		  
-		return p;
+		float rot				= rotateDegrees * Mathf.Deg2Rad;
+		return new Vector3(_center.x + (_radius * Mathf.Cos(rot)), _center.y, _center.z + (_radius * Mathf.Sin(rot)));
 	}
 
 	public override void Update()
@@ -107,14 +105,14 @@ public class TurnRailNode : BaseRailNode
 		{
 			_length 						= _radius * _angleRad;
 			
-			IRailNode link 					= _link.Previous.Value;	
+			IRailNode previous 				= _link.Previous.Value;	
 			if (_left)
 			{
-				_perpendicular 					= link.RightPerpendicular * -1;
+				_perpendicular 					= previous.RightPerpendicular * -1;
 			}
 			else
 			{
-				_perpendicular 					= link.RightPerpendicular;
+				_perpendicular 					= previous.RightPerpendicular;
 			}
 			
 			// return correct angle
@@ -138,19 +136,19 @@ public class TurnRailNode : BaseRailNode
 			_endPosition 						= PointInNode(_length);
 			
 			// calculate node direction
-			Vector3 half						= _endPosition - _center;
+			Vector3 fromCenter					= _endPosition - _center;
 			// Tangent at the end is the radius vector turned by 90 degrees, reversed for left
 			// turns.
-			Vector3 reverse						= new Vector3(half.z,0,half.x * -1);
+			Vector3 tangent						= new Vector3(fromCenter.z,0,fromCenter.x * -1);
 			
 			if (_left)
 			{
-				reverse							*= -1;	
+				tangent							*= -1;	
 			}
 			
-			reverse.Normalize();
+			tangent.Normalize();
 			
-			_direction							= reverse;
+			_direction							= tangent;
 			_rightPerpendicular 				= new Vector3(_direction.z,0,_direction.x * -1);
 			_rightPerpendicular.Normalize();		
 		}
@@ -192,7 +190,7 @@ public class TurnRailNode : BaseRailNode
 		set
 		{
 			_angle 					= value;
-			_angleRad 				= ((float)_angle) * Mathf.Deg2Rad;
+			_angleRad 				= _angle * Mathf.Deg2Rad;
 		
 			// adjust angle for negative direction
 			if (_left) 
