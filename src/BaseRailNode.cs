@@ -78,9 +78,9 @@ public abstract class BaseRailNode : IGriddable, IRailNode
 		// nodes must be updated front to back.
 		if (_link != null && _link.Previous != null)
 		{
-			IRailNode link 		= _link.Previous.Value;
-			_direction 			= link.Direction;
-			_distance 			= link.Distance + link.Length;
+			IRailNode previous 	= _link.Previous.Value;
+			_direction 			= previous.Direction;
+			_distance 			= previous.Distance + previous.Length;
 			
 			// calculate right perpendicular of node (used for points and nonlinear node types)
 			_rightPerpendicular 	= new Vector3(_direction.z,0,_direction.x * -1);
@@ -148,8 +148,8 @@ public abstract class BaseRailNode : IGriddable, IRailNode
 		// offset still has a direction.
 		if (_route != null && _link.Previous != null)
 		{
-			IRailNode link 		= _link.Previous.Value;
-			previousPoint	= link.EndPosition;
+			IRailNode previous 	= _link.Previous.Value;
+			previousPoint	= previous.EndPosition;
 			
 		}
 		else
@@ -280,8 +280,7 @@ public abstract class BaseRailNode : IGriddable, IRailNode
 			dirOffset 		= new Vector3(v.z,0,v.x * -1f);
 		}
 			
-		Vector3 newPos = pos + (dirOffset * offset);
-		return newPos;
+		return pos + (dirOffset * offset);
 	}
 	
 	// sets raised height at a specified distance
@@ -312,8 +311,7 @@ public abstract class BaseRailNode : IGriddable, IRailNode
 		float dif = _raisedHeight - prevHeight;
 		// Linear blend from the previous node's height to this one: prev 0, own 10, length 50,
 		// distance 25 gives 5.
-		float res = prevHeight + (distance / _length * dif);
-		return res;
+		return prevHeight + (distance / _length * dif);
 	}
 	
 	/*

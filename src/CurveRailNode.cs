@@ -90,11 +90,11 @@ public class CurveRailNode : BaseRailNode
 		Vector3 p 				= bezier.GetPointAtTime(iTime, iLoop);
         // The twin is pushed 4 units sideways; _isLeft flips the sign so both sides offset the
         // same way.
-        Vector2 o               = new Vector2(-4, 4);
+        Vector2 offset          = new Vector2(-4, 4);
 		// otherwise inconsistencies between left and right
 		if (_isLeft)
 		{
-			o *= -1;
+			offset *= -1;
 		}
 		
 		if (_isTwin)
@@ -108,16 +108,15 @@ public class CurveRailNode : BaseRailNode
 			}
 			else
 			{
-				float i 		= iTime + .02f;
-				Vector3 nextPos = bezier.GetPointAtTime(i,iLoop);
+				Vector3 nextPos = bezier.GetPointAtTime(iTime + .02f,iLoop);
 				dir 			= (nextPos - p);
 			}
 			
 			dir.y				= 0;
 			dir.Normalize();
 			
-			p.x 				+= dir.z * o.x;
-	        p.z 				+= dir.x * o.y;
+			p.x 				+= dir.z * offset.x;
+	        p.z 				+= dir.x * offset.y;
 		}
 		
 		return p;
@@ -144,12 +143,11 @@ public class CurveRailNode : BaseRailNode
 	{  
 		MyBezier bezier 				= GetBezier();
 		
-		Vector3 point 					= _position;
 		float timeAtDistance;
 
 		if (distance == 0)
 		{
-			return point;
+			return _position;
 		}
 		// near the end of the curve, use time = 1 (end of curve)
 		else if ((distance == _length) || (distance >= _length && distance <= _length + 0.001f))
@@ -167,8 +165,7 @@ public class CurveRailNode : BaseRailNode
 			return Vector3.zero;
 		}
 		
-		point 							= GetPointFromTime(timeAtDistance,false);
-		return point;
+		return GetPointFromTime(timeAtDistance,false);
 	}
 	#region node updating helper methods
 	// update variables (mainly directional)
@@ -178,8 +175,8 @@ public class CurveRailNode : BaseRailNode
 		
 		if (_link.Previous != null)
 		{
-			IRailNode link 		= _link.Previous.Value;	
-			Vector3 direction 	= link.Direction;
+			IRailNode previous 	= _link.Previous.Value;	
+			Vector3 direction 	= previous.Direction;
 			
 			// check if this curve is twin to another
 			if (_isTwin && Twin != null && Twin.Type != "Curve")

@@ -35,8 +35,8 @@ public class LinearRailNode : BaseRailNode
 	{
 		if (_link.Next != null)
 		{
-			IRailNode link 		= _link.Next.Value;
-			Debug.DrawLine(Position, link.Position, _debugColor, 0, false);
+			IRailNode next 		= _link.Next.Value;
+			Debug.DrawLine(Position, next.Position, _debugColor, 0, false);
 		}
 		
 		Gizmos.color = _debugColor;
@@ -52,8 +52,7 @@ public class LinearRailNode : BaseRailNode
 			IRailNode next		= _link.Next.Value;
 			Vector3[] path 		= {Position, next.Position};
 			float pathPercent 	= distance / _length;
-			Vector3 point 		= iTween.PointOnPath(path, pathPercent);
-			return point;
+			return iTween.PointOnPath(path, pathPercent);
 		}
 		
 		return Position;

@@ -171,8 +171,7 @@ public class StationRailNode : BaseRailNode
 		{
 			pathPercent 	= distance / _length;
 		}
-		Vector3 point 		= iTween.PointOnPath(path, pathPercent);
-		return point;
+		return iTween.PointOnPath(path, pathPercent);
 	}
 	#endregion
 	
