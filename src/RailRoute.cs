@@ -89,8 +89,7 @@ public class RailRoute : IRoute
             //If previous node is turning and this node is a linear node of length zero, don't serialize it.
             if (!(listNode.Previous != null && listNode.Previous.Value.Type == "Turn" && listNode.Value.Type == "Linear" && listNode.Value.Length == 0))
             {
-                Hashtable node = listNode.Value.Serialize();
-                nodeList.Add(node);
+                nodeList.Add(listNode.Value.Serialize());
             }
         }
         data["Nodes"] = nodeList;
@@ -262,8 +261,7 @@ public class RailRoute : IRoute
         node.Update();
 
         //Add single- or doubletrack twin to origin node
-        Vector3 newPos = splitPoint;
-        followingNode = new JunctionRailNode(newPos, node.RaisedHeight);
+        followingNode = new JunctionRailNode(splitPoint, node.RaisedHeight);
         followingNode.Direction = originNode.Direction;
         followingNode.RightPerpendicular = originNode.RightPerpendicular;
 
@@ -375,14 +373,14 @@ public class RailRoute : IRoute
     {
         // Taken before the origin is removed. Nodes after the following node are moved back onto
         // the end of this route, while the following node stays where it is.
-        IRoute _route = originNode.Junction.FollowingNode.Route;
+        IRoute followingRoute = originNode.Junction.FollowingNode.Route;
         RemoveNode(originNode.GetLink());
 
         LinkedListNode<IRailNode> currentNode = originNode.Junction.FollowingNode.GetLink().Next;
         while (currentNode != null)
         {
             LinkedListNode<IRailNode> nextNode = currentNode.Next;
-            _route.RemoveNode(currentNode);
+            followingRoute.RemoveNode(currentNode);
             AddListNode(currentNode);
             currentNode = nextNode;
         }
