@@ -62,9 +62,9 @@ public static class TrainHandler
 			buttonPrefab = GameObject.Find("TrainSelectionButtonPrefab").transform;
 		}
 		
-		Transform temp = null;
+		Transform button = null;
 		
-		GameObject te = new GameObject();
+		GameObject discardParent = new GameObject();
 		
 		// Old buttons are moved under a throwaway object before being destroyed; entries already
 		// destroyed are skipped.
@@ -75,12 +75,12 @@ public static class TrainHandler
 				continue;
 			}
 			else {
-				go.transform.parent = te.transform;
+				go.transform.parent = discardParent.transform;
 				UnityEngine.Object.Destroy(go);
 			}
 		}
 		
-		UnityEngine.Object.Destroy(te);
+		UnityEngine.Object.Destroy(discardParent);
 		
 		trainSelectionButtons.Clear();
 		
@@ -98,20 +98,20 @@ public static class TrainHandler
 			{
 				allNull = false;
 				
-				temp = UnityEngine.Object.Instantiate(buttonPrefab, buttonPrefab.position,Quaternion.identity) as Transform;
-				temp.parent = trainSelectionGrid.transform; 
-				temp.SendMessage("SetTargetTrain",item.Value);
-				temp.SendMessage("SetTrainGO",item.Value.gameObject);
-				temp.name = "TrainSelectionButton" + count; 
+				button = UnityEngine.Object.Instantiate(buttonPrefab, buttonPrefab.position,Quaternion.identity) as Transform;
+				button.parent = trainSelectionGrid.transform; 
+				button.SendMessage("SetTargetTrain",item.Value);
+				button.SendMessage("SetTrainGO",item.Value.gameObject);
+				button.name = "TrainSelectionButton" + count; 
 				++count;
 				
 				// Buttons are set to a fixed 80x60 scale; Reposition then lays them out in the
 				// grid.
-				temp.localScale = new Vector3(80,60,1);
+				button.localScale = new Vector3(80,60,1);
 				
-				temp.position = Vector3.zero;
+				button.position = Vector3.zero;
 				
-				trainSelectionButtons.Add(temp.gameObject);
+				trainSelectionButtons.Add(button.gameObject);
 			}
 		}
 		
