@@ -151,11 +151,11 @@ public class TravelTimeCalculator
 				//using ut + 1/2at^2 = s
 				//try to find t
 				QuadraticEquation q = new QuadraticEquation(0.5f * this._maxAcceleration,this._currentVelocity,-1f * distanceToTravel);
-				float roots = (Mathf.Max(q.Root1RealPart,q.Root2RealPart));
+				float timeToCover = Mathf.Max(q.Root1RealPart,q.Root2RealPart);
 				
 				distanceAlreadyTravelled = distanceToTravel;
-				timeOnNode += roots;
-				this._currentVelocity += roots * this._maxAcceleration;
+				timeOnNode += timeToCover;
+				this._currentVelocity += timeToCover * this._maxAcceleration;
 			}
 			else
 			{
@@ -190,7 +190,6 @@ public class TravelTimeCalculator
 	/// </summary>
 	private float GetNodeMaxVelocity(IRailNode node)
 	{
-		float maxVelocityAlongNode = this._maxVelocity - ((node.Angle/node.Length) * this._slowDownFactor);
-		return maxVelocityAlongNode;
+		return this._maxVelocity - ((node.Angle/node.Length) * this._slowDownFactor);
 	}
 }
