@@ -442,11 +442,11 @@ public class TrainController : MonoBehaviour
 					// Braking is planned only at exactly full current speed, so the deceleration
 					// is computed once from a known velocity rather than every frame.
 					if (_velocity == _currentMaxVelocity) {
-						float dToEnd = _trainSections["Bone01"].distanceInRoute;
+						float headDistance = _trainSections["Bone01"].distanceInRoute;
 						// Brake target is the end of the current route minus zoneSafeDistance, so
 						// the train stops short of the occupied zone; clamped to 1 below so the
 						// division never hits zero or goes negative.
-						float distance = _trainSections["Bone01"].currentRoute.Length - dToEnd - zoneSafeDistance;
+						float distance = _trainSections["Bone01"].currentRoute.Length - headDistance - zoneSafeDistance;
 						if (distance < 1.0f) {
 							distance = 1.0f;
 						}
@@ -470,10 +470,10 @@ public class TrainController : MonoBehaviour
 		if (_currentRouteStack.Count == 0 && !_slowing) {
 			if (_velocity == _currentMaxVelocity) {
 				
-				float dToEnd = _trainSections["Bone01"].distanceInRoute;
+				float headDistance = _trainSections["Bone01"].distanceInRoute;
 				// The +2 pushes the stop point slightly past the route end so the head reaches the
 				// station node and PlaceTrain can detect arrival.
-				float distance = _trainSections["Bone01"].currentRoute.Length - dToEnd + 2f;
+				float distance = _trainSections["Bone01"].currentRoute.Length - headDistance + 2f;
 				// Braking for arrival only begins once within arrivalSlowDownDistance of the route
 				// end, and only while at full current max velocity.
 				if (distance <= arrivalSlowDownDistance) {
@@ -660,8 +660,7 @@ public class TrainController : MonoBehaviour
 		trainHash["Acceleration"] = _acceleration.ToString();
 		trainHash["TripStartTime"] = _tripStartTime.ToString();
 		
-		int temp = (int)this.trainType;
-		trainHash["TrainType"] = temp.ToString();
+		trainHash["TrainType"] = ((int)this.trainType).ToString();
 		
 		trainHash["ChangeCarriagesTo"] = _changeCarriagesTo.ToString();
 		trainHash["CurrentTrainLength"] = _numberOfCarriagesCurrent.ToString();
@@ -732,8 +731,8 @@ public class TrainController : MonoBehaviour
 		foreach(KeyValuePair<string,TrainSection> entry in _trainSections) {
 			TrainSection section = entry.Value;
 			
-			float angle;
-			Vector3? position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out angle);
+			float height;
+			Vector3? position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out height);
 			if (position != null) {
 				Vector3 dest = (Vector3)position;
 
@@ -741,7 +740,7 @@ public class TrainController : MonoBehaviour
 		// the rail tilt angle, plus the sleeper offset, never below the surface height.
 		dest = GridArithmetic.GetMapHeightAtLocation(dest);
 
-				dest.y += angle;
+				dest.y += height;
 				dest.y += 0.63f;		//to account for train's height above peak of sleeper
 				
 				if (dest.y < _routeManager.surfaceHeight) {
@@ -787,14 +786,14 @@ public class TrainController : MonoBehaviour
 							
 							section.currentRoute = opp.Route;
 							
-							position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out angle);
+							position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out height);
 
 							if (position != null) {
 								Vector3 dest = (Vector3)position;
 
 		dest = GridArithmetic.GetMapHeightAtLocation(dest);
 
-								dest.y += angle;
+								dest.y += height;
 								dest.y += 0.63f;		//to account for train's height above peak of sleeper
 								
 								if (dest.y < _routeManager.surfaceHeight) {
@@ -847,7 +846,7 @@ public class TrainController : MonoBehaviour
 					section.currentRoute = link.Value.Route;
 					section.distanceInRoute = distance;
 					
-					position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out angle);
+					position = section.currentRoute.PointOnRoute(section.gameObject, section.distanceInRoute, false, out height);
 
 					if (position != null) {
 						Vector3 dest = (Vector3)position;
@@ -855,7 +854,7 @@ public class TrainController : MonoBehaviour
 						dest = GridArithmetic.GetMapHeightAtLocation(dest);
 						
 
-						dest.y += angle;
+						dest.y += height;
 						dest.y += 0.63f;		//to account for train's height above peak of sleeper
 
 						if (dest.y < _routeManager.surfaceHeight) {
@@ -869,13 +868,13 @@ public class TrainController : MonoBehaviour
 			
 			// A second point further along the route gives the heading; LookAt then Rotate aligns
 			// the model, whose forward axis differs from Unity's.
-			Vector3? lookPosition = section.currentLookRoute.PointOnRoute(section.gameObject, section.distanceInLookRoute, true, out angle);
+			Vector3? lookPosition = section.currentLookRoute.PointOnRoute(section.gameObject, section.distanceInLookRoute, true, out height);
 			if (lookPosition != null) {
 				Vector3 pos = (Vector3)lookPosition;
 
 		pos = GridArithmetic.GetMapHeightAtLocation(pos);
 
-				pos.y += angle;
+				pos.y += height;
 				pos.y += 0.63f;		//to account for train's height above peak of sleeper
 
 				if (pos.y < _routeManager.surfaceHeight) {
@@ -903,13 +902,13 @@ public class TrainController : MonoBehaviour
 				section.currentLookRoute = section.currentRoute;
 				section.distanceInLookRoute = distance;
 				
-				lookPosition = section.currentLookRoute.PointOnRoute(section.gameObject, section.distanceInLookRoute, true, out angle);
+				lookPosition = section.currentLookRoute.PointOnRoute(section.gameObject, section.distanceInLookRoute, true, out height);
 				if (lookPosition != null) {
 					Vector3 pos = (Vector3)lookPosition;
 
 		pos = GridArithmetic.GetMapHeightAtLocation(pos);
 
-					pos.y += angle;
+					pos.y += height;
 					pos.y += 0.63f;		//to account for train's height above peak of sleeper
 
 					if (pos.y < _routeManager.surfaceHeight) {
@@ -944,18 +943,18 @@ public class TrainController : MonoBehaviour
 		TrainSection lastSection = null;;
 		string lastName = string.Empty;
 		string lastBoneName = string.Empty;
-		foreach(Component train in gameObject.GetComponentsInChildren< Component >()) {
+		foreach(Component child in gameObject.GetComponentsInChildren< Component >()) {
 			
-			if (train.name.StartsWith("Bone") && !_trainSections.ContainsKey(train.name)) {
-				lastBoneName = train.name;
+			if (child.name.StartsWith("Bone") && !_trainSections.ContainsKey(child.name)) {
+				lastBoneName = child.name;
 				
 				TrainSection nextSection = new TrainSection();
 				// Bones sit along negative local x, so negating gives a growing distance back from
 				// the front.
-				distance += train.transform.localPosition.x * -1;
+				distance += child.transform.localPosition.x * -1;
 				nextSection.distance = distance;
-				nextSection.gameObject = train.gameObject;
-				_trainSections.Add(train.name, nextSection);
+				nextSection.gameObject = child.gameObject;
+				_trainSections.Add(child.name, nextSection);
 				
 				if (lastSection != null) {
 					// A section's length is the gap to the next bone, which is used for the look
@@ -964,7 +963,7 @@ public class TrainController : MonoBehaviour
 				}
 				
 				lastSection = nextSection;
-				lastName = train.name;
+				lastName = child.name;
 			}
 		}
 		_trainLength = distance;
@@ -987,23 +986,23 @@ public class TrainController : MonoBehaviour
 				_trainSections.Remove("Bone0" + i.ToString());
 		}
 
-		foreach(Component train in gameObject.GetComponentsInChildren< Component >())
+		foreach(Component child in gameObject.GetComponentsInChildren< Component >())
 		{
-			if (train.name.StartsWith("Bone")) {
-				lastBoneName = train.name;
+			if (child.name.StartsWith("Bone")) {
+				lastBoneName = child.name;
 
 				TrainSection nextSection = new TrainSection();
-				distance += train.transform.localPosition.x * -1;
+				distance += child.transform.localPosition.x * -1;
 				nextSection.distance = distance;
-				nextSection.gameObject = train.gameObject;
-				_trainSections.Add(train.name, nextSection);
+				nextSection.gameObject = child.gameObject;
+				_trainSections.Add(child.name, nextSection);
 				
 				if (lastSection != null) {
 					_trainSections[lastName].length = nextSection.distance - lastSection.distance;
 				}
 				
 				lastSection = nextSection;
-				lastName = train.name;
+				lastName = child.name;
 			}
 		}
 
@@ -1026,9 +1025,9 @@ public class TrainController : MonoBehaviour
 		// resized while running.
 		if(_reloadTrainFlag)
 		{
-			TrainGenerator _generator = TrainGenerator.GetInstance();
+			TrainGenerator generator = TrainGenerator.GetInstance();
 			_numberOfCarriagesCurrent = _changeCarriagesTo;
-			_generator.ModifyTrainLength(this.gameObject, _numberOfCarriagesCurrent);
+			generator.ModifyTrainLength(this.gameObject, _numberOfCarriagesCurrent);
 
 			LoadSections();
 			_reloadTrainFlag = false;
@@ -1194,8 +1193,7 @@ public class TrainController : MonoBehaviour
 	{
 		// Speed limit drops with the bend's curvature (angle per unit length) scaled by
 		// slowDownFactor; e.g. 20 - (30/10)*1 = 17. There is no lower clamp.
-		float velocity = MaxVelocity - ((node.Angle / node.Length) * slowDownFactor);
-		return velocity;
+		return MaxVelocity - ((node.Angle / node.Length) * slowDownFactor);
 	}
 
 	public List<StationRailNode> StationQueue {
@@ -1206,11 +1204,11 @@ public class TrainController : MonoBehaviour
 	
 	public void SetTrainInfoDialog(){
 
-		bool _resourceTrain = this.IsResourceTrain();
+		bool resourceTrain = this.IsResourceTrain();
 		TrainInfoDailogPackage pack = new TrainInfoDailogPackage( _changeCarriagesTo, _numberOfCarriagesCurrent, _numberOfCarriagesTotal,
 		                                                             ArtVariety, yesterdaysProfit, yesterdaysCost,
 		                                                             yesterdaysProfit - yesterdaysCost, this.gameObject,
-		                                                             -1 ,UpgradeLimit, _resourceTrain, 0,_maxPossibleCarriageNumber, 0.0f, 0.0f, dayLength);
+		                                                             -1 ,UpgradeLimit, resourceTrain, 0,_maxPossibleCarriageNumber, 0.0f, 0.0f, dayLength);
 	}
 	
 	void UpdateDisplayInterval()
