@@ -22,7 +22,7 @@ public interface IRailNode : IGriddable {
 	List<Vector3> Points { get; }
 	void Draw();
 	void Update();
-	List<Vector3> GeneratePoints(bool underground, bool withsSides);
+	List<Vector3> GeneratePoints(bool underground, bool withSides);
 	void UpdatePoints(bool underground, bool withSides);
 	Vector3 PointInNode(float distance);
 	Vector3 PointInNodeWithOffset(float distance, float offset);
