@@ -90,7 +90,7 @@ public class GUITrainStatePanel : GUIPanel
         int index = 0;
         foreach (TrainController train in TrainGenerator.GetInstance().GeneratedTrainList)
         {
-            GUITrainStatePlate plate = Instantiate(TrainStatePlatePrefab);
+            GUITrainStatePlate plate = (GUITrainStatePlate)Instantiate(TrainStatePlatePrefab);
             plate.SetRun(!train._waiting);
             PanelList.Add(plate);
             plate.TrainName.text = GameString.GetString(train.TrainName);
@@ -104,7 +104,7 @@ public class GUITrainStatePanel : GUIPanel
                 {
                     // The preview is a copy of the train's start prefab, re-shaded and stripped to
                     // its first child.
-                    Transform trainPreview = Instantiate(templatePrefab.GetStart());
+                    Transform trainPreview = (Transform)Instantiate(templatePrefab.GetStart());
                     foreach (Transform currentTrans in trainPreview.transform.GetComponentsInChildren<Transform>())
                     {
                         if (currentTrans.GetComponent<Renderer>() != null)
