@@ -128,7 +128,7 @@ public class CurveRailNode : BaseRailNode
 		MyBezier bezier = GetBezier();
 		
 		// find appropriate time for the distance and get point
-		float t = bezier.FindTimePointAlongeSplineAtDistance(iDistance);
+		float t = bezier.FindTimePointAlongSplineAtDistance(iDistance);
 		return GetPointFromTime(t, false);
 	}
 
@@ -157,7 +157,7 @@ public class CurveRailNode : BaseRailNode
 		// else find the time for the distance
 		else if (distance < _length)
 		{
-			timeAtDistance 				= bezier.FindTimePointAlongeSplineAtDistance(distance);
+			timeAtDistance 				= bezier.FindTimePointAlongSplineAtDistance(distance);
 		}
 		else
 		{

@@ -82,7 +82,7 @@ public class MyBezier
 	/// The time at which the curve has run the given distance from its start, read from the table
 	/// and interpolated between samples; clamped to 0..1.
 	/// </summary>
-	public float FindTimePointAlongeSplineAtDistance(float distance)
+	public float FindTimePointAlongSplineAtDistance(float distance)
 	{
 		if (distance <= 0)
 		{

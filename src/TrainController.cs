@@ -737,7 +737,7 @@ public class TrainController : MonoBehaviour
 				Vector3 dest = (Vector3)position;
 
 		// The same height step is applied at every placement: terrain height at the point, plus
-		// the rail tilt angle, plus the sleeper offset, never below the surface height.
+		// the rail's raised height, plus the sleeper offset, never below the surface height.
 		dest = GridArithmetic.GetMapHeightAtLocation(dest);
 
 				dest.y += height;
