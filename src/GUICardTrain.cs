@@ -118,9 +118,9 @@ public class GUICardTrain : GUICard {
     protected override void CreatePreview() {
         // The preview copies the train's start transform; children 1 and 2 are removed and child 0
         // is reset so one car sits at the origin. The prefab must have at least three children.
-        var go = (Transform)Instantiate(TrainSetup.GetStart());
+        var trainPreview = (Transform)Instantiate(TrainSetup.GetStart());
 
-        foreach (var child in go.transform.GetComponentsInChildren<Transform>())
+        foreach (var child in trainPreview.transform.GetComponentsInChildren<Transform>())
         {
             if (child.GetComponent<Renderer>() != null) {
                 if (UseTrainShader == Index) {
@@ -131,19 +131,19 @@ public class GUICardTrain : GUICard {
             }
         }
 
-        Destroy(go.GetChild(1).gameObject);
-        Destroy(go.GetChild(2).gameObject);
+        Destroy(trainPreview.GetChild(1).gameObject);
+        Destroy(trainPreview.GetChild(2).gameObject);
 
-        go.GetChild(0).transform.localRotation = Quaternion.identity;
-        go.GetChild(0).transform.localPosition = Vector3.zero;
+        trainPreview.GetChild(0).transform.localRotation = Quaternion.identity;
+        trainPreview.GetChild(0).transform.localPosition = Vector3.zero;
 
         // The LOD group is removed so the scaled preview does not switch levels of detail.
-        Destroy(go.GetComponent<LODGroup>());
+        Destroy(trainPreview.GetComponent<LODGroup>());
 
-        go.transform.parent = Preview;
-        go.transform.localPosition = new Vector3(0, 0, -100) + TrainSetup.PreviewOffset;
+        trainPreview.transform.parent = Preview;
+        trainPreview.transform.localPosition = new Vector3(0, 0, -100) + TrainSetup.PreviewOffset;
         // Scale and rotation are the same for every train; only the offset comes from the data.
-        go.transform.localScale = new Vector3(10f, 10f, 10f);
-        go.transform.localRotation = Quaternion.Euler(new Vector3(0, 270f, 0));
+        trainPreview.transform.localScale = new Vector3(10f, 10f, 10f);
+        trainPreview.transform.localRotation = Quaternion.Euler(new Vector3(0, 270f, 0));
     }
 };

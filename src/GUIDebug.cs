@@ -131,15 +131,15 @@ public class GUIDebug : GUIPanel {
         {
             // Both start at the same level, so the loop runs until the level read after an
             // increment differs from the one before it, or the quest list ends.
-            int prevPlayerLv = QuestManager.GetInstance().GetCurrentPlayerLevel();
             int currPlayerLv = QuestManager.GetInstance().GetCurrentPlayerLevel();
+            int prevPlayerLv = QuestManager.GetInstance().GetCurrentPlayerLevel();
 
-            // currPlayerLv is never updated inside the loop, so the stop test depends only on
-            // prevPlayerLv dropping below it or the ID reaching QuestInfos.Count.
-            while (QuestManager.GetInstance().CurrentQuestID < QuestManager.GetInstance().QuestInfos.Count && currPlayerLv >= prevPlayerLv)
+            // prevPlayerLv is never updated inside the loop, so the stop test depends only on
+            // currPlayerLv rising above it or the ID reaching QuestInfos.Count.
+            while (QuestManager.GetInstance().CurrentQuestID < QuestManager.GetInstance().QuestInfos.Count && prevPlayerLv >= currPlayerLv)
             {
                 QuestManager.GetInstance().CurrentQuestID++;
-                prevPlayerLv = QuestManager.GetInstance().GetCurrentPlayerLevel();
+                currPlayerLv = QuestManager.GetInstance().GetCurrentPlayerLevel();
             }
             GUIGameFace.sInstance.RefreshHonor();
             Hide();
