@@ -87,7 +87,7 @@ public class GUICardBuilding : GUICard{
 
     public override void Start()
     {
-        Title.text = "No." + (Page + 1) + " " + (string.IsNullOrEmpty(System.Convert.ToString(GameString.GetString(BuildingSetup.Name))) ? string.Empty : System.Convert.ToString(GameString.GetString(BuildingSetup.Name)));
+        Title.text = "No." + (Page + 1) + " " + (string.IsNullOrEmpty(GameString.GetString(BuildingSetup.Name)) ? string.Empty : GameString.GetString(BuildingSetup.Name));
         PointLabel.text = this.BuildingSetup.costToPlace.ToString();
         // Status is set before the texts below, and they read Status afterwards to blank out stats
         // for a locked card.

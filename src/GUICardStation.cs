@@ -16,8 +16,8 @@ public class GUICardStation : GUICard{
 		// Remaining stations = player's city limit minus cities already founded; a limit of 3 with
 		// 3 founded gives 0.
 		int stationStock = PlayerLevels.sInstance.GetCityLimit() - EL_Singleton<GlobalObjects>.GetInstance().TotalCityCount ;
-            Title.text = "No." + (this.Page + 1) + " " + (string.IsNullOrEmpty(System.Convert.ToString(GameString.GetString(BuildingSetup.Name))) 
-            ? string.Empty : System.Convert.ToString(GameString.GetString(BuildingSetup.Name)));
+            Title.text = "No." + (this.Page + 1) + " " + (string.IsNullOrEmpty(GameString.GetString(BuildingSetup.Name)) 
+            ? string.Empty : GameString.GetString(BuildingSetup.Name));
         PointLabel.text = this.BuildingSetup.costToPlace.ToString();
         SetStatus(EL_Singleton<UnlockManager>.GetInstance().StationUnlock[Index]);
 	    // Stars show the station's CitySize.

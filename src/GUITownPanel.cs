@@ -132,7 +132,7 @@ public class GUITownPanel : GUIPanel {
 			string land = hit.transform.GetComponent<LandInfo>().land.ToString();
 			
 			// convert lang string
-			cityNamePrefix += GameString.GetString("CITY_" + land.ToString());
+			cityNamePrefix += GameString.GetString("CITY_" + land);
 		}
 
 		string cityNameSuffix = GameString.GetString ("CITY_HUGE");
